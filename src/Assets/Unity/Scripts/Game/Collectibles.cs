@@ -1,0 +1,11 @@
+using UnityEngine;
+
+
+namespace Assets.Unity.Scripts.Game
+{
+    class Collectibles
+    {
+
+
+    }
+}

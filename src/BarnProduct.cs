@@ -1,0 +1,7 @@
+using UnityEngine;
+
+/// <summary>
+/// Common base for products kept in the barn.
+/// </summary>
+public abstract class BarnProduct : StorageProduct {
+}

@@ -1,0 +1,9 @@
+/// <summary>
+/// Plain decoration that uses all the defaults from Decoration.
+/// </summary>
+public class BarrowGarden : Miscelanous
+{
+    public BarrowGarden()
+    {
+    }
+}

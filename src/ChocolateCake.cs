@@ -1,0 +1,8 @@
+using System;
+using UnityEngine;
+
+public class ChocolateCake : BarnProduct, Producable {
+	public override Type GetProductOrigin() {
+		return typeof(CakeOven);
+	}
+}

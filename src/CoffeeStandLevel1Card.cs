@@ -1,0 +1,9 @@
+using System;
+
+public class CoffeeStandLevel1Card : BuildingCollectible, CollectibleCommon, CollectibleItem
+{
+    public override Type GetBuildingType()
+    {
+        return typeof(CoffeeStand);
+    }
+}

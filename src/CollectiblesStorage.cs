@@ -1,0 +1,17 @@
+using System;
+
+public class CollectiblesStorage : StorageBuilding {
+    /// <summary>
+    /// The product types kept in the collectibles storage.
+    /// </summary>
+    public static Type[] COLLECTIBLES_CATEGORIES = new Type[] { typeof(BuildingCollectible), typeof(Glasses), typeof(Hat), typeof(Toy) };
+
+    public override Storage GetStorage() {
+        return Storage.collectibles;
+    }
+
+    public static int GetCollectiblesWaitingForAction(Type type) {
+        // Counts items of this type that are marked FIRST in the collectibles storage.
+        return Storage.collectibles.GetMetadataCount(type, Storage.Metadata.FIRST);
+    }
+}

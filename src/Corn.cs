@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class Corn : FieldProduct, Food, EssentialProduct
+{
+    public bool IsDrink()
+    {
+        return false;
+    }
+}

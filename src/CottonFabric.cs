@@ -1,0 +1,10 @@
+using System;
+using UnityEngine;
+
+public class CottonFabric : BarnProduct, Producable
+{
+    public override Type GetProductOrigin()
+    {
+        return typeof(Loom);
+    }
+}

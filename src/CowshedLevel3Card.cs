@@ -1,0 +1,9 @@
+using System;
+
+public class CowshedLevel3Card : BuildingCollectible, CollectibleUnique, CollectibleItem
+{
+    public override Type GetBuildingType()
+    {
+        return typeof(Cowshed);
+    }
+}

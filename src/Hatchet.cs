@@ -1,0 +1,9 @@
+using UnityEngine;
+
+/// <summary>
+/// Farm tool kept in the barn.
+/// </summary>
+public class Hatchet : FarmTool
+{
+    public Hatchet() : base() { }
+}

@@ -1,0 +1,8 @@
+/// <summary>
+/// Path tile that joins any adjacent PathDecoration of any kind.
+/// </summary>
+public class PathGold : PathDecoration {
+
+	public PathGold() {
+	}
+}

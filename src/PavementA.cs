@@ -1,0 +1,9 @@
+/// <summary>
+/// Path tile that joins any adjacent PathDecoration of any kind.
+/// </summary>
+public class PavementA : PathDecoration
+{
+    public PavementA()
+    {
+    }
+}

@@ -1,0 +1,5 @@
+public class PetFeedCan : PetShopProduct, Food, PetFeed, PetConsumable {
+	public bool IsDrink() {
+		return false;
+	}
+}

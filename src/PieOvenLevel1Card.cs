@@ -1,0 +1,9 @@
+using System;
+
+public class PieOvenLevel1Card : BuildingCollectible, CollectibleCommon, CollectibleItem
+{
+    public override Type GetBuildingType()
+    {
+        return typeof(PieOven);
+    }
+}

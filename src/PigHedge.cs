@@ -1,0 +1,9 @@
+/// <summary>
+/// Plain plant that uses all the defaults from Decoration.
+/// </summary>
+public class PigHedge : Plant
+{
+    public PigHedge()
+    {
+    }
+}

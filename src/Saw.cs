@@ -1,0 +1,11 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+/// <summary>
+/// Farm tool kept in the barn.
+/// </summary>
+public class Saw : FarmTool
+{
+
+    public Saw() : base() { }
+}

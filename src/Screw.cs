@@ -1,0 +1,10 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+/// <summary>
+/// Farm tool kept in the barn.
+/// </summary>
+public class Screw : FarmTool
+{
+    public Screw() : base() { }
+}

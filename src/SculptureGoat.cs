@@ -1,0 +1,14 @@
+using UnityEngine;
+
+/// <summary>
+/// Uses the larger square flat shadow instead of the small one.
+/// </summary>
+public class SculptureGoat : Miscelanous {
+
+	public SculptureGoat() {
+	}
+
+	protected override string GetShadowPrefab() {
+		return Prefabs.SHADOW_SQUARE_FLAT;
+	}
+}

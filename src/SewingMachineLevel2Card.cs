@@ -1,0 +1,9 @@
+using System;
+
+public class SewingMachineLevel2Card : BuildingCollectible, CollectibleRare, CollectibleItem
+{
+    public override Type GetBuildingType()
+    {
+        return typeof(SewingMachine);
+    }
+}

@@ -1,0 +1,6 @@
+/// <summary>
+/// Products stored in the silo.
+/// </summary>
+public abstract class SiloProduct : StorageProduct
+{
+}

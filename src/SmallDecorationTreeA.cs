@@ -1,0 +1,18 @@
+using UnityEngine;
+
+/// <summary>
+/// Round flat shadow. Rotation is disabled for this tree.
+/// </summary>
+public class SmallDecorationTreeA : Plant {
+
+	public SmallDecorationTreeA() {
+	}
+
+	protected override string GetShadowPrefab() {
+		return Prefabs.SHADOW_ROUNDED_FLAT_SMALL;
+	}
+
+	public override bool CanRotate() {
+		return false;
+	}
+}

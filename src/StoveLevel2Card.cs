@@ -1,0 +1,9 @@
+using System;
+
+public class StoveLevel2Card : BuildingCollectible, CollectibleRare, CollectibleItem
+{
+    public override Type GetBuildingType()
+    {
+        return typeof(Stove);
+    }
+}

@@ -1,0 +1,8 @@
+/// <summary>
+/// Plain plant that uses all the defaults from Decoration.
+/// </summary>
+public class Sunflowers : Plant {
+
+	public Sunflowers() {
+	}
+}

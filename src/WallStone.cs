@@ -1,0 +1,9 @@
+/// <summary>
+/// Fence-type wall that joins with other fences and walls.
+/// </summary>
+public class WallStone : FenceDecoration
+{
+    public WallStone()
+    {
+    }
+}

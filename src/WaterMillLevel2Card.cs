@@ -1,0 +1,9 @@
+using System;
+
+public class WaterMillLevel2Card : BuildingCollectible, CollectibleRare, CollectibleItem
+{
+    public override Type GetBuildingType()
+    {
+        return typeof(WaterMill);
+    }
+}
