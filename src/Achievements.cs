@@ -15,7 +15,7 @@ public class Achievements : SerializableObject {
     private Dictionary<string, AchievementGroup> _achievements = new Dictionary<string, AchievementGroup>();
 
     public Achievements() {
-        GameSerializer.RegisterController(this, registerLoad: true);
+        GameSerializer.RegisterController(this);
         LoadAchievements();
     }
 

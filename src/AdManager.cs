@@ -4,7 +4,6 @@ using System.Linq;
 using AppodealAds.Unity.Api;
 using AppodealAds.Unity.Common;
 using UnityEngine;
-using Utility;
 
 /// <summary>
 /// Singleton that gates rewarded video ads by network, SDK readiness and a per-day count, and

@@ -226,7 +226,7 @@ public class AdsPanel : WorldSpacePanel {
 				PlayerPreferences.SocialLike socialLike = socialAd.socialLike;
 				UIController.DisplaySprite(socialLike.adType.ToString(), cachedView.GetCachedComponent<Image>("SocialAd/Image"));
 				cachedView.GetCachedComponent<Text>("SocialAd/Name").text = socialLike.adType.ToString();
-				cachedView.GetCachedComponent<Text>("SocialAd/FollowButton/Text").text = Utils.GetLocalized((socialLike.adType == PlayerPreferences.PlayerAdType.Facebook) ? "UI.Like" : "UI.Follow");
+				cachedView.GetCachedComponent<Text>("SocialAd/FollowButton/Text").text = Utils.GetLocalized((socialLike.adType == PlayerPreferences.SocialAdType.Facebook) ? "UI.Like" : "UI.Follow");
 				Button button = cachedView.GetCachedComponent<Button>("SocialAd/FollowButton");
 				button.interactable = !socialLike.liked;
 				Utils.SetListener(button.onClick, () => LikeSocial(socialLike, button));

@@ -31,7 +31,7 @@ public class AnimalFeedInfoView : HintsView
 		this._animator = base.transform.Find("Wrapper").GetComponent<Animator>();
 		AnimatorEventListener orAddComponent = this._animator.gameObject.GetOrAddComponent<AnimatorEventListener>();
 		// The handler is combined with any existing listener rather than replacing it.
-		orAddComponent.onEvent = (Action<int>)Delegate.Combine(orAddComponent.onEvent, new Action<int>(this.OnAnimatorEvent));
+		orAddComponent.onEvent += this.OnAnimatorEvent;
 		this._container = base.transform.Find("Wrapper/Container");
 		this._buildingContainer = base.transform.Find("Wrapper/BuildingContainer");
 		// The level-1 henhouse and the egg models are moved to the UI3D layer so only the UI

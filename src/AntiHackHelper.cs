@@ -5,7 +5,6 @@ using System.Text;
 using System.Threading;
 using System.Threading.Tasks;
 using UnityEngine;
-using Utility;
 
 /// <summary>
 /// Android-only checks: hashes of the app's signing certificates and detection of listed package
@@ -125,7 +124,7 @@ public static class AntiHackHelper
 		// context, such as Unity's main thread.
 		var syncContext = SynchronizationContext.Current;
 
-		var task = Task.Factory.StartNew<string>(FindBlacklistedPackage);
+		var task = System.Threading.Tasks.Task.Factory.StartNew<string>(FindBlacklistedPackage);
 
 		task.ContinueWith(t =>
 		{

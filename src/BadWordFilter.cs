@@ -1,6 +1,5 @@
 using System;
 using System.Text.RegularExpressions;
-using Utility;
 
 /// <summary>
 /// Matches player text against a word list loaded from Resources; without the list, every text

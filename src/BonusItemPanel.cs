@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityEngine.UI;
-using Zennoza;
 
 /// <summary>
 /// Card reveal panel. The first button press flips the card, a press during the flip is ignored,

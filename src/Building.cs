@@ -1,8 +1,6 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using AnimalFarm;
-using AnimalFarm.Popups;
 using SmartLocalization;
 using UnityEngine;
 using UnityEngine.EventSystems;
@@ -554,7 +552,7 @@ public abstract class Building : MapObject
 			{
 				// Effects, experience and the level-up event run only after initialization, so
 				// upgrades applied while loading give no reward.
-				if (initPhase == InitPhase.Done)
+				if (LazyMonoBehaviour.isGameLoaded)
 				{
 					if (_currentLevel > 1)
 					{

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.EventSystems;
-using CI.QuickSave;
 
 public class ChristmasGiftBox : TreasureChest
 {

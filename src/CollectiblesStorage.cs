@@ -11,7 +11,7 @@ public class CollectiblesStorage : StorageBuilding {
     }
 
     public static int GetCollectiblesWaitingForAction(Type type) {
-        // Counts items of this type that are marked FIRST in the collectibles storage.
-        return Storage.collectibles.GetMetadataCount(type, Storage.Metadata.FIRST);
+        // Counts items of this type still waiting to be revealed or collected.
+        return Storage.collectibles.GetMetadataCount(type, Storage.Metadata.WAITING_FOR_REVEAL | Storage.Metadata.WAITING_FOR_COLLECT);
     }
 }

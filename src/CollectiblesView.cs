@@ -37,7 +37,7 @@ public class CollectiblesView : RecyclerListView {
   public void ScrollToUnclaimed() {
     // First item in the current category that still has metadata, meaning it waits for the
     // player's attention.
-    int index = Utils.IndexOf(layout.adapter.items, (item) => {
+    int index = Utils.IndexOf(((ListAdapter<object>)layout.adapter).items, (item) => {
       return _currentCategory.IsAssignableFrom(item.GetType()) &&
         Storage.collectibles.GetMetadata(item.GetType()) > 0;
     });
@@ -126,7 +126,7 @@ public class CollectiblesView : RecyclerListView {
     var cp = item.tagObject as CollectibleProduct;
     if (cp != null && cp.IsWaitingForAction()) {
       // Clearing this metadata is what stops the item counting toward the tab badge.
-      Storage.collectibles.RemoveMetadata(cp.GetType(), Storage.Metadata.EXPIRES_ON_EXIT);
+      Storage.collectibles.RemoveMetadata(cp.GetType(), Storage.Metadata.WAITING_FOR_REVEAL | Storage.Metadata.WAITING_FOR_COLLECT);
       RefreshBadges();
       UpdateRow(item);
     }

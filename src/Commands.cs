@@ -6,7 +6,6 @@ using System.Text;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Wenzil.Console;
-using VoxelBusters.Utility;
 using VoxelBusters.NativePlugins;
 
 /// <summary>

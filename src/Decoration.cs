@@ -192,7 +192,7 @@ public abstract class Decoration : MapObject, SerializableObject {
 			_animator.SetTrigger("Store");
 		}
 		Invoke(() => {
-			ProductCount pc = new ProductCount(new PackedDecoration(GetType()));
+			ProductCount pc = new ProductCount(new PackedDecoration(GetType()), 1);
 			pc.CollectAndAnimate(this.transform.position, true);
 			Dispose();
 		}, 0.3f);

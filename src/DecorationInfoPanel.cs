@@ -1,7 +1,6 @@
 using System.Collections;
 using UnityEngine;
 using UnityEngine.UI;
-using EasyMobile;
 
 /// <summary>
 /// Popup panel showing a list of available actions for currently selected decorations.

@@ -17,7 +17,7 @@ public class Events {
 		_listeners.Clear();
 	}
 	
-	public static void Trigger(GameEvent.Type type, object obj)
+	public static void Trigger(GameEvent.Type type, object obj = null)
 	{
 		if (_listeners.ContainsKey(type))
 		{

@@ -12,7 +12,7 @@ public class EventsBoard : NetworkComponent {
 
     protected override void Awake() {
         // Registered before base.Awake so it takes part in save and load from the start.
-        GameSerializer.RegisterController(this, listenToFarmLevel: false);
+        GameSerializer.RegisterController(this);
         base.Awake();
 
         _eventController = GetComponent<GlobalEventController>();

@@ -78,7 +78,7 @@ public class FarmLevelController : ClickableComponent, SerializableObject {
 		if (GameController.serializer.stateVersion < 1149) {
 			// Game version 1149 adds new collectibles, we need to unlock what is not unlocked yet
 			foreach(Type t in Shop.buildings) {
-				Product p = Shop.GetProduct(t);
+				ShopItem p = Shop.GetProduct(t);
 				if (p.ItemLevelReached()) {
 					AddCollectibleCard(t);
 				}

@@ -15,7 +15,7 @@ public class FieldsInfoView : HintsView
 		base.Awake();
 		this._animator = base.transform.Find("Wrapper").GetComponent<Animator>();
 		AnimatorEventListener orAddComponent = this._animator.gameObject.GetOrAddComponent<AnimatorEventListener>();
-		orAddComponent.onEvent = (Action<int>)Delegate.Combine(orAddComponent.onEvent, new Action<int>(this.OnAnimatorEvent));
+		orAddComponent.onEvent += this.OnAnimatorEvent;
 		this._fieldsContainer = base.transform.Find("Wrapper/Container");
 		Type typeFromHandle = typeof(Wheat);
 		for (int i = 0; i < this._fieldsContainer.childCount; i++)

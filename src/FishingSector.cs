@@ -324,7 +324,7 @@ public class FishingSector : ProductionBuilding, SerializableObject
         if (_fill < capacity)
         {
             _fill = capacity;
-            _productionController.RushProduction();
+            _productionController.RushProduction(null);
         }
     }
 

@@ -31,6 +31,8 @@ public class FootballCourt : Building {
 		return true;
 	}
 
+	public override System.Type GetPanelType(){ return null; }
+
 	#endregion
 
 	/// <summary>

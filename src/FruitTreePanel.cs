@@ -45,14 +45,14 @@ public class FruitTreePanel : StagedProductionBuildingPanel {
 		case ProductionController.State.DONE:
 			// Harvest way (clear cotton)
 			_swiper = new Harvester <FruitTree> {
-				raycastThickness = item.worldRect.width * Panel.DEFAULT_HIT_RECT_FACTOR
+				raycastThickness = item.worldRect.width * FloatingPanel.DEFAULT_HIT_RECT_FACTOR
 			};
 			break;
 		// Watering way
 		case ProductionController.State.IDLE:
 		default:
 			_swiper = new WaterDispenser (this) {
-				raycastThickness = item.worldRect.width * Panel.DEFAULT_HIT_RECT_FACTOR
+				raycastThickness = item.worldRect.width * FloatingPanel.DEFAULT_HIT_RECT_FACTOR
 			};
 			break;
 		}

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using VoxelBusters.NativePlugins;
-using Score = VoxelBusters.NativePlugins.Score;
+using NativeScore = VoxelBusters.NativePlugins.Score;
 
 /// <summary>
 /// Base for leaderboards read from the device's gaming service; subclasses supply the leaderboard
@@ -40,10 +40,10 @@ public abstract class GameCenterLeaderboardView : LeaderboardView
 		_leaderboard.MaxResults = LIMIT;
 		_leaderboard.TimeScope = eLeaderboardTimeScope.ALL_TIME;
 
-	    List<Score> loadedScores = new List<Score>();
+	    List<NativeScore> loadedScores = new List<NativeScore>();
 
         // Kept in a field so the delegate can pass itself to LoadMoreScores for the next page.
-        _scoresCallback = delegate(Score[] scores, Score myScore, string error) {
+        _scoresCallback = delegate(NativeScore[] scores, NativeScore myScore, string error) {
             loadedScores.AddRange(scores);
             // An empty page means there are no more scores, which ends paging even below the
             // target count.
@@ -80,7 +80,7 @@ public abstract class GameCenterLeaderboardView : LeaderboardView
         return GameController.playerManager.player.gameCenterId.NullEquals(score.player.gameCenterId);
     }
 
-    private Player CreatePlayer(Score score)
+    private Player CreatePlayer(NativeScore score)
     {
         Player result = new Player();
         result.gameCenterId = score.User.Identifier;

@@ -1,5 +1,4 @@
 using System;
-using SimpleUI;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;

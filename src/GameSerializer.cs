@@ -417,7 +417,7 @@ public class GameSerializer : LazyMonoBehaviour, BackendObserver
 		if (Utils.DEBUG_MODE)
 			Debug.LogFormat ("State loaded in {0}s", (DateTime.Now - start).TotalMilliseconds / 1000);
 
-		Events.Trigger(_saveData.isReadonly ? GameEvent.Type.GAME_STATE_LOADED_READ_ONLY : GameEvent.Type.GAME_STATE_LOADED, _saveData);
+		Events.Trigger(_saveData.isReadonly ? GameEvent.Type.REMOTE_FARM_LOADED : GameEvent.Type.LOCAL_FARM_LOADED, _saveData);
 		//fix flags that are missing due to not yet defined readonly flag
 		Utils.ForEach(_controllerRegistry.Values, PostProcessDeserializedController);
 		RegisterForEvents ();

@@ -58,7 +58,7 @@ public class Gate : ClickableComponent, SerializableObject {
 
     //Click event handler. It simply opens the Farmer's Diary popup.
     public override bool OnClick(PointerEventData eventData) { // eventData => mouse down
-        UIController.instance.ShowFarmersDiaryPanel(Panel.Screen.OBJECTIVES);
+        UIController.instance.ShowFarmersDiaryPanel(3); // the duties page
         return true;
     }
     

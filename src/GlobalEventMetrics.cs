@@ -35,7 +35,7 @@ public class GlobalEventMetrics : SerializableObject {
     private Dictionary<Type, int> _recentMedals = new Dictionary<Type, int>();
 
 	private GlobalEventMetrics() {
-		GameSerializer.RegisterController(this, listenToFarmLevel: false);
+		GameSerializer.RegisterController(this);
 	}
 
 	public static GlobalEventMetrics instance {

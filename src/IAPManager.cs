@@ -42,7 +42,7 @@ public class IAPManager : IStoreListener, ILoginListener {
     public void BuyProductID(string id) {
         try {
             if (IsControllerInitialized()) {
-                Product product = _storeController.products.WithID(id);
+                UnityEngine.Purchasing.Product product = _storeController.products.WithID(id);
 
                 if (product != null && product.availableToPurchase) {
                     Debug.Log(string.Format("Purchasing product asychronously: '{0}'", product.definition.id));
@@ -97,7 +97,7 @@ public class IAPManager : IStoreListener, ILoginListener {
         return _delegate.ProcessPurchase(args);
     }
 
-    public void OnPurchaseFailed(Product product, PurchaseFailureReason failureReason) {
+    public void OnPurchaseFailed(UnityEngine.Purchasing.Product product, PurchaseFailureReason failureReason) {
         Debug.Log(string.Format("OnPurchaseFailed: FAIL. Product: '{0}', PurchaseFailureReason: {1}",
                product.definition.storeSpecificId, failureReason));
 
@@ -107,7 +107,7 @@ public class IAPManager : IStoreListener, ILoginListener {
     /// <summary>
     /// Confirms a purchase left pending by the listener's ProcessPurchase result.
     /// </summary>
-    public void CompletePurchase(Product product) {
+    public void CompletePurchase(UnityEngine.Purchasing.Product product) {
         _storeController.ConfirmPendingPurchase(product);
     }
 

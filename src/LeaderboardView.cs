@@ -1,4 +1,3 @@
-using Mosframe;
 using System;
 using System.Collections;
 using System.Collections.Generic;

@@ -1,6 +1,5 @@
 using System;
 using System.Linq;
-using ES2Types;
 using Pathfinding;
 using UnityEngine;
 using Utility = Utils;
@@ -221,7 +220,7 @@ public abstract class MapObject : DraggableComponent, SerializableObject, IDispo
 
     protected void ShowSparkles() {
         // Sparkles are skipped while the object is still initialising, which keeps loading silent.
-        if(initPhase != InitPhase.NONE) {
+        if(!LazyMonoBehaviour.isGameLoaded) {
             return;
         }
 
@@ -550,13 +549,13 @@ public abstract class MapObject : DraggableComponent, SerializableObject, IDispo
     protected override void OnDragEnd(bool dropped) {
         SetCollidersEnabled(true);
 
-        DropResult result = dropped ? DropResult.Success : DropResult.CANT_DROP;
+        DropResult result = dropped ? DropResult.DROPPED : DropResult.CANT_DROP;
 
-        if (result == DropResult.Success && dropVerifier != null) {
+        if (result == DropResult.DROPPED && dropVerifier != null) {
             result = dropVerifier(this);
         }
 
-        if (result == DropResult.Success) {
+        if (result == DropResult.DROPPED) {
             OnDropSuccessful();
 
             // Sectors are reserved again at the new position, or at the old one when the drop

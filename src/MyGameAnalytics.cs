@@ -102,7 +102,7 @@ public class MyGameAnalytics : LazyMonoBehaviour {
                         GameEvent.Type.BUILDING_LEVEL_UP);
         Events.Register(e =>
                         {
-                            Product product = e.GetObject<Product>();
+                            UnityEngine.Purchasing.Product product = e.GetObject<UnityEngine.Purchasing.Product>();
                             string itemType;
                             switch(product.definition.id)
                             {

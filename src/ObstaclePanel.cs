@@ -33,7 +33,7 @@ public class ObstaclePanel : FloatingPanel {
 
 	protected override bool OnFrameEnter(DragObject item) {
 		bool ok = Unlock();
-		item.dropResult = ok ? DragObject.DropResult.SUCCESS : DragObject.DropResult.FAILURE;
+		item.dropResult = ok ? DragObject.DropResult.DROPPED : DragObject.DropResult.CANCELLED;
 		// Always reports the frame as not entered; the result of the drop goes through dropResult
 		// instead.
 		return false;

@@ -24,7 +24,7 @@ public class PackedDecoration : SpecialProduct
         // shop entry, the shop counter is refreshed.
         if (Storage.decorationsStorage.Count(type) == 1 && !Shop.GetProduct(type).unlocked)
         {
-            Shop.UpdateCounter();
+            Shop.UpdateCounter(null);
         }
         if (InstancesLimitManager.HasLimit(type))
         {

@@ -168,6 +168,10 @@ public abstract class Panel : View, GestureDetector.GestureListener {
 	#region Show
 	public virtual void OnBeforeShow() {}
 
+	public Panel Show() {
+		return Show(null);
+	}
+
 	public Panel Show(object obj) {
 		return Show(obj, null /* no parent */, false /* don't dimm background */);
 	}

@@ -2,7 +2,6 @@ using System;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
-using Zennoza;
 using System.Collections;
 using System.Collections.Generic;
 

@@ -1,6 +1,6 @@
 using System;
 
-public class PetShopProduct : BarnProduct, PetConsumable
+public partial class PetShopProduct : BarnProduct, PetConsumable
 {
     public override string GetDescription()
     {

@@ -1,7 +1,7 @@
 using UnityEngine;
 
 /// <summary>
-/// Base for products sold in the pet shop; none set a production origin.
+/// Base for products sold in the pet shop.
 /// </summary>
-public class PetShopProduct : StorageProduct {
+public partial class PetShopProduct {
 }

@@ -56,4 +56,9 @@ public class PieSliceLayout : UIBehaviour
 
         SetDirty();
     }
+
+    void SetDirty()
+    {
+        UnityEngine.UI.LayoutRebuilder.MarkLayoutForRebuild(transform as RectTransform);
+    }
 }

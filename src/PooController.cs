@@ -15,7 +15,7 @@ public class PooController : LazyMonoBehaviour, SerializableObject {
 
     protected override void Awake() {
         base.Awake();
-        GameSerializer.RegisterController(this, listenStateApply:true);
+        GameSerializer.RegisterController(this);
     }
 
     protected override void OnGameInitialized() {

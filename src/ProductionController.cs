@@ -333,7 +333,7 @@ public abstract class ProductionController : Handler, SerializableObject {
 
 	void OnApplicationPause(bool pause) {
 		// Ignored until the game is running, so pause events during loading do nothing.
-		if (initPhase != InitPhase.RUNNING) return;
+		if (!LazyMonoBehaviour.isGameLoaded) return;
 		
 		if (!pause && IsInProduction()) {
 			// Waits a frame on return before catching up on the time passed while away.

@@ -9,7 +9,7 @@ using UnityEngine.UI;
 public abstract class ProductionPanel : FloatingPanel {
 
     protected ProductionController _controller;
-    private ProductionBuilding _building;
+    protected ProductionBuilding _building;
 
     protected ProgressBar _productionProgressBar;
     protected RushButton _rushButton;

@@ -3,7 +3,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
-using BeldeTo;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -91,7 +91,7 @@ public class QuestHelper {
 		case GameEvent.Type.REPAIR_ABANDONED_BUILDING:
 			var building = GameController.buildings.FirstOrDefault(b => !b.IsRepaired() && b.GetComponentInChildren<AbandonedBuilding>() != null);
 			if (building != null) {
-				building.OnClick();
+				building.OnClick(null);
 			}
 			break;
 
@@ -180,7 +180,7 @@ public class QuestHelper {
 			animalType = task.type;
 			var producingAnimal = FindAnimal(animalType, a => ((ProducingAnimal)a).productionController.IsIdle()) as ProducingAnimal;
 			if (producingAnimal != null) {
-				producingAnimal.building.OnClick();
+				producingAnimal.building.OnClick(null);
 			}
 			break;
 
@@ -308,7 +308,7 @@ public class QuestHelper {
 		} else if (typeof (AnimalBuilding).IsAssignableFrom(productionBuildingType)) {
 			var building = FindBuilding<AnimalBuilding>(productionBuildingType, b => b.animals.Any(a => ((ProducingAnimal)a).productionController.IsProductReady()));
 			if (building != null) {
-				building.OnClick();
+				building.OnClick(null);
 			} else {
 				UIController.instance.ShowShopPanel(productionBuildingType);
 			}
@@ -327,7 +327,7 @@ public class QuestHelper {
 		// The click runs 0.5 seconds later through the camera controller, after the focus move has
 		// started. The captured component is clicked even if its state changed in the meantime.
 		CameraController.instance.Invoke(delegate {
-			component.OnClick();
+			component.OnClick(null);
 		}, 0.5f);
 	}
 

@@ -69,7 +69,7 @@ public class QuestVisitor : FarmVisitor
     // A prioritized quest visitor arriving off-screen is sent along a path of at most 15 steps.
     if (isArriving && !quest.started && quest.isPrioritized && Utils.IsOutOfCamera(transform.position))
     {
-      Waypoint waypoint = _movementController.FindWaypoint(_movementController.currentWaypoint, residenceMask, parkingSlot.destinationMask, 15);
+      Waypoint waypoint = _movementController.FindWaypoint(_movementController.currentWaypoint, residenceMask, parkingSlot.destinationMask, 15, null);
 
       if (waypoint != null)
       {

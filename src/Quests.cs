@@ -425,8 +425,7 @@ public class Quests : LazyMonoBehaviour, SerializableObject, QuestsGenerator.Gen
             Ingredient requirement = new Ingredient(quest.tasks[0].type, quest.totalTarget);
             // For trading quests, finalizing is deferred until the ingredient flow confirms;
             // FinalizeQuestInternal then runs as the callback.
-            if (IngredientsManager.TryToUseIngredients(null, new[] {requirement}, () => FinalizeQuestInternal(quest)))
-                return;
+            IngredientsManager.TryToUseIngredients(null, new[] {requirement}, () => FinalizeQuestInternal(quest));
         } else {
             FinalizeQuestInternal(quest);
         }
@@ -474,7 +473,7 @@ public class Quests : LazyMonoBehaviour, SerializableObject, QuestsGenerator.Gen
     }
 
     public static Quest CreateTestQuest(string category, string action, Type type, int target) {
-        var quest = new Quest(category, "BLA BLA BLA test description");
+        var quest = new Quest(category, "BLA BLA BLA test description", 0);
         var template = new TaskTemplate(action, GameController.parameters.GetRow("QuestTemplates", action));
         quest.AddTask(new Task(template, type, target));
         return quest;

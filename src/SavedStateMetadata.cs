@@ -1,6 +1,5 @@
 using UnityEngine;
 using System;
-using ES2Types;
 using VoxelBusters.NativePlugins;
 
 /// <summary>

@@ -437,7 +437,7 @@ public class ShopPanel : ListViewPanel {
 			UIController.instance.Invoke(delegate() {
 				UIController.instance.ShowCurrencyShopPanel(price.product);
 			}, 2f);
-			return (price.product is Gems) ? DraggableComponent.DropResult.NOT_ENOUGH_GEMS : DraggableComponent.DropResult.NOT_ENOUGH_MONEY; 
+			return (price.product is Gems) ? DraggableComponent.DropResult.NO_GEMS : DraggableComponent.DropResult.NO_COINS; 
 		}
 	}
 

@@ -1,5 +1,4 @@
 using System;
-using SimpleUI;
 using UnityEngine;
 using VoxelBusters.NativePlugins;
 

@@ -46,7 +46,7 @@ public class SpecialPackView : View
     /// offer as shown and hides the time-limited offer button.
     /// </summary>
     protected override void ApplyObject(object obj) {
-        _discount = GameController.discountsManager.activeDiscount;
+        _discount = GameController.timeLimitedOffersManager.activeDiscount;
         _discount.shown = true;
 
         _purchaseButton.GetComponentInChildren<Text>().text = _discount.item.priceLocalized;

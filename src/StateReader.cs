@@ -9,6 +9,16 @@ public class StateReader : IDisposable
 {
     public event Action<object> onBeforeStateRead = delegate { };
 
+    /// <summary>
+    /// The state versions that added each verification block at the end of a state.
+    /// </summary>
+    public enum VerificationMarker
+    {
+        WEATHER_CONTROLLER = 1200,
+        PLAYER_VERIFIER = 1210,
+        SIGNATURE_VERIFIER = 1220
+    }
+
     private int _stateVersion;
     private int _currentVersion;
     private ES2Reader _reader;

@@ -17,14 +17,14 @@ public abstract class StorageBuilding : Building {
     protected override void Awake() {
         base.Awake();
 
-        Events.Register<GameEvent>(RefreshNotification, GameEvent.Type.PRODUCT_COLLECTED, GameEvent.Type.PRODUCT_REMOVED);
+        Events.Register(RefreshNotification, GameEvent.Type.PRODUCT_COLLECTED, GameEvent.Type.PRODUCT_REMOVED);
     }
 
 
     protected override void OnDestroy() {
         base.OnDestroy();
 
-        Events.Unregister<GameEvent>(RefreshNotification, GameEvent.Type.PRODUCT_COLLECTED, GameEvent.Type.PRODUCT_REMOVED);
+        Events.Unregister(RefreshNotification, GameEvent.Type.PRODUCT_COLLECTED, GameEvent.Type.PRODUCT_REMOVED);
     }
 
     protected override void InitRemoteProperties() {

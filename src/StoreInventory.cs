@@ -18,10 +18,10 @@ public class StoreInventory: LazyMonoBehaviour, SerializableObject, IStoreListen
 	public static readonly string gemsPack4 				= "gems_pack_4";
 	public static readonly string gemsPack5 				= "gems_pack_5";
 	public static readonly string gemsPack6 				= "gems_pack_6";
-	public static readonly string welcomePack 				= "welcome_pack";
-	public static readonly string coinsPack 				= "coins_pack";
-	public static readonly string cardsPack 				= "cards_pack";
-	public static readonly string fishingPack 				= "fishing_pack";
+	public const string welcomePack 				= "welcome_pack";
+	public const string coinsPack 				= "coins_pack";
+	public const string cardsPack 				= "cards_pack";
+	public const string fishingPack 				= "fishing_pack";
 	public static readonly string thanksPack 				= "thanks_pack";
 	public static readonly string christmasPack				= "christmas_pack";
 

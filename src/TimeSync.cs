@@ -4,6 +4,7 @@ using System.Net;
 using System.Net.Sockets;
 using System.Diagnostics;
 using UnityEngine;
+using Debug = UnityEngine.Debug;
 using System.Collections;
 using System.Threading;
 using System.Collections.Generic;

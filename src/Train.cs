@@ -11,6 +11,7 @@ public class Train : Vehicle, SerializableObject {
 
     public enum TrainState {
         GONE,
+        OFF = GONE,
         ARRIVING,
         WAITING,
         LEAVING

@@ -5,7 +5,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
-using CI.QuickSave;
 
 /// <summary>
 /// _stepCounter is -1 while closed, 0 up to stepCount-1 while opening, and stepCount once emptied.

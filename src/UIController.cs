@@ -6,7 +6,6 @@ using UnityEngine.Events;
 using UnityEngine;
 using Pathfinding;
 using UnityEngine.UI;
-using ExitGames.Client.Photon;
 using System.Reflection;
 using System.Linq;
 
@@ -299,7 +298,7 @@ public class UIController : LazyMonoBehaviour, BackendObserver {
 		if (GameController.isInitialGameLoad) {
 			var intro = _canvas.transform.Find("IntroImage").gameObject;
 			intro.SetActive(true);
-			intro.GetComponent<IntroImageFadeInOutEffect>().Show();
+			intro.GetComponent<IntroImageFadeInOutEffect>().Show(true);
 			Invoke(() =>
 			{
                 if (GameController.introMode == null)
@@ -782,7 +781,7 @@ public class UIController : LazyMonoBehaviour, BackendObserver {
 		});
 	}
 
-	public void ShowAnimalInfoPanel(FarmAnimal animal, Panel parent) {
+	public void ShowAnimalInfoPanel(FarmAnimal animal, Panel parent = null) {
 		if (Panel.IsShowing<AnimalInfoPanel>() && Panel.current.contextObject == animal) {
 			return;
 		}
@@ -802,7 +801,7 @@ public class UIController : LazyMonoBehaviour, BackendObserver {
 		ShowPanel<ProducingAnimalPanel>("Prefabs/UI/ProducingAnimalPanel", animal, parent);
 	}
 	
-	public void ShowDecorationInfoPanel(Decoration decoration, Panel parent) {
+	public void ShowDecorationInfoPanel(Decoration decoration, Panel parent = null) {
 		ShowPanel<DecorationInfoPanel>("Prefabs/UI/DecorationInfoPanel", decoration, parent);
 	}
 
@@ -810,7 +809,7 @@ public class UIController : LazyMonoBehaviour, BackendObserver {
 		ShowPanel<PetHouseInfoPanel>("Prefabs/UI/BuildingPanels/PetHouseInfoPanel", petHouse);
 	}
 
-	public void ShowLoveHintPanel(Panel parent, bool animate) {
+	public void ShowLoveHintPanel(Panel parent, bool animate = true) {
 		ObjectPool.GetObjectAsync<GameObject>(Prefabs.UI_HINTS_LOVE_INFO_VIEW, delegate (GameObject o) {
 			var view = o.GetComponent<HintsView>();
 			CreatePanel<HintsPanel>(Prefabs.UI_HINTS_PANEL, delegate(HintsPanel d) {
@@ -823,7 +822,7 @@ public class UIController : LazyMonoBehaviour, BackendObserver {
 		});
 	}
 	
-	public void ShowAnimalFeedHintPanel(Panel parent) {
+	public void ShowAnimalFeedHintPanel(Panel parent = null) {
 		ObjectPool.GetObjectAsync<GameObject>(Prefabs.UI_HINTS_ANIMAL_FEED_INFO_VIEW, delegate (GameObject o) {
 			var view = o.GetComponent<HintsView>();
 			CreatePanel<HintsPanel3D>(Prefabs.UI_HINTS_PANEL_3D, delegate(HintsPanel3D d) {
@@ -836,7 +835,7 @@ public class UIController : LazyMonoBehaviour, BackendObserver {
 		});
 	}
 
-    public void ShowAnimalCollectHintPanel(Panel parent)
+    public void ShowAnimalCollectHintPanel(Panel parent = null)
     {
         ObjectPool.GetObjectAsync<GameObject>(Prefabs.UI_HINTS_ANIMAL_FEED_INFO_VIEW, delegate (GameObject o) {
             var view = o.GetComponent<HintsView>();
@@ -857,7 +856,7 @@ public class UIController : LazyMonoBehaviour, BackendObserver {
 		});
 	}
 	
-	public void ShowFieldsHintPanel(Panel parent, bool animate) {
+	public void ShowFieldsHintPanel(Panel parent, bool animate = true) {
 		ObjectPool.GetObjectAsync<GameObject>(Prefabs.UI_HINTS_FIELDS_INFO_VIEW, delegate (GameObject o) {
 			var view = o.GetComponent<HintsView>();
 			CreatePanel<HintsPanel3D>(Prefabs.UI_HINTS_PANEL_3D, delegate(HintsPanel3D d) {
@@ -893,7 +892,7 @@ public class UIController : LazyMonoBehaviour, BackendObserver {
 		});
 	}
 	
-	public void ShowAnimalGadgetsHintPanel(Panel parent, bool animate) {
+	public void ShowAnimalGadgetsHintPanel(Panel parent = null, bool animate = true) {
 		ObjectPool.GetObjectAsync<GameObject>(Prefabs.UI_HINTS_ANIMAL_GADGETS_INFO_VIEW, delegate (GameObject o) {
 			var view = o.GetComponent<HintsView>();
 			CreatePanel<HintsPanel>(Prefabs.UI_HINTS_PANEL, delegate(HintsPanel d) {
@@ -906,7 +905,7 @@ public class UIController : LazyMonoBehaviour, BackendObserver {
 		});
 	}
 	
-	public void ShowToolsHintPanel(Panel parent, bool animate) {
+	public void ShowToolsHintPanel(Panel parent, bool animate = true) {
 		ObjectPool.GetObjectAsync<GameObject>(Prefabs.UI_HINTS_TOOLS_INFO_VIEW, delegate (GameObject o) {
 			var view = o.GetComponent<HintsView>();
 			CreatePanel<HintsPanel>(Prefabs.UI_HINTS_PANEL, delegate(HintsPanel d) {

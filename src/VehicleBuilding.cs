@@ -79,7 +79,7 @@ public abstract class VehicleBuilding : Building {
 	/// then Y rotation, then vehicle state.
 	/// </summary>
 	public override void ReadState(StateReader reader) {
-        ApplyModel();
+        ApplyModel(Prefabs.GetBuildingLevel(this, currentLevel));
 
         base.ReadState(reader);
 

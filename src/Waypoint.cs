@@ -32,7 +32,11 @@ public class Waypoint : MonoBehaviour
 		 OrdersCandyShop		= 1<<22, 
          PromoGuyStand			= 1<<23,
          PromoGuy				= 1<<24,
-         FishHarbor				= 1<<25
+         FishHarbor				= 1<<25,
+         NONE					= 0,
+         END					= NONE,
+         DISPOSE				= NONE,
+         FIELD					= NONE
     }
 
     [FlagsAttribute]

@@ -7,7 +7,7 @@ using System.Collections.Generic;
 public class Windmill : QueuedProductionBuilding {
     protected override void OnGameLoaded() {
         base.OnGameLoaded();
-        Events.Register<GameEvent>(OnIntroFinished, GameEvent.Type.INTRO_FINISHED);
+        Events.Register(OnIntroFinished, GameEvent.Type.INTRO_FINISHED);
     }
 
     /// <summary>
@@ -32,7 +32,7 @@ public class Windmill : QueuedProductionBuilding {
     protected override void OnResetState() {
         base.OnResetState();
         // The intro handler is dropped on every reset, so it runs at most once per registration.
-        Events.Unregister<GameEvent>(OnIntroFinished, GameEvent.Type.INTRO_FINISHED);
+        Events.Unregister(OnIntroFinished, GameEvent.Type.INTRO_FINISHED);
     }
 
     public override void ClaimExpForConstruction() {
