@@ -25,7 +25,7 @@ namespace SmartLocalization
 			get
 			{
 				if (_instance == null)
-					new GameObject("LanguageManager").AddComponent<LanguageManager>();
+					_instance = new GameObject("LanguageManager").AddComponent<LanguageManager>();
 				_instance.Initialize();
 				return _instance;
 			}

@@ -69,14 +69,10 @@ namespace UnityEngine
 					m_Transform.ReplaceWith(new RectTransform());
 				return componentType.IsInstanceOfType(m_Transform) ? m_Transform : null;
 			}
-			foreach (object a in componentType.GetCustomAttributes(true))
-			{
-				string an = a.GetType().Name;
-				if (an == "DisallowMultipleComponent" && GetComponent(componentType) != null) return null;
-				if (an != "RequireComponent") continue;
-				foreach (FieldInfo f in a.GetType().GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
-					if (f.FieldType == typeof(Type) && f.GetValue(a) is Type req && GetComponent(req) == null) AddComponent(req);
-			}
+			if (componentType.IsDefined(typeof(DisallowMultipleComponent), true) && GetComponent(componentType) != null) return null;
+			foreach (RequireComponent rc in componentType.GetCustomAttributes(typeof(RequireComponent), true))
+				foreach (Type req in new[] { rc.m_Type0, rc.m_Type1, rc.m_Type2 })
+					if (req != null && GetComponent(req) == null) AddComponent(req);
 			Component c;
 			try { c = (Component)Activator.CreateInstance(componentType, true); }
 			catch (TargetInvocationException e) { Debug.LogException(e.InnerException ?? e); return null; }

@@ -9,8 +9,10 @@ namespace UnityEngine
 		static int s_NextId;
 		internal int m_InstanceID = System.Threading.Interlocked.Increment(ref s_NextId);
 		internal bool m_Destroyed;
-		internal bool m_DestroyQueued;
+		internal bool m_Destroying;
 		string m_Name = "";
+
+		internal void InitBlank() { m_InstanceID = System.Threading.Interlocked.Increment(ref s_NextId); m_Name = ""; }
 
 		public string name { get { return GetName(); } set { SetName(value); } }
 		internal virtual string GetName() { return m_Name; }

@@ -4,215 +4,215 @@ using System.Globalization;
 
 namespace UnityEngine
 {
-    public struct Vector3 : IEquatable<Vector3>
-    {
-        public const float kEpsilon = 1E-05f;
-        public const float kEpsilonNormalSqrt = 1E-15f;
+	public struct Vector3 : IEquatable<Vector3>
+	{
+		public const float kEpsilon = 1E-05f;
+		public const float kEpsilonNormalSqrt = 1E-15f;
 
-        public float x;
-        public float y;
-        public float z;
+		public float x;
+		public float y;
+		public float z;
 
-        public Vector3(float x, float y, float z) { this.x = x; this.y = y; this.z = z; }
-        public Vector3(float x, float y) { this.x = x; this.y = y; z = 0f; }
+		public Vector3(float x, float y, float z) { this.x = x; this.y = y; this.z = z; }
+		public Vector3(float x, float y) { this.x = x; this.y = y; z = 0f; }
 
-        public float this[int index]
-        {
-            get
-            {
-                switch (index)
-                {
-                    case 0: return x;
-                    case 1: return y;
-                    case 2: return z;
-                    default: throw new IndexOutOfRangeException("Invalid Vector3 index!");
-                }
-            }
-            set
-            {
-                switch (index)
-                {
-                    case 0: x = value; break;
-                    case 1: y = value; break;
-                    case 2: z = value; break;
-                    default: throw new IndexOutOfRangeException("Invalid Vector3 index!");
-                }
-            }
-        }
+		public float this[int index]
+		{
+			get
+			{
+				switch (index)
+				{
+					case 0: return x;
+					case 1: return y;
+					case 2: return z;
+					default: throw new IndexOutOfRangeException("Invalid Vector3 index!");
+				}
+			}
+			set
+			{
+				switch (index)
+				{
+					case 0: x = value; break;
+					case 1: y = value; break;
+					case 2: z = value; break;
+					default: throw new IndexOutOfRangeException("Invalid Vector3 index!");
+				}
+			}
+		}
 
-        public static Vector3 zero { get { return new Vector3(0f, 0f, 0f); } }
-        public static Vector3 one { get { return new Vector3(1f, 1f, 1f); } }
-        public static Vector3 up { get { return new Vector3(0f, 1f, 0f); } }
-        public static Vector3 down { get { return new Vector3(0f, -1f, 0f); } }
-        public static Vector3 left { get { return new Vector3(-1f, 0f, 0f); } }
-        public static Vector3 right { get { return new Vector3(1f, 0f, 0f); } }
-        public static Vector3 forward { get { return new Vector3(0f, 0f, 1f); } }
-        public static Vector3 back { get { return new Vector3(0f, 0f, -1f); } }
-        public static Vector3 positiveInfinity { get { return new Vector3(float.PositiveInfinity, float.PositiveInfinity, float.PositiveInfinity); } }
-        public static Vector3 negativeInfinity { get { return new Vector3(float.NegativeInfinity, float.NegativeInfinity, float.NegativeInfinity); } }
+		public static Vector3 zero { get { return new Vector3(0f, 0f, 0f); } }
+		public static Vector3 one { get { return new Vector3(1f, 1f, 1f); } }
+		public static Vector3 up { get { return new Vector3(0f, 1f, 0f); } }
+		public static Vector3 down { get { return new Vector3(0f, -1f, 0f); } }
+		public static Vector3 left { get { return new Vector3(-1f, 0f, 0f); } }
+		public static Vector3 right { get { return new Vector3(1f, 0f, 0f); } }
+		public static Vector3 forward { get { return new Vector3(0f, 0f, 1f); } }
+		public static Vector3 back { get { return new Vector3(0f, 0f, -1f); } }
+		public static Vector3 positiveInfinity { get { return new Vector3(float.PositiveInfinity, float.PositiveInfinity, float.PositiveInfinity); } }
+		public static Vector3 negativeInfinity { get { return new Vector3(float.NegativeInfinity, float.NegativeInfinity, float.NegativeInfinity); } }
 
-        public float magnitude { get { return (float)Math.Sqrt(x * x + y * y + z * z); } }
-        public float sqrMagnitude { get { return x * x + y * y + z * z; } }
-        public Vector3 normalized { get { return Normalize(this); } }
+		public float magnitude { get { return (float)Math.Sqrt(x * x + y * y + z * z); } }
+		public float sqrMagnitude { get { return x * x + y * y + z * z; } }
+		public Vector3 normalized { get { return Normalize(this); } }
 
-        public void Set(float newX, float newY, float newZ) { x = newX; y = newY; z = newZ; }
-        public void Normalize() { this = Normalize(this); }
-        public void Scale(Vector3 scale) { x *= scale.x; y *= scale.y; z *= scale.z; }
+		public void Set(float newX, float newY, float newZ) { x = newX; y = newY; z = newZ; }
+		public void Normalize() { this = Normalize(this); }
+		public void Scale(Vector3 scale) { x *= scale.x; y *= scale.y; z *= scale.z; }
 
-        public static Vector3 Normalize(Vector3 value)
-        {
-            float mag = value.magnitude;
-            return mag > kEpsilon ? value / mag : zero;
-        }
+		public static Vector3 Normalize(Vector3 value)
+		{
+			float mag = value.magnitude;
+			return mag > kEpsilon ? value / mag : zero;
+		}
 
-        public static float Magnitude(Vector3 vector) { return vector.magnitude; }
-        public static float SqrMagnitude(Vector3 vector) { return vector.sqrMagnitude; }
-        public static float Dot(Vector3 lhs, Vector3 rhs) { return lhs.x * rhs.x + lhs.y * rhs.y + lhs.z * rhs.z; }
+		public static float Magnitude(Vector3 vector) { return vector.magnitude; }
+		public static float SqrMagnitude(Vector3 vector) { return vector.sqrMagnitude; }
+		public static float Dot(Vector3 lhs, Vector3 rhs) { return lhs.x * rhs.x + lhs.y * rhs.y + lhs.z * rhs.z; }
 
-        public static Vector3 Cross(Vector3 lhs, Vector3 rhs)
-        {
-            return new Vector3(lhs.y * rhs.z - lhs.z * rhs.y, lhs.z * rhs.x - lhs.x * rhs.z, lhs.x * rhs.y - lhs.y * rhs.x);
-        }
+		public static Vector3 Cross(Vector3 lhs, Vector3 rhs)
+		{
+			return new Vector3(lhs.y * rhs.z - lhs.z * rhs.y, lhs.z * rhs.x - lhs.x * rhs.z, lhs.x * rhs.y - lhs.y * rhs.x);
+		}
 
-        public static float Distance(Vector3 a, Vector3 b) { return (a - b).magnitude; }
-        public static Vector3 Scale(Vector3 a, Vector3 b) { return new Vector3(a.x * b.x, a.y * b.y, a.z * b.z); }
-        public static Vector3 Min(Vector3 lhs, Vector3 rhs) { return new Vector3(Math.Min(lhs.x, rhs.x), Math.Min(lhs.y, rhs.y), Math.Min(lhs.z, rhs.z)); }
-        public static Vector3 Max(Vector3 lhs, Vector3 rhs) { return new Vector3(Math.Max(lhs.x, rhs.x), Math.Max(lhs.y, rhs.y), Math.Max(lhs.z, rhs.z)); }
-        public static Vector3 Lerp(Vector3 a, Vector3 b, float t) { return LerpUnclamped(a, b, Mathf.Clamp01(t)); }
-        public static Vector3 LerpUnclamped(Vector3 a, Vector3 b, float t) { return new Vector3(a.x + (b.x - a.x) * t, a.y + (b.y - a.y) * t, a.z + (b.z - a.z) * t); }
+		public static float Distance(Vector3 a, Vector3 b) { return (a - b).magnitude; }
+		public static Vector3 Scale(Vector3 a, Vector3 b) { return new Vector3(a.x * b.x, a.y * b.y, a.z * b.z); }
+		public static Vector3 Min(Vector3 lhs, Vector3 rhs) { return new Vector3(Math.Min(lhs.x, rhs.x), Math.Min(lhs.y, rhs.y), Math.Min(lhs.z, rhs.z)); }
+		public static Vector3 Max(Vector3 lhs, Vector3 rhs) { return new Vector3(Math.Max(lhs.x, rhs.x), Math.Max(lhs.y, rhs.y), Math.Max(lhs.z, rhs.z)); }
+		public static Vector3 Lerp(Vector3 a, Vector3 b, float t) { return LerpUnclamped(a, b, Mathf.Clamp01(t)); }
+		public static Vector3 LerpUnclamped(Vector3 a, Vector3 b, float t) { return new Vector3(a.x + (b.x - a.x) * t, a.y + (b.y - a.y) * t, a.z + (b.z - a.z) * t); }
 
-        public static Vector3 Slerp(Vector3 a, Vector3 b, float t) { return SlerpUnclamped(a, b, Mathf.Clamp01(t)); }
+		public static Vector3 Slerp(Vector3 a, Vector3 b, float t) { return SlerpUnclamped(a, b, Mathf.Clamp01(t)); }
 
-        public static Vector3 SlerpUnclamped(Vector3 a, Vector3 b, float t)
-        {
-            float ma = a.magnitude, mb = b.magnitude;
-            if (ma < kEpsilon || mb < kEpsilon) return LerpUnclamped(a, b, t);
-            Vector3 na = a / ma, nb = b / mb;
-            float dot = Mathf.Clamp(Dot(na, nb), -1f, 1f);
-            float theta = (float)Math.Acos(dot) * t;
-            Vector3 rel = nb - na * dot;
-            if (rel.sqrMagnitude < kEpsilonNormalSqrt)
-            {
-                if (dot > 0f) return LerpUnclamped(a, b, t);
-                rel = Cross(na, Math.Abs(na.x) < 0.9f ? right : up);
-            }
-            rel = Normalize(rel);
-            Vector3 dir = na * (float)Math.Cos(theta) + rel * (float)Math.Sin(theta);
-            return dir * Mathf.LerpUnclamped(ma, mb, t);
-        }
+		public static Vector3 SlerpUnclamped(Vector3 a, Vector3 b, float t)
+		{
+			float ma = a.magnitude, mb = b.magnitude;
+			if (ma < kEpsilon || mb < kEpsilon) return LerpUnclamped(a, b, t);
+			Vector3 na = a / ma, nb = b / mb;
+			float dot = Mathf.Clamp(Dot(na, nb), -1f, 1f);
+			float theta = (float)Math.Acos(dot) * t;
+			Vector3 rel = nb - na * dot;
+			if (rel.sqrMagnitude < kEpsilonNormalSqrt)
+			{
+				if (dot > 0f) return LerpUnclamped(a, b, t);
+				rel = Cross(na, Math.Abs(na.x) < 0.9f ? right : up);
+			}
+			rel = Normalize(rel);
+			Vector3 dir = na * (float)Math.Cos(theta) + rel * (float)Math.Sin(theta);
+			return dir * Mathf.LerpUnclamped(ma, mb, t);
+		}
 
-        public static Vector3 MoveTowards(Vector3 current, Vector3 target, float maxDistanceDelta)
-        {
-            Vector3 d = target - current;
-            float dist = d.magnitude;
-            if (dist <= maxDistanceDelta || dist == 0f) return target;
-            return current + d / dist * maxDistanceDelta;
-        }
+		public static Vector3 MoveTowards(Vector3 current, Vector3 target, float maxDistanceDelta)
+		{
+			Vector3 d = target - current;
+			float dist = d.magnitude;
+			if (dist <= maxDistanceDelta || dist == 0f) return target;
+			return current + d / dist * maxDistanceDelta;
+		}
 
-        public static Vector3 RotateTowards(Vector3 current, Vector3 target, float maxRadiansDelta, float maxMagnitudeDelta)
-        {
-            float mc = current.magnitude, mt = target.magnitude;
-            if (mc < kEpsilon || mt < kEpsilon) return MoveTowards(current, target, maxMagnitudeDelta);
-            float angle = (float)Math.Acos(Mathf.Clamp(Dot(current / mc, target / mt), -1f, 1f));
-            float t = angle > 0f ? Math.Min(1f, maxRadiansDelta / angle) : 1f;
-            return SlerpUnclamped(current / mc, target / mt, t) * Mathf.MoveTowards(mc, mt, maxMagnitudeDelta);
-        }
+		public static Vector3 RotateTowards(Vector3 current, Vector3 target, float maxRadiansDelta, float maxMagnitudeDelta)
+		{
+			float mc = current.magnitude, mt = target.magnitude;
+			if (mc < kEpsilon || mt < kEpsilon) return MoveTowards(current, target, maxMagnitudeDelta);
+			float angle = (float)Math.Acos(Mathf.Clamp(Dot(current / mc, target / mt), -1f, 1f));
+			float t = angle > 0f ? Math.Min(1f, maxRadiansDelta / angle) : 1f;
+			return SlerpUnclamped(current / mc, target / mt, t) * Mathf.MoveTowards(mc, mt, maxMagnitudeDelta);
+		}
 
-        public static Vector3 SmoothDamp(Vector3 current, Vector3 target, ref Vector3 currentVelocity, float smoothTime)
-        {
-            return SmoothDamp(current, target, ref currentVelocity, smoothTime, Mathf.Infinity, Time.deltaTime);
-        }
+		public static Vector3 SmoothDamp(Vector3 current, Vector3 target, ref Vector3 currentVelocity, float smoothTime)
+		{
+			return SmoothDamp(current, target, ref currentVelocity, smoothTime, Mathf.Infinity, Time.deltaTime);
+		}
 
-        public static Vector3 SmoothDamp(Vector3 current, Vector3 target, ref Vector3 currentVelocity, float smoothTime, float maxSpeed)
-        {
-            return SmoothDamp(current, target, ref currentVelocity, smoothTime, maxSpeed, Time.deltaTime);
-        }
+		public static Vector3 SmoothDamp(Vector3 current, Vector3 target, ref Vector3 currentVelocity, float smoothTime, float maxSpeed)
+		{
+			return SmoothDamp(current, target, ref currentVelocity, smoothTime, maxSpeed, Time.deltaTime);
+		}
 
-        public static Vector3 SmoothDamp(Vector3 current, Vector3 target, ref Vector3 currentVelocity, float smoothTime, float maxSpeed, float deltaTime)
-        {
-            smoothTime = Math.Max(0.0001f, smoothTime);
-            float omega = 2f / smoothTime;
-            float x = omega * deltaTime;
-            float exp = 1f / (1f + x + 0.48f * x * x + 0.235f * x * x * x);
-            Vector3 change = current - target;
-            Vector3 originalTo = target;
-            change = ClampMagnitude(change, maxSpeed * smoothTime);
-            target = current - change;
-            Vector3 temp = (currentVelocity + omega * change) * deltaTime;
-            currentVelocity = (currentVelocity - omega * temp) * exp;
-            Vector3 output = target + (change + temp) * exp;
-            if (Dot(originalTo - current, output - originalTo) > 0f)
-            {
-                output = originalTo;
-                currentVelocity = deltaTime > 0f ? (output - originalTo) / deltaTime : zero;
-            }
-            return output;
-        }
+		public static Vector3 SmoothDamp(Vector3 current, Vector3 target, ref Vector3 currentVelocity, float smoothTime, float maxSpeed, float deltaTime)
+		{
+			smoothTime = Math.Max(0.0001f, smoothTime);
+			float omega = 2f / smoothTime;
+			float x = omega * deltaTime;
+			float exp = 1f / (1f + x + 0.48f * x * x + 0.235f * x * x * x);
+			Vector3 change = current - target;
+			Vector3 originalTo = target;
+			change = ClampMagnitude(change, maxSpeed * smoothTime);
+			target = current - change;
+			Vector3 temp = (currentVelocity + omega * change) * deltaTime;
+			currentVelocity = (currentVelocity - omega * temp) * exp;
+			Vector3 output = target + (change + temp) * exp;
+			if (Dot(originalTo - current, output - originalTo) > 0f)
+			{
+				output = originalTo;
+				currentVelocity = deltaTime > 0f ? (output - originalTo) / deltaTime : zero;
+			}
+			return output;
+		}
 
-        public static Vector3 ClampMagnitude(Vector3 vector, float maxLength)
-        {
-            float sqr = vector.sqrMagnitude;
-            if (sqr > maxLength * maxLength) return vector * (maxLength / (float)Math.Sqrt(sqr));
-            return vector;
-        }
+		public static Vector3 ClampMagnitude(Vector3 vector, float maxLength)
+		{
+			float sqr = vector.sqrMagnitude;
+			if (sqr > maxLength * maxLength) return vector * (maxLength / (float)Math.Sqrt(sqr));
+			return vector;
+		}
 
-        public static Vector3 Project(Vector3 vector, Vector3 onNormal)
-        {
-            float sqr = Dot(onNormal, onNormal);
-            if (sqr < Mathf.Epsilon) return zero;
-            return onNormal * (Dot(vector, onNormal) / sqr);
-        }
+		public static Vector3 Project(Vector3 vector, Vector3 onNormal)
+		{
+			float sqr = Dot(onNormal, onNormal);
+			if (sqr < Mathf.Epsilon) return zero;
+			return onNormal * (Dot(vector, onNormal) / sqr);
+		}
 
-        public static Vector3 ProjectOnPlane(Vector3 vector, Vector3 planeNormal)
-        {
-            return vector - Project(vector, planeNormal);
-        }
+		public static Vector3 ProjectOnPlane(Vector3 vector, Vector3 planeNormal)
+		{
+			return vector - Project(vector, planeNormal);
+		}
 
-        public static Vector3 Reflect(Vector3 inDirection, Vector3 inNormal)
-        {
-            return inDirection - 2f * Dot(inNormal, inDirection) * inNormal;
-        }
+		public static Vector3 Reflect(Vector3 inDirection, Vector3 inNormal)
+		{
+			return inDirection - 2f * Dot(inNormal, inDirection) * inNormal;
+		}
 
-        public static float Angle(Vector3 from, Vector3 to)
-        {
-            float denom = (float)Math.Sqrt(from.sqrMagnitude * to.sqrMagnitude);
-            if (denom < kEpsilonNormalSqrt) return 0f;
-            float dot = Mathf.Clamp(Dot(from, to) / denom, -1f, 1f);
-            return (float)Math.Acos(dot) * Mathf.Rad2Deg;
-        }
+		public static float Angle(Vector3 from, Vector3 to)
+		{
+			float denom = (float)Math.Sqrt(from.sqrMagnitude * to.sqrMagnitude);
+			if (denom < kEpsilonNormalSqrt) return 0f;
+			float dot = Mathf.Clamp(Dot(from, to) / denom, -1f, 1f);
+			return (float)Math.Acos(dot) * Mathf.Rad2Deg;
+		}
 
-        public static float SignedAngle(Vector3 from, Vector3 to, Vector3 axis)
-        {
-            float angle = Angle(from, to);
-            return Dot(axis, Cross(from, to)) < 0f ? -angle : angle;
-        }
+		public static float SignedAngle(Vector3 from, Vector3 to, Vector3 axis)
+		{
+			float angle = Angle(from, to);
+			return Dot(axis, Cross(from, to)) < 0f ? -angle : angle;
+		}
 
-        public static void OrthoNormalize(ref Vector3 normal, ref Vector3 tangent)
-        {
-            normal = Normalize(normal);
-            tangent = Normalize(ProjectOnPlane(tangent, normal));
-            if (tangent.sqrMagnitude < kEpsilon) tangent = Normalize(Cross(normal, Math.Abs(normal.x) < 0.9f ? right : up));
-        }
+		public static void OrthoNormalize(ref Vector3 normal, ref Vector3 tangent)
+		{
+			normal = Normalize(normal);
+			tangent = Normalize(ProjectOnPlane(tangent, normal));
+			if (tangent.sqrMagnitude < kEpsilon) tangent = Normalize(Cross(normal, Math.Abs(normal.x) < 0.9f ? right : up));
+		}
 
-        public static Vector3 operator +(Vector3 a, Vector3 b) { return new Vector3(a.x + b.x, a.y + b.y, a.z + b.z); }
-        public static Vector3 operator -(Vector3 a, Vector3 b) { return new Vector3(a.x - b.x, a.y - b.y, a.z - b.z); }
-        public static Vector3 operator -(Vector3 a) { return new Vector3(-a.x, -a.y, -a.z); }
-        public static Vector3 operator *(Vector3 a, float d) { return new Vector3(a.x * d, a.y * d, a.z * d); }
-        public static Vector3 operator *(float d, Vector3 a) { return new Vector3(a.x * d, a.y * d, a.z * d); }
-        public static Vector3 operator /(Vector3 a, float d) { return new Vector3(a.x / d, a.y / d, a.z / d); }
-        public static bool operator ==(Vector3 lhs, Vector3 rhs) { return (lhs - rhs).sqrMagnitude < kEpsilon * kEpsilon; }
-        public static bool operator !=(Vector3 lhs, Vector3 rhs) { return !(lhs == rhs); }
+		public static Vector3 operator +(Vector3 a, Vector3 b) { return new Vector3(a.x + b.x, a.y + b.y, a.z + b.z); }
+		public static Vector3 operator -(Vector3 a, Vector3 b) { return new Vector3(a.x - b.x, a.y - b.y, a.z - b.z); }
+		public static Vector3 operator -(Vector3 a) { return new Vector3(-a.x, -a.y, -a.z); }
+		public static Vector3 operator *(Vector3 a, float d) { return new Vector3(a.x * d, a.y * d, a.z * d); }
+		public static Vector3 operator *(float d, Vector3 a) { return new Vector3(a.x * d, a.y * d, a.z * d); }
+		public static Vector3 operator /(Vector3 a, float d) { return new Vector3(a.x / d, a.y / d, a.z / d); }
+		public static bool operator ==(Vector3 lhs, Vector3 rhs) { return (lhs - rhs).sqrMagnitude < kEpsilon * kEpsilon; }
+		public static bool operator !=(Vector3 lhs, Vector3 rhs) { return !(lhs == rhs); }
 
-        public override bool Equals(object other) { return other is Vector3 && Equals((Vector3)other); }
-        public bool Equals(Vector3 other) { return x == other.x && y == other.y && z == other.z; }
-        public override int GetHashCode() { return x.GetHashCode() ^ (y.GetHashCode() << 2) ^ (z.GetHashCode() >> 2); }
+		public override bool Equals(object other) { return other is Vector3 && Equals((Vector3)other); }
+		public bool Equals(Vector3 other) { return x == other.x && y == other.y && z == other.z; }
+		public override int GetHashCode() { return x.GetHashCode() ^ (y.GetHashCode() << 2) ^ (z.GetHashCode() >> 2); }
 
-        public override string ToString() { return ToString("F1"); }
+		public override string ToString() { return ToString("F1"); }
 
-        public string ToString(string format)
-        {
-            CultureInfo c = CultureInfo.InvariantCulture;
-            return "(" + x.ToString(format, c) + ", " + y.ToString(format, c) + ", " + z.ToString(format, c) + ")";
-        }
-    }
+		public string ToString(string format)
+		{
+			CultureInfo c = CultureInfo.InvariantCulture;
+			return "(" + x.ToString(format, c) + ", " + y.ToString(format, c) + ", " + z.ToString(format, c) + ")";
+		}
+	}
 }

@@ -19,12 +19,6 @@ namespace UnityEngine.UI
 			set { m_OverrideSprite = value; SetAllDirty(); }
 		}
 
-		public override Material material
-		{
-			get { return base.material; }
-			set { base.material = value; }
-		}
-
 		public virtual bool IsRaycastLocationValid(Vector2 screenPoint, Camera eventCamera)
 		{
 			return true;

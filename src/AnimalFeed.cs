@@ -1,0 +1,6 @@
+/// <summary>
+/// Feed products for the farm animals.
+/// </summary>
+public interface AnimalFeed
+{
+}

@@ -1,0 +1,6 @@
+/// <summary>
+/// Products that come from animals.
+/// </summary>
+public interface AnimalProduct
+{
+}

@@ -1,0 +1,6 @@
+/// <summary>
+/// Collectible rarity tier: common.
+/// </summary>
+public interface CollectibleCommon
+{
+}

@@ -1,0 +1,6 @@
+/// <summary>
+/// Any collectible card or item.
+/// </summary>
+public interface CollectibleItem
+{
+}

@@ -1,0 +1,6 @@
+/// <summary>
+/// Collectible rarity tier: rare.
+/// </summary>
+public interface CollectibleRare
+{
+}

@@ -1,0 +1,6 @@
+/// <summary>
+/// Collectible rarity tier: unique.
+/// </summary>
+public interface CollectibleUnique
+{
+}

@@ -1,0 +1,6 @@
+/// <summary>
+/// Stone and wood used for building.
+/// </summary>
+public interface ConstructionResource
+{
+}

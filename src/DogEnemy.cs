@@ -1,0 +1,6 @@
+/// <summary>
+/// Animals the dog chases.
+/// </summary>
+public interface DogEnemy
+{
+}

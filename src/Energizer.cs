@@ -1,0 +1,7 @@
+/// <summary>
+/// Pet energy items.
+/// </summary>
+public interface Energizer
+{
+    bool IsUnlocked();
+}

@@ -1,0 +1,6 @@
+/// <summary>
+/// Basic crops that are always offered.
+/// </summary>
+public interface EssentialProduct
+{
+}

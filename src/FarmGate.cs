@@ -1,0 +1,6 @@
+/// <summary>
+/// Farm gate decorations.
+/// </summary>
+public interface FarmGate
+{
+}

@@ -1,0 +1,6 @@
+/// <summary>
+/// Fish rarity: common.
+/// </summary>
+public interface FishCommon
+{
+}

@@ -1,0 +1,6 @@
+/// <summary>
+/// Fish rarity: rare.
+/// </summary>
+public interface FishRare
+{
+}

@@ -1,0 +1,6 @@
+/// <summary>
+/// Fish rarity: unique.
+/// </summary>
+public interface FishUnique
+{
+}

@@ -1,0 +1,6 @@
+/// <summary>
+/// Lures and fishing nets.
+/// </summary>
+public interface FishingTool
+{
+}

@@ -1,0 +1,7 @@
+/// <summary>
+/// Edible product for animals and pets.
+/// </summary>
+public interface Food
+{
+    bool IsDrink();
+}

@@ -1,0 +1,6 @@
+/// <summary>
+/// Fruit trees and bushes.
+/// </summary>
+public interface FruitSource
+{
+}

@@ -1,0 +1,6 @@
+/// <summary>
+/// Collectibles shown at the Home building.
+/// </summary>
+public interface HomeCollectible
+{
+}

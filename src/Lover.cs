@@ -1,0 +1,6 @@
+/// <summary>
+/// An animal that produces love.
+/// </summary>
+public interface Lover
+{
+}

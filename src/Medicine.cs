@@ -1,0 +1,7 @@
+/// <summary>
+/// Pet health items.
+/// </summary>
+public interface Medicine
+{
+    bool IsUnlocked();
+}

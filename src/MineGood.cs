@@ -1,0 +1,6 @@
+/// <summary>
+/// Mine output.
+/// </summary>
+public interface MineGood
+{
+}

@@ -1,0 +1,6 @@
+/// <summary>
+/// Mine tools.
+/// </summary>
+public interface Miner
+{
+}

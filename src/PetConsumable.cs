@@ -1,0 +1,6 @@
+/// <summary>
+/// Products a pet can consume.
+/// </summary>
+public interface PetConsumable
+{
+}

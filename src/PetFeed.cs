@@ -1,0 +1,6 @@
+/// <summary>
+/// Pet food.
+/// </summary>
+public interface PetFeed
+{
+}

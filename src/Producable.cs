@@ -1,0 +1,6 @@
+/// <summary>
+/// A product that a building can produce.
+/// </summary>
+public interface Producable
+{
+}

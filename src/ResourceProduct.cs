@@ -1,0 +1,6 @@
+/// <summary>
+/// Currency-like resources.
+/// </summary>
+public interface ResourceProduct
+{
+}

@@ -1,0 +1,7 @@
+/// <summary>
+/// Objects reacting to splashes in the water.
+/// </summary>
+public interface WaterImpactListener
+{
+    void OnImpactSound(Sound<WaterImpactListener> sound);
+}

@@ -1,0 +1,34 @@
+using UnityEngine;
+using Xunit;
+
+public class EngineTests : TestWorld
+{
+    [Fact]
+    public void DiscoLayerStartsTintingTheLightThreeSecondsAfterStart()
+    {
+        var light = new GameObject("Light").AddComponent<Light>();
+        light.color = Color.white;
+        new GameObject("DiscoLayer").AddComponent<DiscoLayer>();
+
+        Engine.Advance(2.5f);
+        Assert.Equal(Color.white, light.color);
+
+        Engine.Advance(1.5f);
+        Assert.NotEqual(Color.white, light.color);
+    }
+
+    [Fact]
+    public void ObjectDestroyerRemovesTheColliderBeforeTheObject()
+    {
+        var go = new GameObject("Crate");
+        var box = go.AddComponent<BoxCollider>();
+        go.AddComponent<ObjectDestroyer>();
+
+        Engine.Advance(3.2f);
+        Assert.True(box == null);
+        Assert.False(go == null);
+
+        Engine.Advance(1f);
+        Assert.True(go == null);
+    }
+}
