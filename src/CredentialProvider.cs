@@ -139,7 +139,7 @@ public class CredentialProvider {
 		private CredentialProvider _provider;
 		
 		public CredentialsRequest(CredentialProvider provider)
-				: base(CredentialProvider.ACCESS_TOKEN_URL) {
+				: base(CredentialProvider.ACCESS_TOKEN_URL, null) {
 			_provider = provider;
 		}
 		

@@ -165,7 +165,7 @@ public class DemoMode : AdditionalGameMode {
     // randomly feed a little
     if (Utils.RandomBool()) {
       // Delay is an integer from 0 to 2 seconds.
-      Invoke(() => a.Eat(), Random.Range(0, 3));
+      Invoke(() => a.Eat((a as ProducingAnimal).GetFood() as Food), Random.Range(0, 3));
     }
     // randomly love a little
     a.OnLove(false, Random.Range(1, 6));

@@ -176,7 +176,7 @@ public abstract class DraggableComponent : ClickableComponent {
 			case State.DRAGGING:
 				// Drag
 
-				if( trackedPosition != Vector3.zero ) {
+				if( trackedPosition != Vector2.zero ) {
 
 					Vector3 newGroundPoint;
 					// Frames where the finger does not hit the ground are skipped; the object

@@ -59,13 +59,13 @@ public abstract class GameCenterLeaderboardView : LeaderboardView
 		_leaderboard.LoadTopScores(_scoresCallback);
 	}
 
-    private void JoinUsers(List<Score> scores, Action<List<global::Score>> callback)
+    private void JoinUsers(List<NativeScore> scores, Action<List<global::Score>> callback)
     {
         List<global::Score> result = scores.Select(CreateScore).ToList();
         callback(result);
     }
 
-    private global::Score CreateScore(Score score)
+    private global::Score CreateScore(NativeScore score)
     {
         global::Score result = new global::Score();
         result.rank = score.Rank;

@@ -181,6 +181,11 @@ public static class ObjectPool
         if (component != null) Dispose(component.gameObject, delay);
     }
 
+    public static void Dispose(Component component, float delay = 0)
+    {
+        DisposeComponent(component, delay);
+    }
+
     /// <summary>
     /// Destroys the object for good instead of keeping it.
     /// </summary>

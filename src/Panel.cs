@@ -114,7 +114,7 @@ public abstract class Panel : View, GestureDetector.GestureListener {
 	protected virtual void Awake() {
 		var container = GetContainer();
 		if (container.parent != null) {
-			container = container.parent;
+			container = container.parent as RectTransform;
 		}
 
 		FindCloseButton(container);
@@ -176,7 +176,7 @@ public abstract class Panel : View, GestureDetector.GestureListener {
 		return Show(obj, null /* no parent */, false /* don't dimm background */);
 	}
 
-	public Panel Show(object obj, Panel parent, bool dimmed) {
+	public Panel Show(object obj, Panel parent, bool dimmed = false) {
 		return Show(obj, parent, true, dimmed);
 	}
 

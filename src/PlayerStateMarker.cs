@@ -16,7 +16,7 @@ public class PlayerStateMarker : MonoBehaviour {
     /// Checks run in priority order: a modified build outranks a tampered save, which outranks a
     /// ban, so only one badge shows.
     /// </summary>
-    public static State ResolveState(Player player, System.Exception exception) {
+    public static State ResolveState(Player player, System.Exception exception = null) {
         if(player.modified) return State.ModifiedSignature;
         if(exception is System.AccessViolationException) return State.SaveManipulated;
         if(player.banned) return State.Banned;

@@ -34,7 +34,7 @@ public class RemoteConfigController : MonoBehaviour {
     }
 
     // ----------------------------------------- PRIVATE METHODS --------------------------------------- //
-    private void FetchComplete( Task fetchTask ) {
+    private void FetchComplete( System.Threading.Tasks.Task fetchTask ) {
         // The outcome is read from Info.LastFetchStatus rather than from the task itself.
         _lastFetchStatus = FirebaseRemoteConfig.Info.LastFetchStatus;
         if ( _lastFetchStatus == Firebase.RemoteConfig.LastFetchStatus.Success ) {

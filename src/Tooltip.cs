@@ -19,7 +19,7 @@ public class Tooltip : MonoBehaviour {
 	Text _storageQuantityText;
 	GameObject _customView;
 
-    public static void Show(RectTransform anchor, string title, string text, string subtitle) {
+    public static void Show(RectTransform anchor, string title, string text, string subtitle = null) {
         Show(anchor, title, text, subtitle, null, null);
     }
 

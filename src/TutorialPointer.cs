@@ -214,7 +214,7 @@ public class TutorialPointer : ClickableComponent
                         new LinearInterpolator(), Mathf.Min(diff * 0.005f, 0.5f));
                 }
 
-                _interpolator.Transform(targets[_currentTarget], transitionDuration: 0);
+                _interpolator.Transform(targets[_currentTarget], timeOffset: 0);
                 // Wraps to 0 after the last point, so the path repeats; with one point the index
                 // stays 0 and the pointer snaps back to the anchor before each move.
                 _currentTarget = (_currentTarget + 1) % targets.Length;

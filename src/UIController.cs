@@ -943,7 +943,7 @@ public class UIController : LazyMonoBehaviour, BackendObserver {
 		});
 	}
 	
-	public void ShowTrainStationHintPanel(Panel parent, bool animate) {
+	public void ShowTrainStationHintPanel(Panel parent, bool animate = true) {
 		ObjectPool.GetObjectAsync<GameObject>(Prefabs.UI_HINTS_TRAIN_STATION_INFO_VIEW, delegate (GameObject o) {
 			var view = o.GetComponent<HintsView>();
 			CreatePanel<HintsPanel>(Prefabs.UI_HINTS_PANEL, delegate(HintsPanel d) {

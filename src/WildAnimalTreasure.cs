@@ -69,7 +69,7 @@ public class WildAnimalTreasure : MonoBehaviour {
 
                 Events.Trigger(GameEvent.Type.BIRD_TREASURE_COLLECTED, this);
                 if (_reward!=null && _reward.items.Count>0) MyGameAnalytics.LogResourceGet(_reward.items[0], MyGameAnalytics.RESOURCE_FLOW_WAY.BirdTreasure);
-                _reward.Collect(transform.position, claimType: "claimReward");
+                _reward.Collect(transform.position, soundKey: "claimReward");
             }
         }
     }

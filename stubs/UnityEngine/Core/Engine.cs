@@ -15,6 +15,8 @@ namespace UnityEngine
 		public static float FixedStep = 1f / 30f;
 		public static bool QuitRequested;
 		public static Action<string> SceneLoader;
+		// Asked by Resources.Load for a prefab path nobody registered; what it answers is registered under that path.
+		public static Func<string, GameObject> PrefabProvider;
 		public static string AppVersion = "1.0";
 		public static string AppIdentifier = "com.example.game";
 		public static string ProductName = "Game";

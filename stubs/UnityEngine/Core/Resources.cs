@@ -37,7 +37,7 @@ namespace UnityEngine
 			Type type = systemTypeInstance ?? typeof(Object);
 			path = (path ?? "").Replace('\\', '/').Trim('/');
 			GameObject prefab;
-			if (Engine.s_Prefabs.TryGetValue(path, out prefab) && Object.IsAlive(prefab))
+			if ((Engine.s_Prefabs.TryGetValue(path, out prefab) && Object.IsAlive(prefab)) || (prefab = Provide(path, type)) != null)
 			{
 				if (type.IsInstanceOfType(prefab)) return prefab;
 				if (typeof(Component).IsAssignableFrom(type)) return prefab.GetComponent(type);
@@ -82,6 +82,14 @@ namespace UnityEngine
 
 		public static AsyncOperation UnloadUnusedAssets() { AsyncOperation op = new AsyncOperation(); op.SetDone(); return op; }
 		public static void UnloadAsset(Object assetToUnload) { }
+
+		static GameObject Provide(string path, Type type)
+		{
+			if (Engine.PrefabProvider == null || (type != typeof(GameObject) && !typeof(Component).IsAssignableFrom(type))) return null;
+			GameObject prefab = Engine.PrefabProvider(path);
+			if (prefab != null) Engine.RegisterPrefab(path, prefab);
+			return prefab;
+		}
 
 		static Object Cached(string path, Type type, Func<Object> make)
 		{

@@ -19,6 +19,7 @@ namespace UnityEngine.UI
 		public Sprite disabledSprite { get; set; }
 	}
 
+	[RequireComponent(typeof(RectTransform))]
 	public class Selectable : UIBehaviour, IPointerDownHandler, IPointerUpHandler, IPointerEnterHandler, IPointerExitHandler
 	{
 		public enum Transition { None, ColorTint, SpriteSwap, Animation }

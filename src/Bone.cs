@@ -1,0 +1,5 @@
+using System;
+
+public class Bone : DogToy, CollectibleCommon {
+    public override Type GetControllerType() { return typeof(FetchPlayController); }
+}

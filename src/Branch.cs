@@ -1,0 +1,5 @@
+using System;
+
+public class Branch : DogToy, CollectibleCommon {
+    public override Type GetControllerType() { return typeof(FetchPlayController); }
+}

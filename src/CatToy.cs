@@ -1,0 +1,5 @@
+/// <summary>
+/// Base of the toys listed for cats.
+/// </summary>
+public abstract class CatToy : Toy {
+}

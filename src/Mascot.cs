@@ -1,0 +1,5 @@
+using System;
+
+public class Mascot : DogToy, CollectibleUnique {
+    public override Type GetControllerType() { return typeof(FetchPlayController); }
+}

@@ -1,0 +1,11 @@
+using UnityEngine;
+
+public class RegularNetCatch : Product
+{
+    public RegularNetCatch() {}
+
+    public override Transform GetAnimationTarget()
+    {
+        return null;
+    }
+}

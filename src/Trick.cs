@@ -1,0 +1,5 @@
+/// <summary>
+/// A trick a pet knows (Pet.GetTricks).
+/// </summary>
+public abstract class Trick {
+}
