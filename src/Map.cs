@@ -60,7 +60,11 @@ public class Map : MonoBehaviour
 			Transform points = transform.Find("VehicleRespawnPoints");
 			if (points != null)
 			{
-				_vehicleRespawnPoints = points.Cast<Transform>().ToArray();
+				_vehicleRespawnPoints = new Transform[points.childCount];
+				for (int i = 0; i < points.childCount; i++)
+				{
+					_vehicleRespawnPoints[i] = points.GetChild(i);
+				}
 			}
 		}
 	}

@@ -38,7 +38,7 @@ public class WeatherController : Handler, SerializableObject
 		{
 			get
 			{
-				if (GameController.settings != null && GameController.settings.convertToLbs)
+				if (GameController.instance != null && GameController.settings != null && GameController.settings.convertToLbs)
 				{
 					return string.Format("{0}°F", Mathf.RoundToInt(temperature * 9f / 5f + 32f));
 				}
@@ -176,7 +176,7 @@ public class WeatherController : Handler, SerializableObject
 
 	private void ApplyBonuses()
 	{
-		BonusesManager bonuses = GameController.bonuses;
+		BonusesManager bonuses = GameController.instance != null ? GameController.bonuses : null;
 		if (bonuses == null)
 		{
 			return;

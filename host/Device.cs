@@ -1,0 +1,167 @@
+using System.Collections.Generic;
+using System.Reflection;
+using UnityEngine;
+using UnityEngine.EventSystems;
+
+/// <summary>
+/// What a touch screen gives: a tap on an object and a drag from one object onto another, as
+/// touches in Input and pointer events through the event system, the way Unity's input module
+/// delivers them. Nothing is drawn, so the object under the finger is the one named.
+/// </summary>
+public static class Device
+{
+	const int Finger = 0;
+	const int DragSteps = 5;
+
+	public static string Tap(string path)
+	{
+		GameObject go = Find(path);
+		if (go == null) return "no active object " + path;
+		Tap(go);
+		return "tapped " + HostScene.PathOf(go.transform);
+	}
+
+	public static string Drag(string fromPath, string toPath)
+	{
+		GameObject from = Find(fromPath), to = Find(toPath);
+		if (from == null) return "no active object " + fromPath;
+		if (to == null) return "no active object " + toPath;
+		Drag(from, to);
+		return "dragged " + HostScene.PathOf(from.transform) + " onto " + HostScene.PathOf(to.transform);
+	}
+
+	public static void Tap(GameObject go)
+	{
+		Vector2 pos = ScreenPoint(go);
+		PointerEventData data = Press(go, pos);
+		Release(data, go, pos);
+	}
+
+	public static void Drag(GameObject from, GameObject to)
+	{
+		Vector2 start = ScreenPoint(from), end = ScreenPoint(to);
+		PointerEventData data = Press(from, start);
+		data.pointerDrag = ExecuteEvents.GetEventHandler<IDragHandler>(from);
+		if (data.pointerDrag != null) ExecuteEvents.Execute(data.pointerDrag, data, ExecuteEvents.initializePotentialDrag);
+		for (int i = 1; i <= DragSteps; i++)
+		{
+			Vector2 pos = Vector2.Lerp(start, end, i / (float)DragSteps);
+			data.delta = pos - data.position;
+			data.position = pos;
+			data.pointerCurrentRaycast = Hit(i == DragSteps ? to : from, pos);
+			SetTouch(pos, data.delta, TouchPhase.Moved);
+			if (!data.dragging && data.pointerDrag != null)
+			{
+				ExecuteEvents.Execute(data.pointerDrag, data, ExecuteEvents.beginDragHandler);
+				data.dragging = true;
+			}
+			if (data.dragging) ExecuteEvents.Execute(data.pointerDrag, data, ExecuteEvents.dragHandler);
+			data.eligibleForClick = false;
+			HostScene.Frame();
+		}
+		Release(data, to, end);
+	}
+
+	static PointerEventData Press(GameObject go, Vector2 pos)
+	{
+		Input.SetMousePosition(pos);
+		SetTouch(pos, Vector2.zero, TouchPhase.Began);
+		PointerEventData data = PointerData();
+		data.position = data.pressPosition = pos;
+		data.delta = Vector2.zero;
+		data.pointerCurrentRaycast = data.pointerPressRaycast = Hit(go, pos);
+		data.eligibleForClick = true;
+		data.clickCount = 1;
+		data.clickTime = Time.unscaledTime;
+		data.rawPointerPress = go;
+		data.pointerEnter = go;
+		ExecuteEvents.ExecuteHierarchy(go, data, ExecuteEvents.pointerEnterHandler);
+		GameObject pressed = ExecuteEvents.ExecuteHierarchy(go, data, ExecuteEvents.pointerDownHandler);
+		data.pointerPress = pressed ?? ExecuteEvents.GetEventHandler<IPointerClickHandler>(go);
+		HostScene.Frame();
+		return data;
+	}
+
+	static void Release(PointerEventData data, GameObject over, Vector2 pos)
+	{
+		data.position = pos;
+		data.pointerCurrentRaycast = Hit(over, pos);
+		SetTouch(pos, Vector2.zero, TouchPhase.Ended);
+		if (data.pointerPress != null) ExecuteEvents.Execute(data.pointerPress, data, ExecuteEvents.pointerUpHandler);
+		GameObject clickHandler = ExecuteEvents.GetEventHandler<IPointerClickHandler>(over);
+		if (data.pointerPress != null && data.pointerPress == clickHandler && data.eligibleForClick)
+			ExecuteEvents.Execute(data.pointerPress, data, ExecuteEvents.pointerClickHandler);
+		else if (data.dragging)
+			ExecuteEvents.ExecuteHierarchy(over, data, ExecuteEvents.dropHandler);
+		if (data.dragging && data.pointerDrag != null) ExecuteEvents.Execute(data.pointerDrag, data, ExecuteEvents.endDragHandler);
+		data.dragging = false;
+		data.eligibleForClick = false;
+		data.pointerPress = data.rawPointerPress = data.pointerDrag = null;
+		HostScene.Frame();
+		if (data.pointerEnter != null) ExecuteEvents.ExecuteHierarchy(data.pointerEnter, data, ExecuteEvents.pointerExitHandler);
+		data.pointerEnter = null;
+		data.pointerCurrentRaycast = default(RaycastResult);
+		Input.SetTouches();
+		RemovePointerData();
+		HostScene.Frame();
+	}
+
+	static void SetTouch(Vector2 pos, Vector2 delta, TouchPhase phase)
+	{
+		Input.SetMousePosition(pos);
+		Input.SetTouches(new Touch { fingerId = Finger, position = pos, rawPosition = pos, deltaPosition = delta, phase = phase, tapCount = 1, pressure = 1f, maximumPossiblePressure = 1f, deltaTime = Time.deltaTime });
+	}
+
+	static RaycastResult Hit(GameObject go, Vector2 pos)
+	{
+		return new RaycastResult { gameObject = go, screenPosition = pos, worldPosition = go.transform.position, distance = 1f };
+	}
+
+	// The input module keeps a pointer's data by finger id; the game's InputModule reads it from there.
+	static PointerEventData PointerData()
+	{
+		PointerInputModule module = EventSystem.current != null ? EventSystem.current.currentInputModule as PointerInputModule : null;
+		if (module == null) return new PointerEventData(EventSystem.current) { pointerId = Finger };
+		object[] args = { Finger, null, true };
+		typeof(PointerInputModule).GetMethod("GetPointerData", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(module, args);
+		return (PointerEventData)args[1];
+	}
+
+	static void RemovePointerData()
+	{
+		PointerInputModule module = EventSystem.current != null ? EventSystem.current.currentInputModule as PointerInputModule : null;
+		if (module == null) return;
+		PointerEventData data = PointerData();
+		typeof(PointerInputModule).GetMethod("RemovePointerData", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(module, new object[] { data });
+	}
+
+	static Vector2 ScreenPoint(GameObject go)
+	{
+		Vector3 p = go.transform.position;
+		if (go.transform is RectTransform)
+		{
+			Canvas canvas = go.GetComponentInParent<Canvas>();
+			Camera cam = canvas != null && canvas.renderMode != RenderMode.ScreenSpaceOverlay ? canvas.worldCamera : null;
+			return cam != null ? (Vector2)cam.WorldToScreenPoint(p) : (Vector2)p;
+		}
+		return Camera.main != null ? (Vector2)Camera.main.WorldToScreenPoint(p) : (Vector2)p;
+	}
+
+	/// <summary>
+	/// An active object by its path from the root ("Canvas3D/HUD/ButtonShop"), or by the end of
+	/// that path; names may hold slashes (pooled objects are named after their prefab path).
+	/// </summary>
+	public static GameObject Find(string path)
+	{
+		path = path.Trim('/');
+		GameObject best = null;
+		foreach (Transform t in Object.FindObjectsOfType<Transform>())
+		{
+			if (!t.gameObject.activeInHierarchy) continue;
+			string full = HostScene.PathOf(t);
+			if (full == path) return t.gameObject;
+			if (best == null && full.EndsWith("/" + path)) best = t.gameObject;
+		}
+		return best;
+	}
+}

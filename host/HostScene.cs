@@ -1,0 +1,233 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using UnityEngine;
+using Wenzil.Console;
+
+/// <summary>
+/// The engine's part of a start: sets the engine stand-in up, builds the scenes the game loads,
+/// runs frames, watches the load phases and hands console lines and device input to the game.
+/// </summary>
+public static class HostScene
+{
+	public const int MaxLoadFrames = 3000;
+	public const float MaxIntroSeconds = 180f;
+
+	static readonly string[] Layers = {
+		"Animals", "UI3D", "Vehicle", "Buildings", "MapVehicle", "Crops", "Underwater", "Ground",
+		"Obstacles", "WaterVehicle", "IgnoringVehicles", "IgnoreCollisions",
+	};
+
+	public static Action<string> Print = Console.Out.WriteLine;
+
+	static GameEvent.Type _phase;
+	static bool _loading, _loadedSeen;
+	public static bool introFinished { get; private set; }
+
+	public static bool QuitRequested { get { return Engine.QuitRequested; } }
+
+	public static void Setup(string dataPath, float step = 1f / 30f, string resourcesPath = null)
+	{
+		Engine.Reset();
+		Engine.FixedStep = step;
+		Engine.AppVersion = "1.2.55";
+		Engine.Setup(dataPath, resourcesPath ?? Path.Combine(AppContext.BaseDirectory, "Resources"));
+		for (int i = 0; i < Layers.Length; i++) LayerMask.SetLayerName(8 + i, Layers[i]);
+		Engine.PrefabProvider = Placeholders.Make;
+		Engine.SceneLoader = LoadScene;
+		Print("data: " + Application.persistentDataPath);
+	}
+
+	/// <summary>
+	/// The first scene of the game: the loading scene, which loads the farm.
+	/// </summary>
+	public static void Build()
+	{
+		LoadScene("LoadScene");
+	}
+
+	static void LoadScene(string name)
+	{
+		Print("scene: " + name);
+		if (name == "LoadScene") SceneBuilder.BuildLoadScene();
+		else SceneBuilder.BuildFarm();
+		_loading = true;
+		_loadedSeen = false;
+		introFinished = false;
+		Events.Register(OnIntroFinished, GameEvent.Type.INTRO_FINISHED);
+	}
+
+	static void OnIntroFinished(GameEvent ev)
+	{
+		introFinished = true;
+		Print("phase: INTRO_FINISHED");
+	}
+
+	public static void Frame()
+	{
+		Engine.Frame();
+		WatchPhases();
+		AnswerTos();
+	}
+
+	static void WatchPhases()
+	{
+		GameEvent.Type phase = LazyMonoBehaviour.initPhase;
+		if (phase != _phase)
+		{
+			_phase = phase;
+			if (phase != GameEvent.Type.NONE) Print("phase: " + phase);
+		}
+		if (_loading && GameController.instance != null && LazyMonoBehaviour.isGameLoaded && !_loadedSeen)
+		{
+			_loadedSeen = true;
+			_loading = false;
+			Print("game loaded");
+			PrintCurrencies();
+		}
+	}
+
+	// The game waits for its terms panel before it goes on; a player taps Accept.
+	static void AnswerTos()
+	{
+		if (!Panel.IsShowing<TosAcceptPanel>() || !Panel.current.IsVisible()) return;
+		Print("terms of service: tap Accept");
+		Device.Tap(Panel.current.transform.Find("Wrapper/Accept").gameObject);
+	}
+
+	public static bool isLoaded { get { return _loadedSeen; } }
+
+	public static bool RunUntilLoaded(int maxFrames)
+	{
+		for (int i = 0; i < maxFrames && !_loadedSeen && !QuitRequested; i++) Frame();
+		return _loadedSeen;
+	}
+
+	/// <summary>
+	/// On a new farm the intro plays after the load; this runs game time until it has ended.
+	/// </summary>
+	public static bool RunUntilIntroEnds(float maxSeconds)
+	{
+		if (GameController.introMode == null && !introFinished) return true;
+		float end = Time.time + maxSeconds;
+		while (!introFinished && Time.time < end && !QuitRequested) Frame();
+		if (introFinished) Wait(2f);
+		PrintCurrencies();
+		return introFinished;
+	}
+
+	public static void PrintCurrencies()
+	{
+		HUD hud = UIController.instance != null ? UIController.hud : null;
+		if (hud == null) return;
+		Print(string.Format("HUD: coins {0}, gems {1}", Text(hud.coinsIndicator), Text(hud.gemsIndicator)));
+	}
+
+	static string Text(Component c)
+	{
+		UnityEngine.UI.Text t = c != null ? c.GetComponentInChildren<UnityEngine.UI.Text>(true) : null;
+		return t != null ? t.text : "?";
+	}
+
+	/// <summary>
+	/// Lets game time pass at the fixed step.
+	/// </summary>
+	public static void Wait(float seconds)
+	{
+		int frames = Mathf.CeilToInt(seconds / Engine.FixedStep);
+		for (int i = 0; i < frames && !QuitRequested; i++) Frame();
+	}
+
+	/// <summary>
+	/// A line from the player: host commands start with ':', anything else goes to the console.
+	/// </summary>
+	public static void Handle(string line)
+	{
+		line = line.Trim();
+		if (line.Length == 0) return;
+		if (line[0] != ':')
+		{
+			Print(Submit(line));
+			return;
+		}
+		string[] parts = line.Substring(1).Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
+		string cmd = parts.Length > 0 ? parts[0] : "";
+		try
+		{
+			switch (cmd)
+			{
+				case "tap":
+					if (parts.Length != 2) { Print("usage: :tap PATH"); return; }
+					Print(Device.Tap(parts[1]));
+					return;
+				case "drag":
+					if (parts.Length != 3) { Print("usage: :drag FROM TO"); return; }
+					Print(Device.Drag(parts[1], parts[2]));
+					return;
+				case "wait":
+					float s;
+					if (parts.Length != 2 || !float.TryParse(parts[1], System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out s)) { Print("usage: :wait SECONDS"); return; }
+					Wait(s);
+					Print("waited " + s + " s");
+					return;
+				case "quit":
+					Engine.Quit();
+					return;
+				default:
+					Print("host commands: :tap PATH | :drag FROM TO | :wait SECONDS | :quit");
+					return;
+			}
+		}
+		catch (Exception e)
+		{
+			Print(":" + cmd + " failed: " + e.Message);
+		}
+	}
+
+	/// <summary>
+	/// Submits the line to the game's console (Canvas/Console) and returns what it answered.
+	/// </summary>
+	public static string Submit(string line)
+	{
+		ConsoleUI console = Console();
+		if (console == null) return "no console";
+		int before = console.output.Length;
+		console.OnSubmit(line);
+		Frame();
+		return console.output.Substring(before).TrimEnd();
+	}
+
+	static ConsoleUI Console()
+	{
+		GameObject canvas = GameObject.Find("/Canvas");
+		return canvas != null ? canvas.GetComponentInChildren<ConsoleUI>(true) : null;
+	}
+
+	/// <summary>
+	/// End of input: the platform pauses and quits the application.
+	/// </summary>
+	public static void Quit()
+	{
+		if (!Engine.QuitRequested) Engine.Quit();
+		Print("quit");
+	}
+
+	/// <summary>
+	/// The load stalls when a counted object never reports 100 (an exception in its Awake or
+	/// Initialize); this lists them.
+	/// </summary>
+	public static void PrintStall()
+	{
+		Print(string.Format("load stalled in {0} (pending pool loads: {1})", LazyMonoBehaviour.initPhase, ObjectPool.pendingLoadCount));
+		foreach (LazyMonoBehaviour b in UnityEngine.Object.FindObjectsOfType<LazyMonoBehaviour>())
+			if (b != null && b.initProgress < 100) Print(string.Format("  {0} on {1}: {2}", b.GetType().Name, PathOf(b.transform), b.initProgress));
+	}
+
+	public static string PathOf(Transform t)
+	{
+		string path = t.name;
+		for (Transform p = t.parent; p != null; p = p.parent) path = p.name + "/" + path;
+		return path;
+	}
+}
