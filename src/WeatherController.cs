@@ -194,7 +194,7 @@ public class WeatherController : Handler, SerializableObject
 		}
 		foreach (Type building in GetFavouredBuildings(_forecast.weatherType))
 		{
-			Bonus bonus = new RecipeTimeBonus(percent, building);
+			Bonus bonus = new RecipeTimeBonus(percent / 100f, building);
 			bonuses.Add(building, bonus);
 			_activeBonuses.Add(new KeyValuePair<Type, Bonus>(building, bonus));
 		}
