@@ -1,4 +1,3 @@
-using System.Collections.Generic;
 using System.Reflection;
 using UnityEngine;
 using UnityEngine.EventSystems;
@@ -11,7 +10,9 @@ using UnityEngine.EventSystems;
 public static class Device
 {
 	const int Finger = 0;
-	const int DragSteps = 5;
+	// A finger rests this long on an object before moving it: the game's long press picks map objects up.
+	const float Hold = 1.2f;
+	const float Move = 0.5f;
 
 	public static string Tap(string path)
 	{
@@ -43,12 +44,19 @@ public static class Device
 		PointerEventData data = Press(from, start);
 		data.pointerDrag = ExecuteEvents.GetEventHandler<IDragHandler>(from);
 		if (data.pointerDrag != null) ExecuteEvents.Execute(data.pointerDrag, data, ExecuteEvents.initializePotentialDrag);
-		for (int i = 1; i <= DragSteps; i++)
+		SetTouch(start, Vector2.zero, TouchPhase.Stationary);
+		HostScene.Wait(Hold);
+		// The finger leaves sideways, then goes up or down to the target (this game's list items
+		// come out of their list with a sideways swipe).
+		Vector2 corner = new Vector2(end.x, start.y);
+		int steps = Mathf.Max(2, Mathf.CeilToInt(Move / Engine.FixedStep));
+		for (int i = 1; i <= steps; i++)
 		{
-			Vector2 pos = Vector2.Lerp(start, end, i / (float)DragSteps);
+			float f = i / (float)steps;
+			Vector2 pos = f < 0.5f ? Vector2.Lerp(start, corner, f * 2f) : Vector2.Lerp(corner, end, f * 2f - 1f);
 			data.delta = pos - data.position;
 			data.position = pos;
-			data.pointerCurrentRaycast = Hit(i == DragSteps ? to : from, pos);
+			data.pointerCurrentRaycast = Hit(i == steps ? to : from, pos);
 			SetTouch(pos, data.delta, TouchPhase.Moved);
 			if (!data.dragging && data.pointerDrag != null)
 			{

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using System.Linq;
 using UnityEngine;
 using Wenzil.Console;
 
@@ -19,9 +18,8 @@ public static class HostScene
 		"Obstacles", "WaterVehicle", "IgnoringVehicles", "IgnoreCollisions",
 	};
 
-	public static Action<string> Print = Console.Out.WriteLine;
+	public static Action<string> Print = System.Console.Out.WriteLine;
 
-	static GameEvent.Type _phase;
 	static bool _loading, _loadedSeen;
 	public static bool introFinished { get; private set; }
 
@@ -30,6 +28,7 @@ public static class HostScene
 	public static void Setup(string dataPath, float step = 1f / 30f, string resourcesPath = null)
 	{
 		Engine.Reset();
+		NewProcess();
 		Engine.FixedStep = step;
 		Engine.AppVersion = "1.2.55";
 		Engine.Setup(dataPath, resourcesPath ?? Path.Combine(AppContext.BaseDirectory, "Resources"));
@@ -37,6 +36,21 @@ public static class HostScene
 		Engine.PrefabProvider = Placeholders.Make;
 		Engine.SceneLoader = LoadScene;
 		Print("data: " + Application.persistentDataPath);
+	}
+
+	// A start in the same process (tests) begins like a new one: no event listeners, no panel, no
+	// pooled objects or pool loads left over from the engine that was reset.
+	static void NewProcess()
+	{
+		Events.Reset();
+		Panel.OnReloadGame();
+		LazyMonoBehaviour.initPhase = GameEvent.Type.NONE;
+		foreach (System.Reflection.FieldInfo f in typeof(ObjectPool).GetFields(System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic))
+		{
+			if (f.FieldType == typeof(int)) f.SetValue(null, 0);
+			else if (f.GetValue(null) is System.Collections.IDictionary d) d.Clear();
+			else if (f.FieldType.IsClass && !typeof(Delegate).IsAssignableFrom(f.FieldType) && f.GetValue(null) != null && f.FieldType.GetMethod("Clear") != null) f.FieldType.GetMethod("Clear").Invoke(f.GetValue(null), null);
+		}
 	}
 
 	/// <summary>
@@ -56,6 +70,19 @@ public static class HostScene
 		_loadedSeen = false;
 		introFinished = false;
 		Events.Register(OnIntroFinished, GameEvent.Type.INTRO_FINISHED);
+		Events.Register(OnPhase, Phases);
+	}
+
+	static readonly GameEvent.Type[] Phases = {
+		GameEvent.Type.GAME_INIT, GameEvent.Type.STATE_LOAD, GameEvent.Type.GAME_LOAD,
+		GameEvent.Type.SERVER_CONNECTION_INIT, GameEvent.Type.GAME_POST_LOAD,
+	};
+	static readonly List<GameEvent.Type> _fired = new List<GameEvent.Type>();
+
+	// A phase handler may fire the next phase from inside its own; printed in phase order after the frame.
+	static void OnPhase(GameEvent ev)
+	{
+		_fired.Add(ev.type);
 	}
 
 	static void OnIntroFinished(GameEvent ev)
@@ -73,12 +100,9 @@ public static class HostScene
 
 	static void WatchPhases()
 	{
-		GameEvent.Type phase = LazyMonoBehaviour.initPhase;
-		if (phase != _phase)
-		{
-			_phase = phase;
-			if (phase != GameEvent.Type.NONE) Print("phase: " + phase);
-		}
+		_fired.Sort((a, b) => Array.IndexOf(Phases, a).CompareTo(Array.IndexOf(Phases, b)));
+		foreach (GameEvent.Type phase in _fired) Print("phase: " + phase);
+		_fired.Clear();
 		if (_loading && GameController.instance != null && LazyMonoBehaviour.isGameLoaded && !_loadedSeen)
 		{
 			_loadedSeen = true;
@@ -89,14 +113,15 @@ public static class HostScene
 	}
 
 	// The game waits for its terms panel before it goes on; a player taps Accept.
+	static bool _answering;
 	static void AnswerTos()
 	{
-		if (!Panel.IsShowing<TosAcceptPanel>() || !Panel.current.IsVisible()) return;
+		if (_answering || !Panel.IsShowing<TosAcceptPanel>() || !Panel.current.IsVisible()) return;
+		_answering = true;
 		Print("terms of service: tap Accept");
-		Device.Tap(Panel.current.transform.Find("Wrapper/Accept").gameObject);
+		try { Device.Tap(Panel.current.transform.Find("Wrapper/Accept").gameObject); }
+		finally { _answering = false; }
 	}
-
-	public static bool isLoaded { get { return _loadedSeen; } }
 
 	public static bool RunUntilLoaded(int maxFrames)
 	{
@@ -148,7 +173,8 @@ public static class HostScene
 		if (line.Length == 0) return;
 		if (line[0] != ':')
 		{
-			Print(Submit(line));
+			// The console shows its answer in the log itself.
+			Submit(line);
 			return;
 		}
 		string[] parts = line.Substring(1).Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
@@ -190,7 +216,7 @@ public static class HostScene
 	/// </summary>
 	public static string Submit(string line)
 	{
-		ConsoleUI console = Console();
+		ConsoleUI console = FindConsole();
 		if (console == null) return "no console";
 		int before = console.output.Length;
 		console.OnSubmit(line);
@@ -198,7 +224,7 @@ public static class HostScene
 		return console.output.Substring(before).TrimEnd();
 	}
 
-	static ConsoleUI Console()
+	static ConsoleUI FindConsole()
 	{
 		GameObject canvas = GameObject.Find("/Canvas");
 		return canvas != null ? canvas.GetComponentInChildren<ConsoleUI>(true) : null;
@@ -221,7 +247,7 @@ public static class HostScene
 	{
 		Print(string.Format("load stalled in {0} (pending pool loads: {1})", LazyMonoBehaviour.initPhase, ObjectPool.pendingLoadCount));
 		foreach (LazyMonoBehaviour b in UnityEngine.Object.FindObjectsOfType<LazyMonoBehaviour>())
-			if (b != null && b.initProgress < 100) Print(string.Format("  {0} on {1}: {2}", b.GetType().Name, PathOf(b.transform), b.initProgress));
+			if (b != null && b.initProgress < 100) Print(string.Format("  {0} on {1}: {2}%", b.GetType().Name, PathOf(b.transform), b.initProgress));
 	}
 
 	public static string PathOf(Transform t)

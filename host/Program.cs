@@ -31,6 +31,8 @@ public static class Program
 			HostScene.PrintStall();
 			return 1;
 		}
+		if (!HostScene.RunUntilIntroEnds(HostScene.MaxIntroSeconds))
+			HostScene.Print("the intro has not ended");
 
 		BlockingCollection<string> lines = new BlockingCollection<string>();
 		Thread reader = new Thread(() => {

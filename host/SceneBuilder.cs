@@ -1,0 +1,416 @@
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
+using Wenzil.Console;
+using static Make;
+
+/// <summary>
+/// Builds in code the two scenes of the game: the loading scene and the farm, with the objects
+/// the scripts look up, named as they name them and carrying the components they fetch. Art stays
+/// blank. Roots are built inactive and woken in scene order, the GameController first.
+/// </summary>
+public static class SceneBuilder
+{
+	static readonly List<GameObject> _roots = new List<GameObject>();
+
+	static GameObject R(string name, bool ui = false)
+	{
+		GameObject go = Root(name, ui);
+		_roots.Add(go);
+		return go;
+	}
+
+	static void Wake()
+	{
+		foreach (GameObject go in _roots) Serialized(go);
+		foreach (GameObject go in _roots) go.SetActive(true);
+		_roots.Clear();
+	}
+
+	public static void BuildLoadScene()
+	{
+		LoaderCanvas(R("LoaderCanvas", true));
+		Obj(R("LanguageSetter"), "", typeof(LanguageSetter));
+		Wake();
+	}
+
+	/// <summary>
+	/// The loading screen (also the prefab Prefabs/LoaderCanvas): a canvas with the Loader and
+	/// its progress bar.
+	/// </summary>
+	public static void LoaderCanvas(GameObject root)
+	{
+		Obj(root, "", typeof(Canvas));
+		Obj(root, "Loader", typeof(Loader));
+		Label(root, "Loader/ProgressBar/Text", "0");
+		Obj(root, "Loader/ProgressBar", typeof(ProgressBar));
+	}
+
+	public static void BuildFarm()
+	{
+		GameControllerObject(R("GameController"));
+		MainCamera(R("Main Camera"));
+		Obj(R("EventSystem"), "", typeof(EventSystem), typeof(InputModule));
+		Obj(R("UIController"), "", typeof(UIController), typeof(HUDItemAnimator));
+		Obj(R("SoundManager"), "", typeof(AudioSource), typeof(SoundManager));
+		DynamicResourcesObject(R("DynamicResources"));
+		Canvas(R("Canvas", true));
+		Canvas3D(R("Canvas3D", true));
+		PlayArea(R("PlayArea"));
+		Board(R("Board"));
+		Buildings(R("Buildings"));
+		Objects(R("Objects"));
+		Lake(R("Lake"));
+		City(R("City"));
+		Waypoints();
+		Wake();
+	}
+
+	static void GameControllerObject(GameObject go)
+	{
+		Obj(go, "", typeof(GameController), typeof(DutyController), typeof(Quests), typeof(TimeLimitedOffersManager),
+			typeof(DailyRewards), typeof(StoreInventory), typeof(PooController), typeof(Notifications), typeof(GameSettings),
+			typeof(TrafficController), typeof(WeatherController), typeof(Backend));
+	}
+
+	static void MainCamera(GameObject go)
+	{
+		go.tag = "MainCamera";
+		go.At(0, 30, -30).transform.rotation = Quaternion.Euler(45, 0, 0);
+		Obj(go, "", typeof(Camera), typeof(AudioListener), typeof(CameraController));
+	}
+
+	// Its inspector fields are art (sprites, materials, shaders, fonts); each gets a blank asset.
+	static void DynamicResourcesObject(GameObject go)
+	{
+		DynamicResources res = Add<DynamicResources>(go, "");
+		Serialized(go);
+		foreach (System.Reflection.FieldInfo f in typeof(DynamicResources).GetFields())
+			if (f.FieldType == typeof(Material)) f.SetValue(res, new Material(Shader.Find(f.Name)) { name = f.Name });
+			else if (f.FieldType == typeof(Shader)) f.SetValue(res, Shader.Find(f.Name));
+			else if (typeof(UnityEngine.Object).IsAssignableFrom(f.FieldType)) f.SetValue(res, Resources.Load(f.Name, f.FieldType));
+			else if (f.FieldType == typeof(DynamicResources.TMPAsset))
+				f.SetValue(res, new DynamicResources.TMPAsset { font = Resources.Load<TMPro.TMP_FontAsset>(f.Name), outlineMaterial = new Material(Shader.Find(f.Name + "Outline")) });
+	}
+
+	static void Canvas(GameObject go)
+	{
+		Obj(go, "", typeof(Canvas));
+		VehiclePanel(Obj(go, "TractorInputPanel"));
+		GameObject fishing = VehiclePanel(Obj(go, "FishingInputPanel"));
+		Button(fishing, "FishingButton");
+		Obj(fishing, "FishingRodInput/Slider", typeof(Slider), typeof(VelocitySlider));
+		Obj(fishing, "FishingRodInput/ProgressBar/Background", typeof(Image));
+		Obj(fishing, "FishingRodInput/ProgressBar", typeof(ProgressBar));
+		Obj(fishing, "FishingRodInput/CatchBar", typeof(Image), typeof(ProgressButton));
+		Obj(fishing, "CatchIndicator", typeof(ProgressBar));
+		Obj(fishing, "", typeof(Animator));
+		Obj(go, "IntroImage", typeof(Image), typeof(IntroImageFadeInOutEffect)).SetActive(false);
+		Obj(go, "Dim", typeof(Image), typeof(CanvasDim));
+		Obj(go, "Console", typeof(ConsoleUI));
+		Obj(go, "CameraGesturesLayer", typeof(Image), typeof(CameraGestures)).SetActive(false);
+	}
+
+	// The controls of a driven vehicle.
+	static GameObject VehiclePanel(GameObject go)
+	{
+		Obj(go, "Throttle", typeof(Slider), typeof(BoatThrottle));
+		Button(go, "InfoButton");
+		Button(go, "StopEngineButton");
+		Obj(go, "Wheel", typeof(Image), typeof(SteeringWheel));
+		return go;
+	}
+
+	static void Canvas3D(GameObject go)
+	{
+		Obj(go, "", typeof(Canvas));
+		Obj(go, "Dim", typeof(Image), typeof(CanvasDim));
+		Hud(Obj(go, "HUD"));
+	}
+
+	static void Hud(GameObject hud)
+	{
+		GameObject level = Obj(hud, "FarmLevelIndicator");
+		Button(level, "Button");
+		Label(level, "ProgressBar/Text", "0");
+		Obj(level, "ProgressBar/TresholdsPanel");
+		Obj(level, "ProgressBar", typeof(ProgressBar));
+		Label(level, "FarmLevel/LevelText", "0");
+		Obj(level, "CollectPoint");
+		Obj(level, "", typeof(ProgressBarIndicator), typeof(FarmLevelController));
+
+		GameObject capacity = Obj(hud, "CapacityIndicator");
+		Obj(capacity, "Image", typeof(Image));
+		Label(capacity, "Image/CapacityText");
+		Obj(capacity, "Image/Panel/Arrow", typeof(Image));
+		Obj(capacity, "Image/StorageSprite", typeof(Image));
+		Obj(capacity, "", typeof(CapacityIndicator));
+		capacity.SetActive(false);
+
+		Currency(Obj(hud, "CoinsIndicator"));
+		Currency(Obj(hud, "GemsIndicator"));
+
+		GameObject love = Obj(hud, "FarmLoveIndicator");
+		Label(love, "Text", "0");
+		Obj(love, "CollectPoint");
+		Badged(love, "BadgedButton", typeof(BadgedButton), typeof(ButtonTransitionAnimator));
+		Obj(love, "BadgedButton/ChestIcon", typeof(Image));
+		Obj(love, "Love", typeof(FarmLoveController));
+		Button(love, "ButtonAttention");
+		Obj(love, "", typeof(LoveIndicator));
+
+		GameObject competition = Obj(hud, "CompetitionIndicator");
+		Label(competition, "Text", "0");
+		Obj(competition, "CollectPoint");
+		Badged(competition, "BadgedButton");
+		Obj(competition, "BadgedButton/ChestIcon", typeof(Image));
+		Obj(competition, "", typeof(CompetitionIndicator));
+
+		Button(hud, "OfflineButton");
+		Button(hud, "SaveFailButton");
+		Button(hud, "ButtonHome", null, typeof(HomeButtonIndicator));
+		Badged(hud, "ButtonShop", null, typeof(ShopIndicator));
+		Badged(hud, "SettingsButton");
+		Badged(hud, "ButtonSocial");
+		Badged(hud, "ButtonFarmersDiary");
+
+		GameObject task = Obj(hud, "DailyTaskIndicator");
+		Obj(task, "Background/TaskStatus/Frame", typeof(Image));
+		Obj(task, "Background/TaskStatus/Checkmark", typeof(Image));
+		Label(task, "Background/TaskStatus/Text");
+		Label(task, "Background/TaskStatus/Progress/Text", "0");
+		Obj(task, "Background/TaskStatus/Progress", typeof(ProgressBar));
+		Obj(task, "", typeof(DailyTaskIndicator));
+
+		GameObject info = Obj(hud, "FarmInfoPanel");
+		Button(info, "SubPanel/InfoButton");
+		Button(info, "SubPanel/ReportButton");
+		Button(info, "SubPanel/LikeButton");
+		Label(info, "SubPanel/LikeButton/Text");
+		Label(info, "SubPanel/LikeMeter/Text", "0");
+		Obj(info, "SubPanel/LikeMeter/Particles", typeof(ParticleSystem));
+		Obj(info, "Avatar/Image", typeof(Image));
+		Label(info, "Avatar/FarmLevel/LevelText", "0");
+		Label(info, "Name");
+		for (int i = 1; i <= 3; i++) Label(info, "MedalsCount/Level" + i, "0");
+		Button(info, "Medals", typeof(CheckableButton));
+
+		Badged(hud, "PromoButtons/TimeLimitedOfferButton", typeof(TimeLimitedOfferButton), typeof(ButtonTransitionAnimator));
+		Badged(hud, "PromoButtons/IAPSaleButton", typeof(TimeLimitedOfferButton), typeof(ButtonTransitionAnimator));
+		Badged(hud, "PromoButtons/GiftButton", typeof(BadgedButton), typeof(ButtonTransitionAnimator));
+		for (int i = 0; i < 4; i++) Badged(hud, "QuestButtons/QuestButton" + i, typeof(BadgedButton), typeof(ButtonTransitionAnimator)).SetActive(false);
+		Button(hud, "DebugButtons/ButtonHideHud");
+		Obj(hud, "VIPHUD");
+
+		Obj(hud, "", typeof(CanvasGroup), typeof(HUD));
+	}
+
+	static void Currency(GameObject go)
+	{
+		Label(go, "Text", "0");
+		Obj(go, "CollectPoint");
+		Button(go, "Button");
+		Obj(go, "", typeof(CurrencyIndicator));
+	}
+
+	static void PlayArea(GameObject go)
+	{
+		Obj(go, "", typeof(Map)).Box(80, 1, 80).Layer("Ground").tag = "Ground";
+		Obj(go, "VehicleRespawnPoints/Point0").At(-38, 0, -38);
+		Obj(go, "FieldWaypoint", typeof(Waypoint)).At(-10, 0, 10);
+		Obj(go, "TruckWaypoint", typeof(Waypoint)).At(30, 0, -30);
+	}
+
+	static void Board(GameObject go)
+	{
+		GameObject parking = Obj(go, "Parking").At(20, 0, -20);
+		for (int i = 0; i < 6; i++) Slot(parking, "Slot" + i).At(20 + 2 * i, 0, -20);
+		Slot(parking, "DeliveryTruckSlot").At(34, 0, -20);
+		Obj(parking, "", typeof(FarmVisitorParking));
+
+		GameObject gate = Obj(go, "Gate").At(0, 0, -38);
+		Obj(gate, "Text", typeof(TextMesh));
+		Obj(gate, "", typeof(Gate));
+
+		GameObject stand = Obj(go, "PromoGuyStand").At(25, 0, 10);
+		Obj(stand, "PromoTent/default/Boxes");
+		Obj(stand, "Shadow");
+		Slot(stand, "Parking/Slot0");
+		Obj(stand, "Parking", typeof(Parking));
+		Obj(stand, "", typeof(PromoGuyEventController), typeof(PromoGuyStand)).Box(3, 2, 3);
+
+		Visitor(Obj(go, "PromoGuy"), typeof(PromoGuyVisitor));
+
+		Obj(go, "CameraBounds/Bounds").Box(80, 1, 80);
+		Obj(go, "CameraBoundsVisitor/Bounds").Box(80, 1, 80);
+		Obj(go, "Trees");
+	}
+
+	// A parking slot is a road: a waypoint in and a waypoint out.
+	static GameObject Slot(GameObject parent, string path)
+	{
+		GameObject go = Obj(parent, path);
+		Waypoint into = Add<Waypoint>(go, "In"), outOf = Add<Waypoint>(go, "Out");
+		into.next = new[] { outOf };
+		ParkingSlot slot = Add<ParkingSlot>(go, "");
+		Field(slot, "_incoming", into);
+		Field(slot, "_outgoing", outOf);
+		return go;
+	}
+
+	static void Visitor(GameObject go, Type type)
+	{
+		Obj(go, "VisitorModel", typeof(Animator));
+		Obj(go, "VisitorModel/Walker", typeof(VisitorWalkController));
+		Obj(go, "VisitorModel/Shadow");
+		Obj(go, "SpawnPoint");
+		Obj(go, "", typeof(Rigidbody), typeof(BoxCollider), type).Layer("MapVehicle");
+	}
+
+	// A new farm: its buildings stand unrepaired (level 0) until the player repairs them.
+	static void Buildings(GameObject go)
+	{
+		GameObject home = Building(go, "Home", typeof(Home)).At(0, 0, 0);
+		Obj(home, "RewardSpawnPoint").At(3, 0, -3);
+		Obj(home, "Marker/Ground", typeof(MeshRenderer));
+		Obj(home, "Marker", typeof(MissionMarker)).At(4, 0, -4).Box(3, 1, 3).GetComponent<BoxCollider>().isTrigger = true;
+		Obj(go, "OrdersBoard", typeof(OrdersBoard)).At(10, 0, -10).Box(3, 2, 1);
+		for (int i = 0; i < 9; i++) Obj(go, "OrdersBoard/Slots/Slot" + i);
+
+		GameObject station = Building(go, "Train Station", typeof(TrainStation)).At(-30, 0, 20);
+		Obj(station, "StartPoint").At(-38, 0, 30);
+		Obj(station, "StopPoint").At(-30, 0, 30);
+		Obj(station, "DeliveryPoint").At(-30, 0, 28);
+		GameObject train = Obj(station, "Train");
+		Obj(train, "Locomotive/TrainWheelLongObject", typeof(TrainLongWheelObject));
+		Obj(train, "Shadow");
+		Obj(train, "Wagon0", typeof(TrainWagon));
+		Obj(train, "", typeof(Rigidbody), typeof(TrainMovementController), typeof(Train));
+
+		Building(go, "Silo", typeof(Silo)).At(-10, 0, -5);
+		Building(go, "Barn", typeof(Barn)).At(-15, 0, -5);
+		Building(go, "FishingStorage", typeof(FishingStorage)).At(15, 0, 25);
+		GameObject market = Obj(go, "Market").At(15, 0, -25);
+		Obj(market, "MyRoadsideShop/Shadow");
+		Obj(market, "MyRoadsideShop", typeof(MyRoadsideShop)).Box(3, 2, 3);
+		Obj(market, "ForeignRoadsideShop/Shadow");
+		Obj(market, "ForeignRoadsideShop", typeof(ForeignRoadsideShop)).Box(3, 2, 3).SetActive(false);
+		Building(go, "Bridge", typeof(Bridge)).At(5, 0, 30);
+		Building(go, "Well", typeof(Well), typeof(BuildingProductionController)).At(-5, 0, 8);
+		Building(go, "Fisherman", typeof(Fisherman), typeof(QueuedProductionController)).At(20, 0, 30);
+		Building(go, "Boat", typeof(Boat)).At(25, 0, 35);
+		Building(go, "Tractor", typeof(Tractor)).At(-10, 0, 15);
+		Obj(go, "PostBox", typeof(AdsPoint)).At(5, 0, -15).Box(1, 1, 1);
+	}
+
+	// The building with its model in place (a child tagged Building named after its level), as the
+	// scene holds it.
+	static GameObject Building(GameObject parent, string name, Type type, Type controller = null, int level = 0)
+	{
+		GameObject go = Obj(parent, name);
+		Placeholders.Model(Obj(go, type.Name + "Level" + level), type.Name, level);
+		Obj(go, "", typeof(BuildingConstructionController));
+		if (controller != null) Obj(go, "", controller);
+		Field(Obj(go, "", type).Box(4, 3, 4).Layer("Buildings").GetComponent(type), "_initialLevel", level);
+		return go;
+	}
+
+	static void Objects(GameObject go)
+	{
+		TrainBarrier(Obj(go, "TrainBarrier").At(-25, 0, 30));
+		TrainBarrier(Obj(go, "TrainBarrier2").At(-35, 0, 30));
+		GameObject truck = Obj(go, "DeliveryTruck").At(12, 0, -12);
+		Obj(truck, "Model/default/DeliveryBoxes/Boxes");
+		Obj(truck, "Model/default/DeliveryReward/Reward");
+		Obj(truck, "Model/default/Body", typeof(MeshRenderer));
+		Obj(truck, "Shadow");
+		Obj(truck, "", typeof(Rigidbody), typeof(DeliveryTruckMovementController), typeof(DeliveryTruck)).Box(2, 2, 4).Layer("MapVehicle");
+	}
+
+	static void TrainBarrier(GameObject go)
+	{
+		Obj(go, "Barrier");
+		Obj(go, "StopWaypoint", typeof(Waypoint));
+		Obj(go, "", typeof(TrainBarrier)).Box(1, 1, 1);
+	}
+
+	static void Lake(GameObject go)
+	{
+		go.At(20, 0, 40);
+		WaterController water = Add<WaterController>(go, "");
+		Field(water, "_water", Obj(go, "Water").Box(40, 1, 20).Layer("Water"));
+		Field(water, "_waterFallback", Obj(go, "WaterFallback"));
+		Field(water, "_riverShader", Shader.Find("River"));
+		Field(water, "_riverShaderFallback", Shader.Find("RiverFallback"));
+		Field(water, "noise", new Texture2D(16, 16));
+		GameObject board = Obj(go, "EventsBoard");
+		Obj(board, "Poster");
+		Obj(board, "", typeof(FishingEventController), typeof(FishingEventsBoard)).Box(2, 2, 1);
+		// The fishing sectors of the lake, by index (the fish of each come from FishingSector).
+		for (int i = 1; i <= 6; i++)
+		{
+			GameObject sector = Building(go, "FishingSectors/Sector" + i, typeof(FishingSector), typeof(BuildingProductionController), 1).At(10 + 5 * i, 0, 45);
+			Field(sector.GetComponent<FishingSector>(), "_index", i);
+		}
+	}
+
+	static void City(GameObject go)
+	{
+		go.At(0, 0, -60);
+		Obj(go, "", typeof(Town));
+		GameObject board = Obj(go, "City/EventsBoard");
+		Obj(board, "Poster");
+		Obj(board, "", typeof(GlobalEventController), typeof(EventsBoard)).Box(2, 2, 1);
+		foreach (string key in VisitorKeys()) Visitor(Obj(go, "Visitors/Visitor" + key), typeof(QuestVisitor));
+		// The houses of the visitors, by the citizen name each registers in the Town.
+		CityHouse(go, "MajorHouse", typeof(MajorHouse), "Tutorial", "default/Flags");
+		CityHouse(go, "FarmerHouse", typeof(FarmerHouse), "Farmer", "Fields");
+		CityHouse(go, "BusinessmanHouse", typeof(CityBuilding), "Businessman");
+		CityHouse(go, "HipsterHouse", typeof(HipsterHouse), "Hipster");
+		CityHouse(go, "PetPatronHouse", typeof(PetPatronHouse), "PetPatron", "housePetPatroneA/SpawnPoints");
+		Obj(go, "Buildings/Cinema/CinemaGlow");
+		Building(go, "Buildings/Cinema", typeof(Cinema)).At(-10, 0, -70);
+		Obj(go, "Buildings/Casino/CasinoGlow");
+		Building(go, "Buildings/Casino", typeof(Casino)).At(10, 0, -70);
+	}
+
+	static void CityHouse(GameObject city, string name, Type type, string citizen, string child = null)
+	{
+		GameObject go = Obj(city, "Buildings/" + name);
+		if (child != null) Obj(go, child);
+		Field(Obj(go, "", type).Box(4, 3, 4).GetComponent(type), "_citizenName", citizen);
+	}
+
+	// One visitor a row of the sheet QuestVisitorDescriptions, as GameController.Initialize looks them up.
+	static IEnumerable<string> VisitorKeys()
+	{
+		TextAsset data = Resources.Load<TextAsset>("Data/Params");
+		if (data == null) yield break;
+		using (System.Text.Json.JsonDocument doc = System.Text.Json.JsonDocument.Parse(data.text))
+		{
+			System.Text.Json.JsonElement sheet;
+			if (!doc.RootElement.TryGetProperty("QuestVisitorDescriptions", out sheet)) yield break;
+			foreach (System.Text.Json.JsonElement row in sheet.EnumerateArray()) yield return row.GetProperty("id").GetString();
+		}
+	}
+
+	static void Waypoints()
+	{
+		// A road through the farm for the traffic: in at an entry, out at its end.
+		GameObject roads = R("Roads");
+		Waypoint entry = Add<Waypoint>(roads, "Entry"), middle = Add<Waypoint>(roads, "Middle"), exit = Add<Waypoint>(roads, "Exit");
+		entry.gameObject.At(-40, 0, -45);
+		middle.gameObject.At(0, 0, -45);
+		exit.gameObject.At(40, 0, -45);
+		entry.generalFlags = Waypoint.Flag.Entry;
+		entry.next = new[] { middle };
+		middle.next = new[] { exit };
+
+		GameObject spawn = R("SpawnPoints");
+		Obj(spawn, "CameraIntro").At(0, 0, 0);
+		Obj(R("DogWaypoint"), "", typeof(Waypoint)).At(3, 0, 3);
+		Obj(R("DogWaypoint2"), "", typeof(Waypoint)).At(-8, 0, 12);
+	}
+}
