@@ -1,5 +1,6 @@
 // Stand-in for the Unity engine (UnityEngine.Resources, TextAsset): text files from the Resources folder, registered prefabs, blank art.
 using System;
+using System.Reflection;
 using System.Collections.Generic;
 using System.IO;
 using System.Runtime.CompilerServices;
@@ -136,11 +137,27 @@ namespace UnityEngine
 			return cur;
 		}
 
+		// A type without a parameterless constructor (e.g. Material(Shader)) is built through a
+		// one-argument constructor given null, so its own fields are set up.
+		static Object FromOneArgument(Type type)
+		{
+			foreach (var ctor in type.GetConstructors(BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance))
+			{
+				var ps = ctor.GetParameters();
+				if (ps.Length != 1 || ps[0].ParameterType.IsValueType) continue;
+				try { return (Object)ctor.Invoke(new object[] { null }); }
+				catch (TargetInvocationException) { }
+			}
+			Object o = (Object)RuntimeHelpers.GetUninitializedObject(type);
+			o.InitBlank();
+			return o;
+		}
+
 		static Object Blank(Type type, string path)
 		{
 			Object o;
 			try { o = (Object)Activator.CreateInstance(type, true); }
-			catch (MissingMethodException) { o = (Object)RuntimeHelpers.GetUninitializedObject(type); o.InitBlank(); }
+			catch (MissingMethodException) { o = FromOneArgument(type); }
 			int slash = path.LastIndexOf('/');
 			o.name = path.Substring(slash + 1);
 			return o;
