@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Reflection;
 using UnityEngine;
 using UnityEngine.EventSystems;
@@ -13,6 +14,8 @@ public static class Device
 	// A finger rests this long on an object before moving it: the game's long press picks map objects up.
 	const float Hold = 1.2f;
 	const float Move = 0.5f;
+	const int Sweep = 3;
+	const float SwipeOut = 80f;
 
 	public static string Tap(string path)
 	{
@@ -46,12 +49,15 @@ public static class Device
 		if (data.pointerDrag != null) ExecuteEvents.Execute(data.pointerDrag, data, ExecuteEvents.initializePotentialDrag);
 		SetTouch(start, Vector2.zero, TouchPhase.Stationary);
 		HostScene.Wait(Hold);
-		// The finger leaves sideways, then goes up or down to the target (this game's list items
-		// come out of their list with a sideways swipe).
-		Vector2 corner = new Vector2(end.x, start.y);
+		// The finger leaves sideways to the right, then goes on to the target (this game's list items
+		// come out of their list with a swipe to the right).
+		Vector2 corner = new Vector2(Mathf.Max(end.x, start.x + SwipeOut), start.y);
 		int steps = Mathf.Max(2, Mathf.CeilToInt(Move / Engine.FixedStep));
 		for (int i = 1; i <= steps; i++)
 		{
+			// The finger aims at the target where it shows now: the camera may follow the drag.
+			end = ScreenPoint(to);
+			corner = new Vector2(Mathf.Max(end.x, start.x + SwipeOut), start.y);
 			float f = i / (float)steps;
 			Vector2 pos = f < 0.5f ? Vector2.Lerp(start, corner, f * 2f) : Vector2.Lerp(corner, end, f * 2f - 1f);
 			data.delta = pos - data.position;
@@ -65,6 +71,16 @@ public static class Device
 			}
 			if (data.dragging) ExecuteEvents.Execute(data.pointerDrag, data, ExecuteEvents.dragHandler);
 			data.eligibleForClick = false;
+			HostScene.Frame();
+		}
+		// Over the target the finger sweeps on a little before it lifts, as it does across a field.
+		for (int i = 1; i <= Sweep; i++)
+		{
+			end = ScreenPoint(to);
+			data.delta = Vector2.right;
+			data.position = end + Vector2.right * i;
+			SetTouch(data.position, data.delta, TouchPhase.Moved);
+			if (data.dragging) ExecuteEvents.Execute(data.pointerDrag, data, ExecuteEvents.dragHandler);
 			HostScene.Frame();
 		}
 		Release(data, to, end);
@@ -117,6 +133,8 @@ public static class Device
 	static void SetTouch(Vector2 pos, Vector2 delta, TouchPhase phase)
 	{
 		Input.SetMousePosition(pos);
+		// Unity drives mouse button 0 from the first touch (Input.simulateMouseWithTouches).
+		Input.SetMouseButton(0, phase != TouchPhase.Ended && phase != TouchPhase.Canceled);
 		Input.SetTouches(new Touch { fingerId = Finger, position = pos, rawPosition = pos, deltaPosition = delta, phase = phase, tapCount = 1, pressure = 1f, maximumPossiblePressure = 1f, deltaTime = Time.deltaTime });
 	}
 
@@ -158,18 +176,48 @@ public static class Device
 	/// <summary>
 	/// An active object by its path from the root ("Canvas3D/HUD/ButtonShop"), or by the end of
 	/// that path; names may hold slashes (pooled objects are named after their prefab path).
+	/// "PATH#N" is the N-th (from 1) of the objects that path names, in the order they are shown
+	/// (the rows of a list).
 	/// </summary>
 	public static GameObject Find(string path)
 	{
 		path = path.Trim('/');
+		int hash = path.LastIndexOf('#'), nth;
+		if (hash > 0 && int.TryParse(path.Substring(hash + 1), out nth)) return FindNth(path.Substring(0, hash).Trim('/'), nth);
 		GameObject best = null;
 		foreach (Transform t in Object.FindObjectsOfType<Transform>())
 		{
-			if (!t.gameObject.activeInHierarchy) continue;
+			if (!Shown(t)) continue;
 			string full = HostScene.PathOf(t);
 			if (full == path) return t.gameObject;
 			if (best == null && full.EndsWith("/" + path)) best = t.gameObject;
 		}
 		return best;
+	}
+
+	static GameObject FindNth(string path, int nth)
+	{
+		List<Transform> found = new List<Transform>();
+		foreach (Transform t in Object.FindObjectsOfType<Transform>())
+		{
+			string full = HostScene.PathOf(t);
+			if (Shown(t) && (full == path || full.EndsWith("/" + path))) found.Add(t);
+		}
+		found.Sort((a, b) => string.CompareOrdinal(Order(a), Order(b)));
+		return nth >= 1 && nth <= found.Count ? found[nth - 1].gameObject : null;
+	}
+
+	// Active, and for a UI object on a canvas (a panel waiting for its turn has none yet).
+	static bool Shown(Transform t)
+	{
+		return t.gameObject.activeInHierarchy && (!(t is RectTransform) || t.GetComponentInParent<Canvas>() != null);
+	}
+
+	// The sibling indexes from the root down, as text that sorts in hierarchy order.
+	static string Order(Transform t)
+	{
+		string order = "";
+		for (; t != null; t = t.parent) order = (t.parent != null ? t.GetSiblingIndex() : 0).ToString("D5") + "/" + order;
+		return order;
 	}
 }

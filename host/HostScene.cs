@@ -45,6 +45,13 @@ public static class HostScene
 		Events.Reset();
 		Panel.OnReloadGame();
 		LazyMonoBehaviour.initPhase = GameEvent.Type.NONE;
+		// The console's time command shifts the game clock for the whole process.
+		TimeSync.DEBUG_OFFSET = 0;
+		// The achievements, the placement limits and the queue of panels waiting to show are static as well.
+		typeof(Achievements).GetField("_instance", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).SetValue(null, null);
+		typeof(InstancesLimitManager).GetField("instance", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).SetValue(null, null);
+		((System.Collections.IDictionary)typeof(InstancesLimitManager).GetField("_dict", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).GetValue(null)).Clear();
+		((Queue<Action>)typeof(Panel).GetField("_panelsQueue", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).GetValue(null)).Clear();
 		foreach (System.Reflection.FieldInfo f in typeof(ObjectPool).GetFields(System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic))
 		{
 			if (f.FieldType == typeof(int)) f.SetValue(null, 0);
@@ -184,8 +191,9 @@ public static class HostScene
 			switch (cmd)
 			{
 				case "tap":
-					if (parts.Length != 2) { Print("usage: :tap PATH"); return; }
-					Print(Device.Tap(parts[1]));
+					// The rest of the line is the path: names may hold spaces ("Buildings/Train Station").
+					if (parts.Length < 2) { Print("usage: :tap PATH"); return; }
+					Print(Device.Tap(line.Substring(line.IndexOf(' ') + 1).Trim()));
 					return;
 				case "drag":
 					if (parts.Length != 3) { Print("usage: :drag FROM TO"); return; }
@@ -241,13 +249,22 @@ public static class HostScene
 
 	/// <summary>
 	/// The load stalls when a counted object never reports 100 (an exception in its Awake or
-	/// Initialize); this lists them.
+	/// Initialize); this lists them, and the game's panels showing. True when a panel shows.
 	/// </summary>
-	public static void PrintStall()
+	public static bool PrintStall()
 	{
 		Print(string.Format("load stalled in {0} (pending pool loads: {1})", LazyMonoBehaviour.initPhase, ObjectPool.pendingLoadCount));
+		// The game may have stopped on a panel of its own, e.g. the farm-state error panel (kept out of Panel.current).
+		bool panel = false;
+		foreach (Panel p in UnityEngine.Object.FindObjectsOfType<Panel>())
+			if (p.IsShowing())
+			{
+				panel = true;
+				Print("panel: " + p.GetType().Name + ": " + string.Join(" | ", Array.ConvertAll(p.GetComponentsInChildren<UnityEngine.UI.Text>(true), t => t.text)));
+			}
 		foreach (LazyMonoBehaviour b in UnityEngine.Object.FindObjectsOfType<LazyMonoBehaviour>())
 			if (b != null && b.initProgress < 100) Print(string.Format("  {0} on {1}: {2}%", b.GetType().Name, PathOf(b.transform), b.initProgress));
+		return panel;
 	}
 
 	public static string PathOf(Transform t)

@@ -24,9 +24,68 @@ public static class Placeholders
 		{ "Prefabs/UI/IconicItem", r => {
 			Spec(r, ":Image; Icon:Image; Arrow:Image; Text:Text; Badge:BadgedButton; Badge/Label:Text; Badge/Icon:Image; Badge/Badge:Image; Badge/Badge/Text:Text; :ListItem");
 			r.GetComponent<ListItem>().dragObject = r.transform.Find("Icon").gameObject;
+			// Its width is the width of the swipe it makes across the map (tree and animal panels):
+			// a finger's width there, less than a tree.
+			((RectTransform)r.transform).sizeDelta = new Vector2(1f, 1f);
 		} },
-		{ "Prefabs/UI/FloatingPanel", r => Spec(r, "Frame/DropTarget; PieSlice/Regular:MaskedImage; PieSlice/Small:MaskedImage; PieSlice/PageSwitch:Button; " +
-			"Panel; SidePanel; TopPanel; BottomPanel; List:PieSliceList") },
+		// The content of an animal's panel; its tabs in the order of the panel's action categories.
+		{ "Prefabs/UI/Floating/AnimalPanelContent", r => AnimalContent(r, "ActionSwitch/Feed:CheckableButton; ActionSwitch/Feed/Icon:Image; HelpButton:Button; " +
+			"StatusBar/Idle/Text:Text; StatusBar/Product/Image:Image; StatusBar/ProgressBar:ProgressBar; StatusBar/ProgressBar/Text:Text; " +
+			"StatusBar/RushButton/Button/Background/Image:Image; StatusBar/RushButton/Button/Background/Text:Text; StatusBar/RushButton/Button:Button; StatusBar/RushButton:RushButton",
+			"ActionSwitch/Feed", "ActionSwitch/Hats", "ActionSwitch/Glasses") },
+		{ "Prefabs/UI/Floating/PetPanelContent", r => AnimalContent(r, "FunStatus:CheckableButton,ProgressButton; FunStatus/Image:Image; FeedStatus:CheckableButton,ProgressButton; FeedStatus/Image:Image; " +
+			"HealthStatus:CheckableButton,ProgressButton; HealthStatus/Image:Image; EnergyStatus:CheckableButton,ProgressButton; EnergyStatus/Image:Image",
+			"ActionSwitch/Hats", "ActionSwitch/Glasses", "FunStatus", "FeedStatus", "HealthStatus", "EnergyStatus") },
+		// The diary's book shows one page a side.
+		{ "Prefabs/UI/FarmersDiary/FarmersDiaryPanel", r => {
+			Spec(r, Specs()["FarmersDiaryPanel"]);
+			Book book = r.GetComponentInChildren<Book>(true);
+			Field(book, "_rows", 1);
+			Field(book, "_columns", 1);
+		} },
+		// The frame shows the object in the panel's middle; the slice of actions lies to its left, so
+		// an action is dragged out rightwards onto the object.
+		{ "Prefabs/UI/FloatingPanel", r => {
+			Spec(r, "Frame/DropTarget; PieSlice/Regular:MaskedImage; PieSlice/Small:MaskedImage; PieSlice/PageSwitch:Button; " +
+				"Panel; SidePanel; TopPanel; BottomPanel; List:PieSliceList");
+			r.transform.Find("PieSlice").localPosition = r.transform.Find("List").localPosition = new Vector3(-300f, 0f, 0f);
+		} },
+		// Its views find the panel in their Awake, so it carries its component; a product row of the
+		// order's info and a view of each of the board's nine slots.
+		{ "Prefabs/UI/OrdersBoard/OrdersBoardPanel", r => {
+			Spec(r, Specs()["OrdersBoardPanel"]);
+			Spec(Obj(r, "Wrapper/Info/OrderInfoPanel"), Specs()["OrderInfoPanel"]);
+			Spec(Obj(r, "Wrapper/Info/NoOrderInfoPanel"), Specs()["NoOrderInfoPanel"]);
+			for (int i = 0; i < OrdersGenerator.TRUCK_ORDER_ITEMS_MAX; i++) Spec(Obj(r, "Wrapper/Info/OrderInfoPanel/Products/Product" + i), Specs()["OrderProduct"]);
+			for (int i = 0; i < 9; i++) Spec(Obj(r, "Wrapper/OrdersPanel/Order" + i), Specs()["OrderView"]);
+		} },
+		// Its tabs follow Shop.MAIN_CATEGORIES and, on the category panel, Shop.DECORATION_CATEGORIES;
+		// the list is a scroll view that can be locked while an item is dragged out onto the map.
+		{ "Prefabs/UI/ShopPanel", r => {
+			Spec(r, ":TabGroup; Panel/CategoryPanel:TabGroup; Panel/ListView:DragObjectList; Panel/ListView/Viewport/Content:RecyclerLayout; CloseButton:Button");
+			foreach (string tab in new[] { "Tabs/Buildings", "InactiveTabs/Animals", "InactiveTabs/Decorations" }) Badged(r, tab);
+			foreach (string tab in new[] { "Tabs/Plants", "InactiveTabs/PathsFences", "InactiveTabs/Miscellaneous", "InactiveTabs/PetHouses" }) Badged(Obj(r, "Panel/CategoryPanel"), tab);
+			// The list runs down the whole panel, so every row of a category is on screen.
+			foreach (string part in new[] { "Panel", "Panel/ListView", "Panel/ListView/Viewport" })
+			{
+				RectTransform rt = (RectTransform)r.transform.Find(part);
+				rt.anchorMin = Vector2.zero;
+				rt.anchorMax = Vector2.one;
+				rt.sizeDelta = Vector2.zero;
+			}
+		} },
+		// A row of the shop: the item's picture is what the player drags out onto the map.
+		{ "Prefabs/UI/ShopItem", r => {
+			Spec(r, ":Image,Button,ListItem; Avatar/Image:Image,Shadow,ButtonTransitionAnimator; Description/Name:Text; Description/Description:Text; " +
+				"Description/Price:Text; Description/PriceIcon:Image; Description/Stored:Text; Description/StoredIcon:Image; Description/Used:Text; " +
+				"Description/UnlockLabel:Text; UnlockBadge:Image; Status/Padlock:Image; Status/Arrow:Image");
+			r.GetComponent<ListItem>().dragObject = r.transform.Find("Avatar").gameObject;
+		} },
+		// The train's panel with a view a wagon.
+		{ "Prefabs/UI/TrainStation/TrainStationPanel", r => {
+			Spec(r, Specs()["TrainStationPanel"]);
+			for (int i = 0; i < 6; i++) Spec(Obj(r, "Wrapper/OrdersPanel/Wagon" + i), Specs()["TrainWagonView"]);
+		} },
 	};
 
 	// Prefabs by the type the last part of their path names: "path:Component,Component; path; ..." (an
@@ -50,13 +109,17 @@ public static class Placeholders
 	static readonly Dictionary<string, Action<GameObject>> _models = new Dictionary<string, Action<GameObject>>
 	{
 		{ "Silo", m => Spec(m, "Model/Indicator/Green; Model/Indicator/Yellow") },
-		{ "Barn", m => Spec(m, "Model/WingLeft/Wing; Model/WingRight/Wing") },
+		{ "Barn", m => Spec(m, ":Animator; Model/WingLeft/Wing; Model/WingRight/Wing") },
 		{ "FishingStorage", m => Spec(m, "Model/LidWrapper") },
-		{ "Well", m => Spec(m, "Model/Well/WellWater; Model/WaterSplash/Particles:ParticleSystem") },
+		{ "Well", m => Spec(m, "Model:Animator; Model/Well/WellWater; Model/WaterSplash/Particles:ParticleSystem") },
 		{ "Fisherman", m => Spec(m, "SpawnPoint/Product") },
+		// A flat field: its two grounds, the anchor of the growing crop, a body the swipe tools hit.
+		{ "Field", m => { Spec(m, "GroundPlowed; GroundUnplowed; Crop"); m.transform.Find("Body").gameObject.Box(3, 0.5f, 3).Layer("Crops"); } },
 		{ "Tractor", m => Spec(m, "Harvester; :Rigidbody,TractorController") },
 		{ "Boat", m => {
-			Spec(m, "Model:Animator,AnimatorEventListener; RodAnchor; BaitAnchor; :Rigidbody,Buoyancy,FishingController,FishingBoat");
+			Spec(m, "Model:Animator,AnimatorEventListener; RodAnchor; BaitAnchor; FishCatch:Animator; FishCatch/Wrapper; Engine; Particles:ParticleSystem; :Rigidbody,Buoyancy,FishingController,FishingBoat");
+			Field(m.GetComponent<FishingBoat>(), "_fishCatchAnimator", m.transform.Find("FishCatch").GetComponent<Animator>());
+			Field(m.GetComponent<FishingBoat>(), "_engine", m.transform.Find("Engine"));
 			Field(m.GetComponent<FishingBoat>(), "_rodAnchor", m.transform.Find("RodAnchor"));
 			Field(m.GetComponent<FishingBoat>(), "_baitAnchor", m.transform.Find("BaitAnchor"));
 		} },
@@ -72,6 +135,7 @@ public static class Placeholders
 		string spec;
 		Match model = BuildingModel.Match(path);
 		if (_paths.TryGetValue(path, out build)) build(root);
+		else if (model.Success && model.Groups[2].Value == "Stage") Stage(root, model.Groups[1].Value);
 		else if (model.Success) Model(root, model.Groups[1].Value, model.Groups[2].Value == "Level" ? int.Parse(model.Groups[3].Value) : -1);
 		else if (ui)
 		{
@@ -84,19 +148,36 @@ public static class Placeholders
 		}
 		else if (Particles.IsMatch(path)) Spec(root, ":ParticleSystem; Particles:ParticleSystem");
 		else if (path.StartsWith("Prefabs/Animals/Toys/")) Spec(root, "Body:MeshRenderer; :Rigidbody,BoxCollider");
+		else if (path.StartsWith("Prefabs/Products/")) Product(root, name);
 		else if (type != null && typeof(Animal).IsAssignableFrom(type) && !type.IsAbstract) Animal(root, type);
 		else if (type != null && typeof(FishingRod).IsAssignableFrom(type)) Rod(root);
+		else if ((type != null && typeof(Fish).IsAssignableFrom(type)) || name == "GenericFish") FishModel(root);
+		else if (type != null && typeof(Obstacle).IsAssignableFrom(type) && !type.IsAbstract) Obstacle(root, type);
 		else if (_types.TryGetValue(name, out build)) build(root);
 		else if (type != null && typeof(Building).IsAssignableFrom(type)) NewBuilding(root, type);
 		else if (Specs().TryGetValue(name, out spec)) Spec(root, spec);
 		if (!ui && type != null && typeof(Component).IsAssignableFrom(type) && !type.IsAbstract) Obj(root, "", type);
 		if (ui) Obj(root, "", typeof(CanvasGroup), typeof(Animator));
+		// A panel covers the canvas it is shown on.
+		if (type != null && typeof(Panel).IsAssignableFrom(type) && !type.IsAbstract)
+		{
+			RectTransform rt = (RectTransform)root.transform;
+			rt.anchorMin = Vector2.zero;
+			rt.anchorMax = Vector2.one;
+			rt.sizeDelta = Vector2.zero;
+		}
 		// An input field shows its text and a placeholder in two child texts.
 		foreach (InputField input in root.GetComponentsInChildren<InputField>(true))
 		{
 			input.textComponent = Add<Text>(input.gameObject, "Text");
 			input.placeholder = Add<Text>(input.gameObject, "Placeholder");
 		}
+		// A scroll view moves the content inside its viewport.
+		foreach (ScrollRect scroll in root.GetComponentsInChildren<ScrollRect>(true))
+			if (scroll.content == null) scroll.content = Obj(scroll.gameObject, "Viewport/Content").transform as RectTransform;
+		// A speaking visitor's text goes with the image of the visitor beside it.
+		foreach (TextSpeechAnimator speech in root.GetComponentsInChildren<TextSpeechAnimator>(true))
+			if (speech.image == null && speech.transform.Find("Image") != null) speech.image = speech.transform.Find("Image").GetComponent<Image>();
 		Serialized(root);
 		Engine.RegisterPrefab(path, root);
 		root.SetActive(true);
@@ -170,6 +251,32 @@ public static class Placeholders
 		Obj(root, "Body", typeof(MeshRenderer)).Box(4, 3, 4);
 		Action<GameObject> build;
 		if (_models.TryGetValue(type, out build)) build(root);
+		// A queued production building animates its product out of the model's product node.
+		Type building = GameType(type);
+		if (level > 0 && building != null && typeof(QueuedProductionBuilding).IsAssignableFrom(building) && root.GetComponentInChildren<Animator>() == null)
+			Spec(root, "Model:Animator; Model/Product");
+	}
+
+	// A growth stage: a field's crop is a mesh; a fruit tree's is a tree whose grown stage holds
+	// the three places its fruits hang in.
+	static void Stage(GameObject root, string type)
+	{
+		if (!typeof(FruitTree).IsAssignableFrom(GameType(type)))
+		{
+			Spec(root, "Body:MeshRenderer");
+			return;
+		}
+		Spec(root, "Model:Animator; Model/Body:MeshRenderer; Leaves:ParticleSystem; Shadow; :Tree");
+		for (int i = 0; i < 3; i++) Obj(root, "Model/SpawnPoints/Point" + i).transform.localPosition = new Vector3(0.4f * (i - 1), 1.2f, -0.3f);
+	}
+
+	// A product on the map: its model, and a body that falls and is hit; a fruit hangs where the
+	// harvest swipe looks for crops.
+	static void Product(GameObject root, string type)
+	{
+		Spec(root, "Model:Animator; Model/Body:MeshRenderer; :Rigidbody");
+		root.Box(0.4f, 0.4f, 0.4f);
+		if (typeof(Fruit).IsAssignableFrom(GameType(type))) root.Layer("Crops");
 	}
 
 	// A building placed from the shop: its construction and, for a production building, its
@@ -184,6 +291,16 @@ public static class Placeholders
 		root.Box(4, 3, 4).Layer("Buildings");
 	}
 
+	// An obstacle (Prefabs/Scene/<Type>, also laid out on the farm by the scene): a body on the
+	// Obstacles layer, the model its clearing hides, and for a tree what sways and drops leaves.
+	public static GameObject Obstacle(GameObject root, Type type)
+	{
+		if (typeof(TreeObstacle).IsAssignableFrom(type)) Spec(root.Box(2, 4, 2), "Model:Animator,MeshRenderer; Leaves:ParticleSystem; Shadow; :Tree");
+		else if (typeof(AreaForSale).IsAssignableFrom(type)) root.Box(8, 1, 8);
+		else Spec(root.Box(2, 1, 2), "Model:MeshRenderer; Shadow");
+		return Obj(root.Layer("Obstacles"), "", type);
+	}
+
 	// A fishing rod: its rope from the tip down to the bait.
 	static void Rod(GameObject root)
 	{
@@ -191,7 +308,20 @@ public static class Placeholders
 		rope.whatTheRopeIsConnectedTo = Obj(root, "Tip").transform;
 		rope.whatIsHangingFromTheRope = Obj(root, "Bait").transform;
 		rope.lineRenderer = rope.GetComponent<LineRenderer>();
-		Obj(root, "", typeof(FishingRodComponent));
+		Field(Obj(root, "", typeof(FishingRodComponent)).GetComponent<FishingRodComponent>(), "_bait", rope.whatIsHangingFromTheRope);
+	}
+
+	// A fish in the water: its model's material is what its panic swimming changes.
+	static void FishModel(GameObject root)
+	{
+		Obj(root, "Model", typeof(MeshRenderer)).GetComponent<MeshRenderer>().sharedMaterial = new Material(Shader.Find("Fish"));
+		Obj(root, "", typeof(Rigidbody), typeof(FishMovementController));
+	}
+
+	static void AnimalContent(GameObject root, string spec, params string[] tabs)
+	{
+		Spec(root, "Name:InputField; Hearts:ToggleBar; ActionSwitch/Hats:CheckableButton; ActionSwitch/Hats/Icon:Image; ActionSwitch/Glasses:CheckableButton; ActionSwitch/Glasses/Icon:Image; " + spec);
+		Field(Add<CheckableButtonGroup>(root, ""), "_group", new List<CheckableButton>(Array.ConvertAll(tabs, t => root.transform.Find(t).GetComponent<CheckableButton>())));
 	}
 
 	static void NpcVehicle(GameObject root)
@@ -207,6 +337,8 @@ public static class Placeholders
 		root.tag = "Animal";
 		root.layer = LayerMask.NameToLayer("Animals");
 		Spec(root, "Model:Animator; Model/Body:SkinnedMeshRenderer; Model/Glasses:Animator; Model/Hat:Animator; Shadow; SleepingParticles:ParticleSystem; SelfiePoint");
+		// The body is a metre high and wide: the animal's size comes from it.
+		root.transform.Find("Model/Body").GetComponent<SkinnedMeshRenderer>().sharedMesh = new Mesh { bounds = new Bounds(new Vector3(0f, 0.5f, 0f), Vector3.one) };
 		Type movement = typeof(Pet).IsAssignableFrom(type) ? typeof(PetMovementController) : GameType(type.Name + "MovementController") ?? typeof(AnimalMovementController);
 		Obj(root, "", typeof(Rigidbody), movement).Box(1, 1, 1);
 		Type controller = GameType(type.Name + "Controller");
@@ -215,5 +347,13 @@ public static class Placeholders
 		string spec;
 		if (Specs().TryGetValue(type.Name, out spec)) Spec(root, spec);
 		Obj(root, "", type);
+		// Where worn hats and glasses go, and a pet's mouth for its crumbs.
+		Component animal = root.GetComponent(type);
+		if (animal is FarmAnimal)
+		{
+			Field(animal, "glassesLocation", root.transform.Find("Model/Glasses"));
+			Field(animal, "hatLocation", root.transform.Find("Model/Hat"));
+		}
+		if (animal is Pet) Field(animal, "mouth", Obj(root, "Model/Mouth").transform);
 	}
 }

@@ -28,10 +28,10 @@ public static class Program
 		HostScene.Build();
 		if (!HostScene.RunUntilLoaded(HostScene.MaxLoadFrames))
 		{
-			HostScene.PrintStall();
-			return 1;
+			// A load the game stops on a panel of its own (the farm-state error panel) waits for the player.
+			if (!HostScene.PrintStall()) return 1;
 		}
-		if (!HostScene.RunUntilIntroEnds(HostScene.MaxIntroSeconds))
+		else if (!HostScene.RunUntilIntroEnds(HostScene.MaxIntroSeconds))
 			HostScene.Print("the intro has not ended");
 
 		BlockingCollection<string> lines = new BlockingCollection<string>();

@@ -64,7 +64,9 @@ public static class SceneBuilder
 		Objects(R("Objects"));
 		Lake(R("Lake"));
 		City(R("City"));
+		Obstacles(R("Obstacles"));
 		Waypoints();
+		OrderRoads();
 		Wake();
 	}
 
@@ -80,6 +82,8 @@ public static class SceneBuilder
 		go.tag = "MainCamera";
 		go.At(0, 30, -30).transform.rotation = Quaternion.Euler(45, 0, 0);
 		Obj(go, "", typeof(Camera), typeof(AudioListener), typeof(CameraController));
+		// The frame counter the console's fps command toggles; off until then.
+		Obj(go, "", typeof(FPSCounter)).GetComponent<FPSCounter>().enabled = false;
 	}
 
 	// Its inspector fields are art (sprites, materials, shaders, fonts); each gets a blank asset.
@@ -98,11 +102,17 @@ public static class SceneBuilder
 	static void Canvas(GameObject go)
 	{
 		Obj(go, "", typeof(Canvas));
+		// A screen-space canvas covers the screen.
+		RectTransform rt = (RectTransform)go.transform;
+		rt.sizeDelta = new Vector2(Screen.width, Screen.height);
+		rt.position = new Vector3(Screen.width / 2f, Screen.height / 2f, 0f);
 		VehiclePanel(Obj(go, "TractorInputPanel"));
 		GameObject fishing = VehiclePanel(Obj(go, "FishingInputPanel"));
 		Button(fishing, "FishingButton");
 		Obj(fishing, "FishingRodInput/Slider", typeof(Slider), typeof(VelocitySlider));
 		Obj(fishing, "FishingRodInput/ProgressBar/Background", typeof(Image));
+		// The band of the rod's catchability inside the resistance bar.
+		Obj(fishing, "FishingRodInput/ProgressBar/Background/Band", typeof(Image));
 		Obj(fishing, "FishingRodInput/ProgressBar", typeof(ProgressBar));
 		Obj(fishing, "FishingRodInput/CatchBar", typeof(Image), typeof(ProgressButton));
 		Obj(fishing, "CatchIndicator", typeof(ProgressBar));
@@ -139,7 +149,7 @@ public static class SceneBuilder
 		Obj(level, "ProgressBar", typeof(ProgressBar));
 		Label(level, "FarmLevel/LevelText", "0");
 		Obj(level, "CollectPoint");
-		Obj(level, "", typeof(ProgressBarIndicator), typeof(FarmLevelController));
+		Obj(level, "", typeof(FarmLevelIndicator), typeof(FarmLevelController));
 
 		GameObject capacity = Obj(hud, "CapacityIndicator");
 		Obj(capacity, "Image", typeof(Image));
@@ -158,7 +168,9 @@ public static class SceneBuilder
 		Badged(love, "BadgedButton", typeof(BadgedButton), typeof(ButtonTransitionAnimator));
 		Obj(love, "BadgedButton/ChestIcon", typeof(Image));
 		Obj(love, "Love", typeof(FarmLoveController));
-		Button(love, "ButtonAttention");
+		// A pet that wants attention shows its picture here.
+		Button(love, "ButtonAttention", null, typeof(ButtonTransitionAnimator));
+		Obj(love, "ButtonAttention/Image", typeof(Image));
 		Obj(love, "", typeof(LoveIndicator));
 
 		GameObject competition = Obj(hud, "CompetitionIndicator");
@@ -200,6 +212,9 @@ public static class SceneBuilder
 		Badged(hud, "PromoButtons/TimeLimitedOfferButton", typeof(TimeLimitedOfferButton), typeof(ButtonTransitionAnimator));
 		Badged(hud, "PromoButtons/IAPSaleButton", typeof(TimeLimitedOfferButton), typeof(ButtonTransitionAnimator));
 		Badged(hud, "PromoButtons/GiftButton", typeof(BadgedButton), typeof(ButtonTransitionAnimator));
+		// An offer button shows the chest of its offer.
+		Obj(hud, "PromoButtons/TimeLimitedOfferButton/TreasureChestImage", typeof(Image), typeof(Animator), typeof(TreasureChestImage));
+		Obj(hud, "PromoButtons/IAPSaleButton/TreasureChestImage", typeof(Image), typeof(Animator), typeof(TreasureChestImage));
 		for (int i = 0; i < 4; i++) Badged(hud, "QuestButtons/QuestButton" + i, typeof(BadgedButton), typeof(ButtonTransitionAnimator)).SetActive(false);
 		Button(hud, "DebugButtons/ButtonHideHud");
 		Obj(hud, "VIPHUD");
@@ -242,6 +257,7 @@ public static class SceneBuilder
 		Obj(stand, "", typeof(PromoGuyEventController), typeof(PromoGuyStand)).Box(3, 2, 3);
 
 		Visitor(Obj(go, "PromoGuy"), typeof(PromoGuyVisitor));
+		HomeRoad(go, "PromoGuy");
 
 		Obj(go, "CameraBounds/Bounds").Box(80, 1, 80);
 		Obj(go, "CameraBoundsVisitor/Bounds").Box(80, 1, 80);
@@ -258,6 +274,18 @@ public static class SceneBuilder
 		Field(slot, "_incoming", into);
 		Field(slot, "_outgoing", outOf);
 		return go;
+	}
+
+	// The road a visitor drives home on, named by its category (Map.GetRoad): a waypoint in and a waypoint out.
+	static void HomeRoad(GameObject parent, string category)
+	{
+		GameObject go = Obj(parent, "Roads/" + category);
+		Waypoint into = Add<Waypoint>(go, "In"), outOf = Add<Waypoint>(go, "Out");
+		into.next = new[] { outOf };
+		outOf.next = new Waypoint[0];
+		Road road = Add<Road>(go, "");
+		Field(road, "_incoming", into);
+		Field(road, "_outgoing", outOf);
 	}
 
 	static void Visitor(GameObject go, Type type)
@@ -284,9 +312,16 @@ public static class SceneBuilder
 		Obj(station, "StopPoint").At(-30, 0, 30);
 		Obj(station, "DeliveryPoint").At(-30, 0, 28);
 		GameObject train = Obj(station, "Train");
-		Obj(train, "Locomotive/TrainWheelLongObject", typeof(TrainLongWheelObject));
+		// The long wheel follows a point of the locomotive while the engine runs; the smoke is its particles.
+		Field(Add<TrainLongWheelObject>(train, "Locomotive/TrainWheelLongObject"), "_posReferenceObj", Obj(train, "Locomotive/WheelReference").transform);
+		Obj(train, "Locomotive/Smoke", typeof(ParticleSystem));
 		Obj(train, "Shadow");
-		Obj(train, "Wagon0", typeof(TrainWagon));
+		// A wagon an order of the train (Train.NUMBER_OF_WAGONS).
+		for (int i = 0; i < 6; i++)
+		{
+			Obj(train, "Wagon" + i + "/Shadow");
+			Obj(train, "Wagon" + i, typeof(TrainWagon)).transform.localPosition = new Vector3(-3 * (i + 1), 0, 0);
+		}
 		Obj(train, "", typeof(Rigidbody), typeof(TrainMovementController), typeof(Train));
 
 		Building(go, "Silo", typeof(Silo)).At(-10, 0, -5);
@@ -296,11 +331,13 @@ public static class SceneBuilder
 		Obj(market, "MyRoadsideShop/Shadow");
 		Obj(market, "MyRoadsideShop", typeof(MyRoadsideShop)).Box(3, 2, 3);
 		Obj(market, "ForeignRoadsideShop/Shadow");
-		Obj(market, "ForeignRoadsideShop", typeof(ForeignRoadsideShop)).Box(3, 2, 3).SetActive(false);
+		// Active as the scene holds it: the GameController finds it at its start, and it hides itself on GAME_INIT.
+		Obj(market, "ForeignRoadsideShop", typeof(ForeignRoadsideShop)).Box(3, 2, 3);
 		Building(go, "Bridge", typeof(Bridge)).At(5, 0, 30);
 		Building(go, "Well", typeof(Well), typeof(BuildingProductionController)).At(-5, 0, 8);
 		Building(go, "Fisherman", typeof(Fisherman), typeof(QueuedProductionController)).At(20, 0, 30);
-		Building(go, "Boat", typeof(Boat)).At(25, 0, 35);
+		// Moored on the lake, over its third fishing sector, where a cast lands.
+		Building(go, "Boat", typeof(Boat)).At(25, 0, 45);
 		Building(go, "Tractor", typeof(Tractor)).At(-10, 0, 15);
 		Obj(go, "PostBox", typeof(AdsPoint)).At(5, 0, -15).Box(1, 1, 1);
 	}
@@ -327,6 +364,16 @@ public static class SceneBuilder
 		Obj(truck, "Model/default/Body", typeof(MeshRenderer));
 		Obj(truck, "Shadow");
 		Obj(truck, "", typeof(Rigidbody), typeof(DeliveryTruckMovementController), typeof(DeliveryTruck)).Box(2, 2, 4).Layer("MapVehicle");
+	}
+
+	// What a new farm's land holds to be cleared: a tree, a stump and rocks for the farm tools, and
+	// a plot for sale bought with land deeds.
+	static void Obstacles(GameObject go)
+	{
+		Placeholders.Obstacle(Obj(go, "Tree").At(-20, 0, -30), typeof(TreeSmallObstacle));
+		Placeholders.Obstacle(Obj(go, "Stump").At(-25, 0, -30), typeof(TrunkSmallObstacle));
+		Placeholders.Obstacle(Obj(go, "Rocks").At(-15, 0, -30), typeof(StonesSmallObstacle));
+		Placeholders.Obstacle(Obj(go, "AreaForSale").At(-30, 0, 5), typeof(AreaForSale));
 	}
 
 	static void TrainBarrier(GameObject go)
@@ -363,7 +410,12 @@ public static class SceneBuilder
 		GameObject board = Obj(go, "City/EventsBoard");
 		Obj(board, "Poster");
 		Obj(board, "", typeof(GlobalEventController), typeof(EventsBoard)).Box(2, 2, 1);
-		foreach (string key in VisitorKeys()) Visitor(Obj(go, "Visitors/Visitor" + key), typeof(QuestVisitor));
+		foreach (string key in VisitorKeys())
+		{
+			// The pet patron's quests let the player choose a pet.
+			Visitor(Obj(go, "Visitors/Visitor" + key), key == "PetPatron" ? typeof(PetPatronVisitor) : typeof(QuestVisitor));
+			HomeRoad(go, key);
+		}
 		// The houses of the visitors, by the citizen name each registers in the Town.
 		CityHouse(go, "MajorHouse", typeof(MajorHouse), "Tutorial", "default/Flags");
 		CityHouse(go, "FarmerHouse", typeof(FarmerHouse), "Farmer", "Fields");
@@ -396,6 +448,76 @@ public static class SceneBuilder
 		}
 	}
 
+	static GameObject Built(string path)
+	{
+		string root = path.Split('/')[0];
+		GameObject go = _roots.Find(r => r.name == root);
+		return root == path ? go : go.transform.Find(path.Substring(root.Length + 1)).gameObject;
+	}
+
+	// The roads of the board's orders. A truck leaves its parking slot to a junction, ends its way at
+	// the order's road, comes back from it and parks; a tractor order's road holds the marker the
+	// tractor stops in, like the silo, the barn and the home. The tractor's field path (the intro and
+	// the console's dt drive it) passes these markers in the order a tractor order needs them.
+	static void OrderRoads()
+	{
+		GameObject roads = R("OrderRoads");
+		Transform slot = Built("Board/Parking/DeliveryTruckSlot").transform;
+		Waypoint slotIn = slot.Find("In").GetComponent<Waypoint>(), slotOut = slot.Find("Out").GetComponent<Waypoint>();
+		slotIn.destinationFlags = Waypoint.Destination.FarmDeliveryTruck;
+		Waypoint junction = Add<Waypoint>(roads, "Junction"), back = Add<Waypoint>(roads, "Return");
+		junction.gameObject.At(45, 0, -20);
+		back.gameObject.At(45, 0, -22);
+		back.destinationFlags = Waypoint.Destination.FarmDeliveryTruck;
+		back.next = new[] { slotIn };
+		slotOut.next = new[] { junction };
+		Waypoint.Destination[] destinations = {
+			Waypoint.Destination.OrdersSchool, Waypoint.Destination.OrdersGroceriesShop, Waypoint.Destination.OrdersFactory,
+			Waypoint.Destination.OrdersRestaurant, Waypoint.Destination.OrdersHotel, Waypoint.Destination.OrdersCandyShop,
+		};
+		List<Waypoint> ends = new List<Waypoint>();
+		for (int i = 0; i < destinations.Length; i++)
+		{
+			GameObject road = Obj(roads, destinations[i].ToString().Substring("Orders".Length)).At(60, 0, 5 - 10 * i);
+			Waypoint into = Add<Waypoint>(road, "In"), outOf = Add<Waypoint>(road, "Out");
+			into.destinationFlags = destinations[i];
+			outOf.next = new[] { back };
+			junction.destinationFlags |= destinations[i];
+			ends.Add(into);
+			OrderRoad(road, into, outOf, true);
+		}
+		junction.next = ends.ToArray();
+
+		Vector3[] path = { new Vector3(-15, 0, -10), new Vector3(-10, 0, -10), new Vector3(-30, 0, -15), new Vector3(-30, 0, -25), new Vector3(4, 0, -4), new Vector3(-5, 0, 12) };
+		Marker(Built("Buildings/Barn"), path[0]);
+		Marker(Built("Buildings/Silo"), path[1]);
+		Marker(OrderRoad(Obj(roads, "Mill"), null, null, false), path[2]);
+		Marker(OrderRoad(Obj(roads, "Bakery"), null, null, false), path[3]);
+		Waypoint field = Built("PlayArea/FieldWaypoint").GetComponent<Waypoint>();
+		for (int i = 0; i < path.Length; i++)
+		{
+			Waypoint w = Add<Waypoint>(Built("PlayArea"), "FieldPath/Point" + i);
+			w.gameObject.At(path[i].x, path[i].y, path[i].z);
+			field.next = new[] { w };
+			field = w;
+		}
+	}
+
+	static GameObject OrderRoad(GameObject go, Waypoint into, Waypoint outOf, bool truck)
+	{
+		Road road = Add<Road>(go, "");
+		Field(road, "_incoming", into);
+		Field(road, "_outgoing", outOf);
+		Field(road, truck ? "_isTruckOrderRoad" : "_isTractorOrderRoad", true);
+		return go;
+	}
+
+	static void Marker(GameObject parent, Vector3 at)
+	{
+		Obj(parent, "Marker/Ground", typeof(MeshRenderer));
+		Obj(parent, "Marker", typeof(MissionMarker)).At(at.x, at.y, at.z).Box(3, 1, 3).GetComponent<BoxCollider>().isTrigger = true;
+	}
+
 	static void Waypoints()
 	{
 		// A road through the farm for the traffic: in at an entry, out at its end.
@@ -407,6 +529,10 @@ public static class SceneBuilder
 		entry.generalFlags = Waypoint.Flag.Entry;
 		entry.next = new[] { middle };
 		middle.next = new[] { exit };
+
+		// The camera shots of the console's cm command: a spot to look at, then one to move to.
+		GameObject spots = R("CameraSpots");
+		for (int i = 1; i <= 7; i++) Obj(spots, "Spot" + i).At(-30 + 10 * (i - 1), 0, (i % 2 == 0 ? 20 : -20));
 
 		GameObject spawn = R("SpawnPoints");
 		Obj(spawn, "CameraIntro").At(0, 0, 0);

@@ -32,8 +32,10 @@ public class FishCaughtPanel : WorldSpacePanel
         _infoText.text = string.Format("{0}\n{1}", Utils.GetLocalized("Fish." + fish.GetType().Name),
             Utils.GetLocalizedWeightDisplay(fish.mass));
 
-        _reward = GameController.boat.fishingBoat.fishingController.reward;
-        _experienceText.text = _reward.Count<Experience>().ToString();
+        // A fish from the console comes with no catch of the boat, so no reward.
+        FishingBoat boat = GameController.boat.fishingBoat;
+        _reward = boat != null && boat.fishingController.reward != null && boat.fishingController.reward.active ? boat.fishingController.reward : null;
+        _experienceText.text = _reward != null ? _reward.Count<Experience>().ToString() : "0";
         LockAppearance();
     }
 
@@ -45,6 +47,8 @@ public class FishCaughtPanel : WorldSpacePanel
         {
             _reward.active = false;
             _reward.Collect(_claimButton.transform.position);
+            // The boat takes its rod back and shows its controls again.
+            GameController.boat.fishingBoat.fishingController.ClaimFish();
         }
         _reward = null;
     }

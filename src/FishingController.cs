@@ -362,6 +362,11 @@ public class FishingController : LazyMonoBehaviour
         _state = State.Idle;
     }
 
+    public void ClaimFish()
+    {
+        onFishClaimed(_fish);
+    }
+
     public void Cancel()
     {
         Reset();

@@ -208,7 +208,7 @@ public class GameSerializer : LazyMonoBehaviour, BackendObserver
 
 	public static void RegisterController(string key, SerializableObject obj, bool isTransient = false)
 	{
-		int hashCode = key.GetHashCode();
+		int hashCode = Utils.StableHash(key);
 		_controllerRegistry[hashCode] = obj;
 		if (isTransient)
 			_transientRegistry[hashCode] = obj;

@@ -51,6 +51,8 @@ public abstract class ListViewPanel : Panel
 
     protected override void ApplyObject(object obj)
     {
+        // The object whose list shows (a tab may apply another one), so Recreate rebuilds that list.
+        _object = obj;
         IEnumerable list = GetList(obj);
         List<object> items = list != null ? Utils.ToList<object>(list) : new List<object>();
         if (layout != null)

@@ -4,7 +4,7 @@ using UnityEngine.UI;
 
 /// <summary>
 /// Lists the lures and nets in the fishing storage. Picking a lure casts it from the boat and
-/// picking a net throws it; either uses up one from storage and closes the panel.
+/// picking a net throws it (using one up); either closes the panel.
 /// </summary>
 public class LureSelectionPanel : Panel
 {
@@ -92,7 +92,7 @@ public class LureSelectionPanel : Panel
                 UIController.ShowToastMessage(Utils.GetLocalized("UI.CantThrowLure"));
                 return;
             }
-            one.Spend();
+            // The lure is used up only when a fish is caught (FishingBoat.OnFishCaught).
             _boat.Throw(tool as Lure);
         }
         else if (tool is FishingNetProduct)

@@ -299,6 +299,7 @@ public class Map : MonoBehaviour
 			pet.OnBeforeMapPlace();
 			o.transform.SetParent(transform, true);
 			Events.Trigger(GameEvent.Type.MAP_OBJECT_PLACED, pet);
+			Events.Trigger(GameEvent.Type.PET_CHOSEN, petType);
 		});
 	}
 

@@ -65,6 +65,42 @@ public abstract class ProducingAnimal : FarmAnimal {
 		return Utils.FormatCompact(time);
 	}
 
+	#region placing
+
+	/// <summary>
+	/// A new animal can only be dropped into a finished pen of its kind with room left.
+	/// </summary>
+	protected override bool CanDrop() {
+		return FindHome() != null;
+	}
+
+	private AnimalBuilding FindHome() {
+		foreach (Building b in GameController.buildings) {
+			AnimalBuilding home = b as AnimalBuilding;
+			if (home != null && home.constructionReady && home.CanAssign(GetType()) && Utils.ContainsXZ(home.GetBounds(), hoverPosition)) {
+				return home;
+			}
+		}
+		return null;
+	}
+
+	/// <summary>
+	/// The dropped animal joins the pen under it, on a free spot of the pen.
+	/// </summary>
+	protected override void OnDropSuccessful() {
+		AnimalBuilding home = isPlacedOnMap ? null : FindHome();
+		base.OnDropSuccessful();
+		if (home != null) {
+			home.AssignAnimal(this);
+			Vector3 spot;
+			if (home.FindFreeSpot(this, out spot)) {
+				transform.position = spot;
+			}
+		}
+	}
+
+	#endregion
+
 	#region production callbacks
 
 	public void OnProductReady() {

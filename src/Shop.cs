@@ -86,7 +86,7 @@ public class Shop : SerializableObject {
     public static ShopItem GetProduct(Type type) {
         // Items are keyed by the hash of the short type name, so two types with the same Name
         // would share one entry. This throws for unknown types.
-        return _instance._shopItems[type.Name.GetHashCode()];
+        return _instance._shopItems[Utils.StableHash(type.Name)];
     }
 
     public static ProductCount GetPrice<T>() {
@@ -95,12 +95,12 @@ public class Shop : SerializableObject {
 
     public static int GetMinLevel(Type type) {
         EnsureType(type);
-        return _instance._shopItems[type.Name.GetHashCode()].minLevel;
+        return _instance._shopItems[Utils.StableHash(type.Name)].minLevel;
     }
 
     public static ProductCount GetPrice(Type type) {
         EnsureType(type);
-        return _instance._shopItems[type.Name.GetHashCode()].price;
+        return _instance._shopItems[Utils.StableHash(type.Name)].price;
     }
 
     /// <summary>
@@ -108,7 +108,7 @@ public class Shop : SerializableObject {
     /// NullReferenceException instead of a KeyNotFoundException.
     /// </summary>
     private static void EnsureType(Type type) {
-        int code = type.Name.GetHashCode();
+        int code = Utils.StableHash(type.Name);
         if (!_instance._shopItems.ContainsKey(code)) {
             _instance._shopItems[code] = null;
         }
@@ -121,7 +121,7 @@ public class Shop : SerializableObject {
         
         foreach (Type buildingType in _instance._buildings) {
             AssignOrUpdate(
-                buildingType.Name.GetHashCode(),
+                Utils.StableHash(buildingType.Name),
                 new ShopItem(buildingType, Building.GetParameter<int>(buildingType, Params.PRICE))
                     .SetMinLevel(Building.GetParameter<int>(buildingType, Params.MIN_FARM_LEVEL))
                     .SetPriceIncreaseFactor(priceFactor));
@@ -131,7 +131,7 @@ public class Shop : SerializableObject {
     private static void InitAnimalsPrices() {
         foreach (Type animalType in _instance._animals) {
             AssignOrUpdate(
-                animalType.Name.GetHashCode(),
+                Utils.StableHash(animalType.Name),
                 new ShopItem(animalType, FarmAnimal.GetParameter<int>(animalType, Params.PRICE))
                     .SetMinLevel(FarmAnimal.GetParameter<int>(animalType, Params.MIN_FARM_LEVEL))
                     .SetPriceIncreaseFactor(FarmAnimal.GetParameter<float>(animalType, Params.PRICE_INCREASE_FACTOR)));
@@ -143,7 +143,7 @@ public class Shop : SerializableObject {
             // Decorations get no increase factor, so it stays at 0 and UpdateItemPrice never
             // changes their price.
             AssignOrUpdate(
-                decorationType.Name.GetHashCode(),
+                Utils.StableHash(decorationType.Name),
                 new ShopItem(decorationType,
                              Decoration.GetParameter<int>(decorationType, Params.PRICE),
                              Decoration.GetParameter<string>(decorationType, Params.CURRENCY))
@@ -270,7 +270,7 @@ public class Shop : SerializableObject {
         // Field prices never scale with the number owned.
         if (itemType == typeof(Field)) return;
 
-        int code = itemType.Name.GetHashCode();
+        int code = Utils.StableHash(itemType.Name);
         if (instance._shopItems.ContainsKey(code)) {
             ShopItem item = instance._shopItems[code];
             if (item.priceIncreaseFactor > 0) {
@@ -290,14 +290,14 @@ public class Shop : SerializableObject {
             int buildingsCount = GameController.instance.GetBuildingsCountForType(buildingType);
             // Prices always scale from the base price, never from the current price, so repeated
             // calls do not compound.
-            UpdateItemPrice(buildingType, buildingsCount, instance._shopItems[buildingType.Name.GetHashCode()].basePriceAmount);
+            UpdateItemPrice(buildingType, buildingsCount, instance._shopItems[Utils.StableHash(buildingType.Name)].basePriceAmount);
         }
     }
 
     private static void UpdateAnimalsPrices() {
         foreach (Type animalType in instance._animals) {
             int animalsCount = GameController.instance.GetAnimalsCountForType(animalType);
-            UpdateItemPrice(animalType, animalsCount, instance._shopItems[animalType.Name.GetHashCode()].basePriceAmount);
+            UpdateItemPrice(animalType, animalsCount, instance._shopItems[Utils.StableHash(animalType.Name)].basePriceAmount);
         }
     }
 

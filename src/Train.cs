@@ -51,7 +51,7 @@ public class Train : Vehicle, SerializableObject {
             GenerateOrders();
         }
 
-        _wagons = GetComponentsInChildren<TrainWagon>();
+        _wagons = GetComponentsInChildren<TrainWagon>(true);
         for (int i = 0; i < _wagons.Length; i++) {
             // Needs at least as many orders as child wagons; a wagon shows empty until its order's
             // reward is active.

@@ -23,7 +23,7 @@ public class SaveTypeTests : GameWorld
         {
             writer.Write(Utils.GetCurrentStateVersion());
             writer.Write(1);
-            writer.Write(typeof(OrdersBoard).Name.GetHashCode());
+            writer.Write(Utils.StableHash(typeof(OrdersBoard).Name));
             board.WriteState(writer);
             writer.Save();
         }

@@ -72,6 +72,7 @@ namespace UnityEngine
 			{
 				s_Phase = Phase.FixedUpdate;
 				CallAll("FixedUpdate");
+				Physics.StepTriggers();
 				TickCoroutines(Phase.FixedCoroutines);
 				RunPendingStarts();
 			}
@@ -124,6 +125,7 @@ namespace UnityEngine
 			s_GameObjects.Clear(); s_Behaviours.Clear(); s_PendingStart.Clear(); s_ScriptableObjects.Clear();
 			s_Coroutines.Clear(); s_Invokes.Clear(); s_Destroys.Clear(); s_Prefabs.Clear();
 			Resources.ClearCache();
+			Physics.ResetTriggers();
 			s_PendingScene = null;
 			s_Context.Clear();
 			s_Frame = 0; s_Phase = Phase.Idle;

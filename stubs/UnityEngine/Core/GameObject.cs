@@ -104,8 +104,11 @@ namespace UnityEngine
 			return list.ToArray();
 		}
 		public T GetComponentInChildren<T>() { return GetComponentInChildren<T>(false); }
+		// The object itself is always searched, active or not; its children only when active.
 		public T GetComponentInChildren<T>(bool includeInactive)
 		{
+			foreach (Component c in m_Components)
+				if (c is T x && !c.m_Destroyed) return x;
 			List<T> list = new List<T>();
 			Collect(m_Transform, includeInactive, list, true);
 			return list.Count > 0 ? list[0] : default(T);

@@ -7,7 +7,13 @@ namespace UnityEngine
 
 		public Vector2 anchorMin { get; set; } = new Vector2(0.5f, 0.5f);
 		public Vector2 anchorMax { get; set; } = new Vector2(0.5f, 0.5f);
-		public Vector2 anchoredPosition { get; set; }
+		// Moving it marks the transform changed, as in Unity (scrolled lists watch hasChanged).
+		Vector2 m_AnchoredPosition;
+		public Vector2 anchoredPosition
+		{
+			get { return m_AnchoredPosition; }
+			set { if (value != m_AnchoredPosition) { m_AnchoredPosition = value; hasChanged = true; } }
+		}
 		public Vector2 sizeDelta { get; set; } = new Vector2(100f, 100f);
 		public Vector2 pivot { get; set; } = new Vector2(0.5f, 0.5f);
 

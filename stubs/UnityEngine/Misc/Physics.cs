@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine (UnityEngine): Physics queries answered from the world bounds (AABB) of the active enabled colliders; no simulation runs.
+// Stand-in for the Unity engine (UnityEngine): Physics queries answered from the world bounds (AABB) of the active enabled colliders; trigger contacts from overlapping bounds after each FixedUpdate; no other simulation runs.
 using System;
 using System.Collections.Generic;
 
@@ -181,6 +181,60 @@ namespace UnityEngine
 			Array.Copy(found, results, n);
 			return n;
 		}
+
+		// Trigger contacts of the last physics step: a trigger and another collider, one of them on a
+		// rigidbody, whose bounds overlap.
+		static HashSet<(Collider, Collider)> s_Touching = new HashSet<(Collider, Collider)>();
+
+		internal static void ResetTriggers() { s_Touching = new HashSet<(Collider, Collider)>(); }
+
+		// Run after FixedUpdate: OnTriggerEnter, OnTriggerStay and OnTriggerExit go to the objects of both
+		// colliders and of their rigidbodies, as Unity sends them (to disabled scripts too).
+		internal static void StepTriggers()
+		{
+			List<Collider> all = new List<Collider>(), triggers = new List<Collider>();
+			foreach (Collider c in Object.FindObjectsOfType<Collider>())
+			{
+				if (!c.enabled) continue;
+				all.Add(c);
+				if (c.isTrigger) triggers.Add(c);
+			}
+			HashSet<(Collider, Collider)> now = new HashSet<(Collider, Collider)>();
+			foreach (Collider t in triggers)
+			{
+				Bounds tb = t.bounds;
+				Rigidbody tr = t.attachedRigidbody;
+				foreach (Collider o in all)
+				{
+					if (o == t || (o.isTrigger && o.GetInstanceID() < t.GetInstanceID())) continue;
+					Rigidbody or = o.attachedRigidbody;
+					if ((tr == null && or == null) || tr == or || GetIgnoreLayerCollision(t.gameObject.layer, o.gameObject.layer) || !tb.Intersects(o.bounds)) continue;
+					now.Add((t, o));
+				}
+			}
+			HashSet<(Collider, Collider)> before = s_Touching;
+			s_Touching = now;
+			foreach ((Collider, Collider) p in now) Notify(p, before.Contains(p) ? "OnTriggerStay" : "OnTriggerEnter");
+			foreach ((Collider, Collider) p in before)
+				if (!now.Contains(p) && Touchable(p.Item1) && Touchable(p.Item2)) Notify(p, "OnTriggerExit");
+		}
+
+		static bool Touchable(Collider c) { return c != null && c.enabled && c.gameObject.activeInHierarchy; }
+
+		static void Notify((Collider, Collider) p, string message)
+		{
+			Notify(p.Item1, p.Item2, message);
+			Notify(p.Item2, p.Item1, message);
+		}
+
+		static void Notify(Collider self, Collider other, string message)
+		{
+			if (self == null || other == null) return;
+			Rigidbody body = self.attachedRigidbody;
+			foreach (GameObject go in body != null && body.gameObject != self.gameObject ? new[] { self.gameObject, body.gameObject } : new[] { self.gameObject })
+				foreach (MonoBehaviour b in go.GetComponents<MonoBehaviour>())
+					if (b != null && b.m_Awoken) Engine.Send(b, message, other, true);
+		}
 	}
 
 	public struct RaycastHit
@@ -237,6 +291,8 @@ namespace UnityEngine
 			Bounds b = bounds;
 			Bounds grown = b;
 			grown.Expand(radius * 2f);
+			// As in Unity, a ray that starts inside a collider, or a sphere that overlaps it at the start, does not hit it.
+			if (grown.Contains(ray.origin)) return false;
 			float d;
 			if (!grown.IntersectRay(ray, out d) || d > maxDistance) return false;
 			Vector3 at = ray.GetPoint(d);

@@ -53,11 +53,15 @@ namespace UnityEngine.EventSystems
 		}
 
 		// Headless: nothing is drawn, so there is no screen to cast into. The hit is the object the
-		// host put under the pointer (pointerCurrentRaycast), if it is still active.
+		// host put under the pointer (pointerCurrentRaycast), if it is still active; a cast made for
+		// a bare screen point hits what a pointer of the input module rests on there.
 		public void RaycastAll(PointerEventData eventData, List<RaycastResult> raycastResults)
 		{
 			raycastResults.Clear();
 			var hit = eventData.pointerCurrentRaycast;
+			var module = currentInputModule as PointerInputModule;
+			if (hit.gameObject == null && module != null)
+				hit = module.HitAt(eventData.position);
 			if (hit.gameObject != null && hit.gameObject.activeInHierarchy)
 				raycastResults.Add(hit);
 		}

@@ -31,6 +31,15 @@ namespace UnityEngine.EventSystems
 		{
 			m_PointerData.Remove(data.pointerId);
 		}
+
+		// What a pointer of this module rests on at a screen position.
+		internal RaycastResult HitAt(Vector2 position)
+		{
+			foreach (var data in m_PointerData.Values)
+				if (data.position == position && data.pointerCurrentRaycast.gameObject != null)
+					return data.pointerCurrentRaycast;
+			return default(RaycastResult);
+		}
 	}
 
 	public class StandaloneInputModule : PointerInputModule
