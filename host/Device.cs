@@ -16,6 +16,7 @@ public static class Device
 	const float Move = 0.5f;
 	const int Sweep = 3;
 	const float SwipeOut = 80f;
+	const int Settle = 60;
 
 	public static string Tap(string path)
 	{
@@ -23,6 +24,19 @@ public static class Device
 		if (go == null) return "no active object " + path;
 		Tap(go);
 		return "tapped " + HostScene.PathOf(go.transform);
+	}
+
+	// A long press: the finger rests on the object, then lifts.
+	public static string LongPress(string path)
+	{
+		GameObject go = Find(path);
+		if (go == null) return "no active object " + path;
+		Vector2 pos = ScreenPoint(go);
+		PointerEventData data = Press(go, pos);
+		SetTouch(pos, Vector2.zero, TouchPhase.Stationary);
+		HostScene.Wait(Hold);
+		Release(data, go, pos);
+		return "held " + HostScene.PathOf(go.transform);
 	}
 
 	public static string Drag(string fromPath, string toPath)
@@ -44,6 +58,7 @@ public static class Device
 	public static void Drag(GameObject from, GameObject to)
 	{
 		Vector2 start = ScreenPoint(from), end = ScreenPoint(to);
+		Vector3 fromStart = from.transform.position;
 		PointerEventData data = Press(from, start);
 		data.pointerDrag = ExecuteEvents.GetEventHandler<IDragHandler>(from);
 		if (data.pointerDrag != null) ExecuteEvents.Execute(data.pointerDrag, data, ExecuteEvents.initializePotentialDrag);
@@ -56,7 +71,7 @@ public static class Device
 		for (int i = 1; i <= steps; i++)
 		{
 			// The finger aims at the target where it shows now: the camera may follow the drag.
-			end = ScreenPoint(to);
+			end = Aim(from, fromStart, to, data.position);
 			corner = new Vector2(Mathf.Max(end.x, start.x + SwipeOut), start.y);
 			float f = i / (float)steps;
 			Vector2 pos = f < 0.5f ? Vector2.Lerp(start, corner, f * 2f) : Vector2.Lerp(corner, end, f * 2f - 1f);
@@ -73,10 +88,20 @@ public static class Device
 			data.eligibleForClick = false;
 			HostScene.Frame();
 		}
+		// The finger rests on the target until the target stays put under it (the camera may be
+		// following the drag).
+		for (int i = 0; i < Settle && (Aim(from, fromStart, to, data.position) - end).sqrMagnitude > 0.25f; i++)
+		{
+			end = Aim(from, fromStart, to, data.position);
+			data.delta = Vector2.zero;
+			data.position = end;
+			SetTouch(end, Vector2.zero, TouchPhase.Stationary);
+			HostScene.Frame();
+		}
 		// Over the target the finger sweeps on a little before it lifts, as it does across a field.
 		for (int i = 1; i <= Sweep; i++)
 		{
-			end = ScreenPoint(to);
+			end = Aim(from, fromStart, to, data.position);
 			data.delta = Vector2.right;
 			data.position = end + Vector2.right * i;
 			SetTouch(data.position, data.delta, TouchPhase.Moved);
@@ -84,6 +109,16 @@ public static class Device
 			HostScene.Frame();
 		}
 		Release(data, to, end);
+	}
+
+	// Where the finger aims: at the target; when it carries a map object, so that the object (seen
+	// on the ground) comes onto the target, wherever on the object the finger holds it.
+	static Vector2 Aim(GameObject from, Vector3 fromStart, GameObject to, Vector2 finger)
+	{
+		Vector2 target = ScreenPoint(to);
+		Vector3 p = from.transform.position;
+		if (from.transform is RectTransform || Camera.main == null || new Vector2(p.x - fromStart.x, p.z - fromStart.z).sqrMagnitude < 0.01f) return target;
+		return target + finger - (Vector2)Camera.main.WorldToScreenPoint(new Vector3(p.x, 0f, p.z));
 	}
 
 	static PointerEventData Press(GameObject go, Vector2 pos)

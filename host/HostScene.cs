@@ -195,6 +195,10 @@ public static class HostScene
 					if (parts.Length < 2) { Print("usage: :tap PATH"); return; }
 					Print(Device.Tap(line.Substring(line.IndexOf(' ') + 1).Trim()));
 					return;
+				case "hold":
+					if (parts.Length < 2) { Print("usage: :hold PATH"); return; }
+					Print(Device.LongPress(line.Substring(line.IndexOf(' ') + 1).Trim()));
+					return;
 				case "drag":
 					if (parts.Length != 3) { Print("usage: :drag FROM TO"); return; }
 					Print(Device.Drag(parts[1], parts[2]));
@@ -205,11 +209,14 @@ public static class HostScene
 					Wait(s);
 					Print("waited " + s + " s");
 					return;
+				case "panel":
+					Print(DescribePanel());
+					return;
 				case "quit":
 					Engine.Quit();
 					return;
 				default:
-					Print("host commands: :tap PATH | :drag FROM TO | :wait SECONDS | :quit");
+					Print("host commands: :tap PATH | :hold PATH | :drag FROM TO | :wait SECONDS | :panel | :quit");
 					return;
 			}
 		}
@@ -217,6 +224,21 @@ public static class HostScene
 		{
 			Print(":" + cmd + " failed: " + e.Message);
 		}
+	}
+
+	/// <summary>
+	/// What the player sees of the panel in front: its type, its texts and the buttons to tap.
+	/// </summary>
+	public static string DescribePanel()
+	{
+		Panel panel = Panel.current;
+		if (panel == null || !panel.IsVisible()) return "panel: none";
+		List<string> texts = new List<string>(), buttons = new List<string>();
+		foreach (UnityEngine.UI.Text t in panel.GetComponentsInChildren<UnityEngine.UI.Text>())
+			if (!string.IsNullOrEmpty(t.text)) texts.Add(t.text);
+		foreach (UnityEngine.UI.Button b in panel.GetComponentsInChildren<UnityEngine.UI.Button>())
+			if (b.interactable) buttons.Add(b.transform == panel.transform ? "(the panel)" : PathOf(b.transform).Substring(PathOf(panel.transform).Length + 1));
+		return "panel: " + panel.GetType().Name + "\n  texts: " + string.Join(" | ", texts) + "\n  buttons: " + string.Join(", ", buttons);
 	}
 
 	/// <summary>

@@ -153,6 +153,8 @@ public static class Placeholders
 		else if (type != null && typeof(FishingRod).IsAssignableFrom(type)) Rod(root);
 		else if ((type != null && typeof(Fish).IsAssignableFrom(type)) || name == "GenericFish") FishModel(root);
 		else if (type != null && typeof(Obstacle).IsAssignableFrom(type) && !type.IsAbstract) Obstacle(root, type);
+		// A decoration stands on one sector of the map.
+		else if (type != null && typeof(Decoration).IsAssignableFrom(type) && !type.IsAbstract) root.Box(Map.SECTOR_SIZE, 1, Map.SECTOR_SIZE);
 		else if (_types.TryGetValue(name, out build)) build(root);
 		else if (type != null && typeof(Building).IsAssignableFrom(type)) NewBuilding(root, type);
 		else if (Specs().TryGetValue(name, out spec)) Spec(root, spec);
@@ -229,6 +231,8 @@ public static class Placeholders
 			GameObject go = Obj(root, path, types.ToArray());
 			Text text = go.GetComponent<Text>();
 			if (text != null && text.text == null) text.text = "";
+			// The prefab's serialized target graphic, there before any Awake (a parent's OnEnable may read it first).
+			foreach (Selectable s in go.GetComponents<Selectable>()) if (s.targetGraphic == null) s.targetGraphic = go.GetComponent<Image>();
 		}
 	}
 

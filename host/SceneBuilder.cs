@@ -52,6 +52,7 @@ public static class SceneBuilder
 	{
 		GameControllerObject(R("GameController"));
 		MainCamera(R("Main Camera"));
+		Obj(R("Directional Light"), "", typeof(Light));
 		Obj(R("EventSystem"), "", typeof(EventSystem), typeof(InputModule));
 		Obj(R("UIController"), "", typeof(UIController), typeof(HUDItemAnimator));
 		Obj(R("SoundManager"), "", typeof(AudioSource), typeof(SoundManager));
@@ -262,6 +263,9 @@ public static class SceneBuilder
 		Obj(go, "CameraBounds/Bounds").Box(80, 1, 80);
 		Obj(go, "CameraBoundsVisitor/Bounds").Box(80, 1, 80);
 		Obj(go, "Trees");
+
+		Obj(go, "DiscoHummer/Model");
+		Obj(go, "DiscoHummer", typeof(Animator), typeof(AudioSource), typeof(DiscoHummer)).At(-20, 0, -10).Box(2, 2, 4);
 	}
 
 	// A parking slot is a road: a waypoint in and a waypoint out.

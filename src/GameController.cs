@@ -462,6 +462,7 @@ public class GameController : LazyMonoBehaviour, SerializableObject, BackendObse
 
         _foreignRoadsideShop =  buildings.Find("Market").GetComponentInChildren<ForeignRoadsideShop>();
         _adsPoint = buildings.Find("PostBox").GetComponent<AdsPoint>();
+        _discoHummer = FindObjectOfType<DiscoHummer>();
         _likesController = gameObject.GetOrAddComponent<LikesController>();
 
         _trafficController = GetComponent<TrafficController>();
