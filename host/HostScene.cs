@@ -212,11 +212,15 @@ public static class HostScene
 				case "panel":
 					Print(DescribePanel());
 					return;
+				case "look":
+					if (parts.Length < 2) { Print("usage: :look PATH"); return; }
+					Print(Look(line.Substring(line.IndexOf(' ') + 1).Trim()));
+					return;
 				case "quit":
 					Engine.Quit();
 					return;
 				default:
-					Print("host commands: :tap PATH | :hold PATH | :drag FROM TO | :wait SECONDS | :panel | :quit");
+					Print("host commands: :tap PATH | :hold PATH | :drag FROM TO | :wait SECONDS | :look PATH | :panel | :quit");
 					return;
 			}
 		}
@@ -224,6 +228,19 @@ public static class HostScene
 		{
 			Print(":" + cmd + " failed: " + e.Message);
 		}
+	}
+
+	/// <summary>
+	/// The player scrolls the map until the object is in the middle of the screen.
+	/// </summary>
+	public static string Look(string path)
+	{
+		GameObject go = Device.Find(path);
+		if (go == null) return "no active object " + path;
+		CameraController.instance.FocusOnTarget(go);
+		Frame();
+		for (int i = 0; i < 300 && CameraController.instance.state != CameraController.State.IDLE; i++) Frame();
+		return "looking at " + PathOf(go.transform);
 	}
 
 	/// <summary>

@@ -234,6 +234,8 @@ public static class SceneBuilder
 	static void PlayArea(GameObject go)
 	{
 		Obj(go, "", typeof(Map)).Box(80, 1, 80).Layer("Ground").tag = "Ground";
+		// The ground is the top of the play area, at height 0 where objects stand.
+		go.GetComponent<BoxCollider>().center = new Vector3(0, -0.5f, 0);
 		Obj(go, "VehicleRespawnPoints/Point0").At(-38, 0, -38);
 		Obj(go, "FieldWaypoint", typeof(Waypoint)).At(-10, 0, 10);
 		Obj(go, "TruckWaypoint", typeof(Waypoint)).At(30, 0, -30);

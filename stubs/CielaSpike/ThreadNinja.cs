@@ -49,7 +49,9 @@ namespace CielaSpike
 							error = e;
 						}
 					});
-					while (!task.IsCompleted)
+					// A frame here lasts up to 10 ms while the worker runs, as a real frame would take
+					// time, so headless frames do not race ahead of it.
+					while (!task.Wait(10))
 						yield return null;
 					if (error != null)
 						ExceptionDispatchInfo.Capture(error).Throw();
