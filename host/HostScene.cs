@@ -45,6 +45,9 @@ public static class HostScene
 		Events.Reset();
 		Panel.OnReloadGame();
 		LazyMonoBehaviour.initPhase = GameEvent.Type.NONE;
+		// The load phases already fired are static as well; a new process starts with none.
+		foreach (object phase in ((System.Collections.IDictionary)typeof(LazyMonoBehaviour).GetField("_orderMap", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).GetValue(null)).Values)
+			((Pair<int, bool>)phase).value2 = false;
 		// The console's time command shifts the game clock for the whole process.
 		TimeSync.DEBUG_OFFSET = 0;
 		// The achievements, the placement limits and the queue of panels waiting to show are static as well.
@@ -244,18 +247,24 @@ public static class HostScene
 	}
 
 	/// <summary>
-	/// What the player sees of the panel in front: its type, its texts and the buttons to tap.
+	/// What the player sees: the panel in front (its type, texts and the buttons to tap) and the
+	/// toast messages on screen.
 	/// </summary>
 	public static string DescribePanel()
 	{
+		List<string> toasts = new List<string>();
+		foreach (ToastMessage toast in UnityEngine.Object.FindObjectsOfType<ToastMessage>())
+			foreach (UnityEngine.UI.Text t in toast.GetComponentsInChildren<UnityEngine.UI.Text>())
+				if (!string.IsNullOrEmpty(t.text)) toasts.Add(t.text);
+		string shown = toasts.Count > 0 ? "\n  toasts: " + string.Join(" | ", toasts) : "";
 		Panel panel = Panel.current;
-		if (panel == null || !panel.IsVisible()) return "panel: none";
+		if (panel == null || !panel.IsVisible()) return "panel: none" + shown;
 		List<string> texts = new List<string>(), buttons = new List<string>();
 		foreach (UnityEngine.UI.Text t in panel.GetComponentsInChildren<UnityEngine.UI.Text>())
 			if (!string.IsNullOrEmpty(t.text)) texts.Add(t.text);
 		foreach (UnityEngine.UI.Button b in panel.GetComponentsInChildren<UnityEngine.UI.Button>())
 			if (b.interactable) buttons.Add(b.transform == panel.transform ? "(the panel)" : PathOf(b.transform).Substring(PathOf(panel.transform).Length + 1));
-		return "panel: " + panel.GetType().Name + "\n  texts: " + string.Join(" | ", texts) + "\n  buttons: " + string.Join(", ", buttons);
+		return "panel: " + panel.GetType().Name + "\n  texts: " + string.Join(" | ", texts) + "\n  buttons: " + string.Join(", ", buttons) + shown;
 	}
 
 	/// <summary>
