@@ -262,7 +262,7 @@ public static class Placeholders
 	}
 
 	// A growth stage: a field's crop is a mesh; a fruit tree's is a tree whose grown stage holds
-	// the three places its fruits hang in.
+	// the three places its fruits hang in, inside the tree's bounds (FruitTree.GetBounds).
 	static void Stage(GameObject root, string type)
 	{
 		if (!typeof(FruitTree).IsAssignableFrom(GameType(type)))
@@ -271,7 +271,7 @@ public static class Placeholders
 			return;
 		}
 		Spec(root, "Model:Animator; Model/Body:MeshRenderer; Leaves:ParticleSystem; Shadow; :Tree");
-		for (int i = 0; i < 3; i++) Obj(root, "Model/SpawnPoints/Point" + i).transform.localPosition = new Vector3(0.4f * (i - 1), 1.2f, -0.3f);
+		for (int i = 0; i < 3; i++) Obj(root, "Model/SpawnPoints/Point" + i).transform.localPosition = new Vector3(0.25f * (i - 1), 0.4f, 0f);
 	}
 
 	// A product on the map: its model, and a body that falls and is hit; a fruit hangs where the
@@ -279,8 +279,9 @@ public static class Placeholders
 	static void Product(GameObject root, string type)
 	{
 		Spec(root, "Model:Animator; Model/Body:MeshRenderer; :Rigidbody");
-		root.Box(0.4f, 0.4f, 0.4f);
-		if (typeof(Fruit).IsAssignableFrom(GameType(type))) root.Layer("Crops");
+		bool fruit = typeof(Fruit).IsAssignableFrom(GameType(type));
+		root.Box(fruit ? 0.2f : 0.4f, fruit ? 0.2f : 0.4f, fruit ? 0.2f : 0.4f);
+		if (fruit) root.Layer("Crops");
 	}
 
 	// A building placed from the shop: its construction and, for a production building, its

@@ -1,0 +1,443 @@
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+/// <summary>
+/// Issue 17: visitor quests, achievements, level-ups, daily duties, the daily chest, treasure
+/// chests and cards, played on a farm the host starts, with taps on the game's own objects and
+/// panels and lines typed into its console.
+/// </summary>
+public class QuestsAndRewardsTests : GameWorld
+{
+    const string QuestPanelPath = "Canvas/Prefabs/UI/DailyQuests/DailyQuestPanel";
+    const string DiaryPages = "Canvas3D/Prefabs/UI/FarmersDiary/FarmersDiaryPanel/Book/Prefabs/UI/Sheet/Content/Prefabs/UI/FarmersDiary/";
+
+    public QuestsAndRewardsTests()
+    {
+        Application.logMessageReceived += OnLog;
+    }
+
+    public override void Dispose()
+    {
+        Application.logMessageReceived -= OnLog;
+        base.Dispose();
+    }
+
+    void OnLog(string message, string stackTrace, LogType type)
+    {
+        if (type == LogType.Exception) printed.Add(message + "\n" + stackTrace);
+    }
+
+    string Log
+    {
+        get { return string.Join("\n", printed.Skip(System.Math.Max(0, printed.Count - 30))); }
+    }
+
+    void StartFarm()
+    {
+        StartGame();
+        Assert.True(HostScene.RunUntilIntroEnds(HostScene.MaxIntroSeconds), string.Join("\n", printed));
+    }
+
+    static void Play(string line)
+    {
+        HostScene.Handle(line);
+    }
+
+    static string Shown
+    {
+        get { return Panel.current != null && Panel.current.IsVisible() ? HostScene.PathOf(Panel.current.transform) : null; }
+    }
+
+    // The popups a player reads and taps away: the tutorial's instructions, level-up panels, hints,
+    // the offline alert, a new day, and the short-lived notifications.
+    static void ClosePopups()
+    {
+        for (int i = 0; i < 30 && Shown != null; i++)
+        {
+            if (Panel.IsShowing<InstructionPopup>() || Panel.IsShowing<QuestInstructionPopup>()) Play(":tap " + Shown + "/Button");
+            else if (Panel.IsShowing<NewFarmLevelPanel>()) Play(":tap " + Shown + "/ClaimAllButton");
+            else if (Panel.IsShowing<HintsPanel>()) Play(":tap " + Shown + "/Wrapper/ClaimButton");
+            else if (Panel.IsShowing<AlertDialog>()) Play(":tap " + Shown + "/Wrapper/ConfirmButton");
+            else if (Panel.IsShowing<NewDayPanel>()) { HostScene.Wait(2); Play(":tap " + Shown + "/Wrapper/CloseButton"); }
+            else if (Panel.IsShowing<NotificationPanel>()) HostScene.Wait(3f);
+            else return;
+            HostScene.Wait(0.5f);
+        }
+    }
+
+    static void WaitUntil(System.Func<bool> condition, float seconds = 10)
+    {
+        for (float t = 0; t < seconds && !condition(); t += 0.5f) HostScene.Wait(0.5f);
+    }
+
+    static void RepairRuin(string building)
+    {
+        for (int i = 0; i < 5 && !Panel.IsShowing<AbandonedBuildingPanel>(); i++)
+        {
+            ClosePopups();
+            Play(":tap Buildings/" + building);
+            HostScene.Wait(0.5f);
+        }
+        Play(":drag IconicItem Buildings/" + building);
+        HostScene.Wait(1.5f);
+    }
+
+    // The tutorial visitor's first quest: repair the three ruins, then claim it from the HUD.
+    static void PlayFirstTutorialQuest()
+    {
+        RepairRuin("Home");
+        RepairRuin("Silo");
+        RepairRuin("Barn");
+        ClosePopups();
+        Play(":tap Canvas3D/HUD/QuestButtons/QuestButton0");
+        HostScene.Wait(1);
+        Play(":tap " + QuestPanelPath + "/Wrapper/Buttons/ClaimRewardButton");
+        WaitUntil(() => GameController.farmLevel == 1);
+        ClosePopups();
+    }
+
+    // Experience from the console, one level at a time, each level-up panel tapped away.
+    static void ReachLevel(int level)
+    {
+        while (GameController.farmLevel < level)
+        {
+            FarmLevelController flc = GameController.farmLevelController;
+            HostScene.Submit("expmaster " + (flc.experienceForNextLevel - flc.experience));
+            HostScene.Wait(2);
+            ClosePopups();
+        }
+    }
+
+    // A farm past the scripted visitor chains, at level 4, with a full silo and barn: visitors
+    // then only come to buy goods (at level 3 only one product of a kind could be asked for, and
+    // the generator fails on the next quest once it is sold).
+    void StartFarmWithABuyingVisitor()
+    {
+        StartFarm();
+        QuestsGenerator generator = GameController.dailyQuests.generator;
+        generator.usedPriorityQuests.AddRange(generator.priorityQuests.Select(p => p.groupId).Where(id => id != 1));
+        HostScene.Submit("collect Wheat 45");
+        HostScene.Submit("collect Egg 45");
+        PlayFirstTutorialQuest();
+        ReachLevel(4);
+        HostScene.Wait(10);
+        ClosePopups();
+    }
+
+    [Fact]
+    public void NewFarmTutorialQuestIsPlayedOnTheRuinsAndItsRewardRaisesTheLevel()
+    {
+        StartFarm();
+        Quest tutorial = GameController.dailyQuests.quests.Single();
+        Assert.True(tutorial.isTutorial && tutorial.started);
+        Assert.All(tutorial.tasks, t => Assert.Equal(GameEvent.Type.REPAIR_ABANDONED_BUILDING, t.action));
+
+        RepairRuin("Home");
+        RepairRuin("Silo");
+        RepairRuin("Barn");
+        Assert.True(tutorial.IsCompleted());
+        ClosePopups();
+        Play(":tap Canvas3D/HUD/QuestButtons/QuestButton0");
+        HostScene.Wait(1);
+        Assert.True(Panel.IsShowing<QuestPanel>());
+        Assert.False(Panel.current.transform.Find("Wrapper/Buttons/DismissQuestButton").gameObject.activeSelf);
+        Play(":tap " + QuestPanelPath + "/Wrapper/Buttons/ClaimRewardButton");
+        WaitUntil(() => GameController.farmLevel == 1);
+
+        // Quests sheet: 50 coins and 3 experience, which is level 0's whole bar; LevelRewards
+        // row 1 adds 20 coins and 6 wheat.
+        Assert.Equal(1, GameController.farmLevel);
+        Assert.Equal(500 + 50 + 20, GameController.store.coins);
+        Assert.Equal(6, Storage.GetCount(typeof(Wheat)));
+        Quest next = GameController.dailyQuests.quests.Single();
+        Assert.True(next.isTutorial && next.started);
+        Assert.Equal(GameEvent.Type.SEED, next.tasks[0].action);
+        Assert.Equal(typeof(Wheat), next.tasks[0].type);
+    }
+
+    [Fact]
+    public void VisitorArrivesToBuyGoodsAndPaysForThemWhenTheyAreSold()
+    {
+        StartFarmWithABuyingVisitor();
+        Quest quest = GameController.dailyQuests.quests.Single();
+        Assert.True(quest.isTradingQuest && quest.started);
+        Assert.NotNull(GameController.parking.GetParkingSlot(quest.categoryName).visitor);
+        Task task = quest.tasks[0];
+        int stock = Storage.GetCount(task.type), coins = GameController.store.coins;
+        int reward = quest.reward.items.Single(i => i.type == typeof(Coins)).count;
+
+        Play(":tap City/Visitors/Visitor" + quest.categoryName);
+        HostScene.Wait(1);
+        Assert.True(Panel.IsShowing<QuestPanel>());
+        Play(":tap " + QuestPanelPath + "/Wrapper/Buttons/ClaimRewardButton");
+        HostScene.Wait(2);
+
+        Assert.Equal(stock - task.target, Storage.GetCount(task.type));
+        Assert.Equal(coins + reward, GameController.store.coins);
+        Assert.Equal(1, GameController.instance.persons[quest.categoryName].love);
+        Assert.DoesNotContain(quest, GameController.dailyQuests.quests);
+        Assert.True(GameController.parking.GetParkingSlot(quest.categoryName).visitor == null);
+    }
+
+    [Fact]
+    public void VisitorQuestShortOfGoodsSendsThePlayerForThemAndSkippingItTakesASecondTap()
+    {
+        StartFarmWithABuyingVisitor();
+        Quest quest = GameController.dailyQuests.quests.Single();
+        Task task = quest.tasks[0];
+        int coins = GameController.store.coins;
+
+        // Short of goods the quest is not done: its button reads Go and sends the player to where
+        // the goods come from, and nothing is sold.
+        Storage.Remove(task.type, Storage.GetCount(task.type) - task.target + 1);
+        Assert.False(quest.IsCompleted());
+        Play(":tap City/Visitors/Visitor" + quest.categoryName);
+        HostScene.Wait(1);
+        Assert.Equal("UI.Go", Panel.current.transform.Find("Wrapper/Buttons/ClaimRewardButton").GetComponentInChildren<UnityEngine.UI.Text>().text);
+        Play(":tap " + QuestPanelPath + "/Wrapper/Buttons/ClaimRewardButton");
+        HostScene.Wait(1);
+        Assert.False(Panel.IsShowing<QuestPanel>(), Log);
+        Assert.Equal(task.target - 1, Storage.GetCount(task.type));
+        Assert.Equal(coins, GameController.store.coins);
+        if (Shown != null) Panel.current.Dismiss();
+        HostScene.Wait(1);
+
+        // One tap on Skip only asks for another; the second sends the visitor away, and the next
+        // one comes after the longer delay of a skipped quest.
+        Play(":tap City/Visitors/Visitor" + quest.categoryName);
+        HostScene.Wait(1);
+        Play(":tap " + QuestPanelPath + "/Wrapper/Buttons/DismissQuestButton");
+        HostScene.Wait(0.5f);
+        Assert.Contains(quest, GameController.dailyQuests.quests);
+        Play(":tap " + QuestPanelPath + "/Wrapper/Buttons/DismissQuestButton");
+        HostScene.Wait(1);
+        Assert.DoesNotContain(quest, GameController.dailyQuests.quests);
+        Quest next = GameController.dailyQuests.quests.Single();
+        Assert.False(next.started);
+        Assert.True(next.secondsToStart > 299 * 60);
+    }
+
+    [Fact]
+    public void AchievementsCountGameEventsAndATierFilledByCompachIsClaimedInTheHome()
+    {
+        StartFarm();
+        AchievementGroup visitors = Achievements.list.Single(g => g.groupId == "Quests.Visitors");
+        AchievementGroup crops = Achievements.list.Single(g => g.groupId == "Production.Crops");
+        // The finished tutorial quest counts for the visitors group; the collected wheat of the
+        // level-up reward for the crops group.
+        PlayFirstTutorialQuest();
+        Assert.Equal(1, visitors.current.counter);
+        Assert.Equal(6, crops.current.counter);
+        Assert.False(crops.HasRewardToClaim());
+
+        Assert.Equal("Achievement Production.Crops completed", HostScene.Submit("compach Production.Crops").Split('\n').Last());
+        Assert.True(crops.HasRewardToClaim());
+        HostScene.Wait(1);
+        ClosePopups();
+        int gems = GameController.store.gems, exp = GameController.farmLevelController.experience;
+        Play(":tap Buildings/Home");
+        HostScene.Wait(1);
+        Assert.True(Panel.IsShowing<HomePanel>(), Log);
+        Play(":tap AchievementItem/ClaimRewardButton");
+        HostScene.Wait(3);
+
+        // Achievements sheet, Production.Crops.1: 5 gems and 20 experience, which fills level 1's
+        // bar of 10 and brings LevelRewards row 2 with one more gem; the next tier follows.
+        Assert.Equal(2, GameController.farmLevel);
+        Assert.Equal(exp + 20 - 10, GameController.farmLevelController.experience);
+        Assert.Equal(gems + 5 + 1, GameController.store.gems);
+        Assert.Equal(2, crops.currentLevel);
+        Assert.Equal(1000, crops.current.target);
+        Assert.False(crops.HasRewardToClaim());
+    }
+
+    [Fact]
+    public void ExperienceRaisesTheLevelWhosePanelHandsOutTheRewardsAndUnlocksOfTheData()
+    {
+        StartFarm();
+        HostScene.Submit("expmaster 3");
+        WaitUntil(() => Panel.IsShowing<NewFarmLevelPanel>());
+
+        // LevelRewards row 1: 20 coins, 1 gem and 6 wheat; a henhouse, a windmill and three
+        // fields may be built.
+        Assert.Equal(1, GameController.farmLevel);
+        Assert.Equal(520, GameController.store.coins);
+        Assert.Equal(21, GameController.store.gems);
+        Assert.Equal(6, Storage.GetCount(typeof(Wheat)));
+        Assert.Equal(1, InstancesLimitManager.GetInstancesLimitFor(typeof(Henhouse)));
+        Assert.Equal(3, InstancesLimitManager.GetInstancesLimitFor(typeof(Field)));
+        // Taps on the panel take the shown items one by one until it closes.
+        string panel = Shown;
+        for (int i = 0; i < 20 && Panel.IsShowing<NewFarmLevelPanel>(); i++)
+        {
+            Play(":tap " + panel);
+            HostScene.Wait(0.6f);
+        }
+        Assert.False(Panel.IsShowing<NewFarmLevelPanel>());
+        Assert.Equal("1", UIController.hud.farmLevelIndicator.Find("FarmLevel/LevelText").GetComponent<UnityEngine.UI.Text>().text);
+    }
+
+    [Fact]
+    public void DutiesOfTheDayCountGameEventsAndTheirRewardIsTakenFromTheDiary()
+    {
+        StartFarm();
+        DutyController duties = GameController.dutyController;
+        ReachLevel(DutyController.MIN_LEVEL - 1);
+        Assert.Empty(duties.todaysDuties);
+        ReachLevel(DutyController.MIN_LEVEL);
+        // The first day's fixed list: five duties, one reward each.
+        Assert.Equal(1, duties.gameDayNumber);
+        Assert.Equal(5, duties.todaysDuties.Count);
+        Duty experience = duties.todaysDuties.Single(d => d.template is ExperienceDuty);
+        HostScene.Submit("expmaster 100");
+        WaitUntil(() => experience.GetCounter() == 100);
+        Assert.Equal(100, experience.GetCounter());
+
+        HostScene.Submit("duties complete");
+        HostScene.Wait(3);
+        ClosePopups();
+        Assert.Equal(1, duties.GetCompletedCount());
+        Assert.True(duties.HasReward());
+        Reward first = duties.rewards[0];
+        int coins = GameController.store.coins;
+        Play(":tap Canvas3D/HUD/ButtonFarmersDiary");
+        HostScene.Wait(3);
+        Assert.True(Panel.IsShowing<FarmersDiaryPanel>(), Log);
+        Play(":tap " + DiaryPages + "FarmersDiaryDutiesPage/DailyRewardItem0");
+        HostScene.Wait(1);
+
+        Assert.Equal(coins + first.items.Single(i => i.type == typeof(Coins)).count, GameController.store.coins);
+        Assert.False(duties.rewards[0].active);
+        Assert.False(duties.HasReward());
+        // The second reward waits for a second finished duty: its chest does not answer yet.
+        Play(":tap " + DiaryPages + "FarmersDiaryDutiesPage/DailyRewardItem1");
+        HostScene.Wait(1);
+        Assert.True(duties.rewards[1].active);
+    }
+
+    [Fact]
+    public void ANewDayBringsANewListAndItsDaytimeIsExtendedForGemsUpToSixteenHours()
+    {
+        StartFarm();
+        DutyController duties = GameController.dutyController;
+        ReachLevel(DutyController.MIN_LEVEL);
+        WaitUntil(() => Panel.IsShowing<NewDayPanel>());
+        ClosePopups();
+
+        // The clock is set to eight in the morning (the console's offset is subtracted from the
+        // device time); skipping the day starts the next one a day later, with a fresh list.
+        System.DateTime now = Utils.CurrentTime();
+        HostScene.Submit("time " + (TimeSync.DEBUG_OFFSET - (long)(now.Date.AddHours(8) - now).TotalSeconds));
+        HostScene.Wait(1);
+        ClosePopups();
+        int day = duties.gameDayNumber;
+        List<Duty> list = duties.todaysDuties;
+        HostScene.Submit("duties skipday");
+        HostScene.Wait(3);
+        ClosePopups();
+        Assert.True(duties.gameDayNumber > day);
+        Assert.NotSame(list, duties.todaysDuties);
+        // Three basic duties and up to two additional ones.
+        Assert.InRange(duties.todaysDuties.Count, 3, 5);
+        Assert.All(duties.todaysDuties, d => Assert.Equal(0, d.GetCounter()));
+        Assert.Equal(8, duties.daylightStartDate.Hour);
+
+        // Each extra hour costs one gem more than the last, up to a 16-hour day; then the diary
+        // no longer offers it.
+        Play(":tap Canvas3D/HUD/ButtonFarmersDiary");
+        HostScene.Wait(3);
+        Assert.True(Panel.IsShowing<FarmersDiaryPanel>(), Log);
+        string rush = DiaryPages + "FarmersDiaryWeatherPage/RushButton/Button";
+        for (int hours = DutyController.DAYLIGHT_DURATION; hours < DutyController.MAX_DAYLIGHT_DURATION; hours++)
+        {
+            int gems = GameController.store.gems, price = duties.GetDaytimeExtendPrice();
+            Assert.Equal(hours - DutyController.DAYLIGHT_DURATION + 1, price);
+            Play(":tap " + rush);
+            HostScene.Wait(1);
+            Assert.Equal(hours + 1, (int)duties.daylightDuration.TotalHours);
+            Assert.Equal(gems - price, GameController.store.gems);
+        }
+        Assert.False(duties.CanExtendDaytime());
+        Assert.Null(Device.Find(rush));
+    }
+
+    [Fact]
+    public void ANewDaySpawnsTheDailyChestWhichOpensInStepsAndPaysEachOne()
+    {
+        StartFarm();
+        ReachLevel(DutyController.MIN_LEVEL);
+        WaitUntil(() => Panel.IsShowing<NewDayPanel>());
+        ClosePopups();
+        // The first day's panel spawned the first chest of the cycle at the home.
+        Assert.Equal(1, GameController.dailyRewards.currentRewardIndex);
+        TreasureChest chest = Object.FindObjectsOfType<TreasureChest>().Single();
+        Assert.IsType<TreasureChestSilver>(chest);
+        AchievementGroup opened = Achievements.list.Single(g => g.groupId == "Chests.Opened");
+        string path = HostScene.PathOf(chest.transform);
+
+        // The first tap opens it; every further tap pays one step: coins first.
+        Play(":tap " + path);
+        HostScene.Wait(0.5f);
+        int coins = GameController.store.coins;
+        Play(":tap " + path);
+        Assert.True(GameController.store.coins > coins);
+        for (int step = 1; step < chest.stepCount; step++)
+        {
+            HostScene.Wait(0.5f);
+            ClosePopups();
+            Play(":tap " + path);
+        }
+        HostScene.Wait(3);
+        ClosePopups();
+        Assert.Equal(1, opened.current.counter);
+        Assert.False(chest.gameObject.activeInHierarchy);
+    }
+
+    [Fact]
+    public void ACardFromAChestIsRevealedAndThenMarkedSeenInTheCollection()
+    {
+        StartFarm();
+        ReachLevel(3);
+        HostScene.Submit("chest silver");
+        HostScene.Wait(2);
+        TreasureChest chest = Object.FindObjectsOfType<TreasureChest>().Single();
+        string path = HostScene.PathOf(chest.transform);
+        for (int step = 0; step <= chest.stepCount; step++)
+        {
+            Play(":tap " + path);
+            HostScene.Wait(0.5f);
+        }
+        // The silver chest's last step is a card: the panel shows it face down, a tap turns it.
+        HostScene.Wait(1);
+        Assert.True(Panel.IsShowing<BonusItemPanel>(), Log);
+        CollectibleProduct card = (CollectibleProduct)Panel.current.contextObject;
+        Assert.Equal(1, Storage.GetCount(card.GetType()));
+        string bonus = Shown;
+        Play(":tap " + bonus + "/Button");
+        HostScene.Wait(1.5f);
+        Assert.True(Panel.current.transform.Find("Title").gameObject.activeSelf);
+        Play(":tap " + bonus + "/Button");
+        HostScene.Wait(1);
+        Assert.False(Panel.IsShowing<BonusItemPanel>());
+        Assert.True(card.IsWaitingForReveal());
+
+        // In the home's collection the player opens the card's category and taps the new card
+        // once, which marks it seen.
+        int category = System.Array.FindIndex(CollectiblesStorage.COLLECTIBLES_CATEGORIES, c => c.IsAssignableFrom(card.GetType()));
+        Play(":tap Buildings/Home");
+        HostScene.Wait(2);
+        Assert.True(Panel.IsShowing<HomePanel>(), Log);
+        CollectiblesView collection = Object.FindObjectsOfType<CollectiblesView>().Single();
+        int waiting = CollectiblesStorage.GetCollectiblesWaitingForAction(CollectiblesStorage.COLLECTIBLES_CATEGORIES[category]);
+        string tab = new[] { "Buildings", "Glasses", "Hats", "Toys" }[category];
+        Device.Tap(collection.GetComponentsInChildren<BadgedButton>(true).Single(b => b.name == tab).gameObject);
+        HostScene.Wait(2);
+        ListItem row = collection.listContainer.GetComponentsInChildren<ClickableCollectibleListItem>().Single(r => r.tagObject.GetType() == card.GetType());
+        Device.Tap(row.gameObject);
+        HostScene.Wait(1);
+        Assert.False(card.IsWaitingForReveal());
+        Assert.Equal(waiting - 1, CollectiblesStorage.GetCollectiblesWaitingForAction(CollectiblesStorage.COLLECTIBLES_CATEGORIES[category]));
+    }
+}
