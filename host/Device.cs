@@ -212,7 +212,7 @@ public static class Device
 	/// An active object by its path from the root ("Canvas3D/HUD/ButtonShop"), or by the end of
 	/// that path; names may hold slashes (pooled objects are named after their prefab path).
 	/// "PATH#N" is the N-th (from 1) of the objects that path names, in the order they are shown
-	/// (the rows of a list).
+	/// (the rows of a list); "PATH#-1" is the last of them, the one shown last.
 	/// </summary>
 	public static GameObject Find(string path)
 	{
@@ -239,6 +239,7 @@ public static class Device
 			if (Shown(t) && (full == path || full.EndsWith("/" + path))) found.Add(t);
 		}
 		found.Sort((a, b) => string.CompareOrdinal(Order(a), Order(b)));
+		if (nth < 0) nth += found.Count + 1;
 		return nth >= 1 && nth <= found.Count ? found[nth - 1].gameObject : null;
 	}
 

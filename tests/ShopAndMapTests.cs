@@ -1,0 +1,289 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+/// <summary>
+/// Issue 18: the shop, decorations, obstacles and land for sale, played on a farm the host started
+/// and the player brought to level 9 with the console, by taps and drags on the game's objects.
+/// </summary>
+public class ShopAndMapTests : IClassFixture<ShopAndMapTests.Farm>
+{
+    // The farm the tests share: intro skipped, experience and coins from the console.
+    public class Farm : IDisposable
+    {
+        readonly string _dataPath = Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N"));
+        readonly Action<string> _print = HostScene.Print;
+        readonly List<string> _printed = new List<string>();
+
+        public Farm()
+        {
+            Events.Reset();
+            HostScene.Print = l => { _printed.Add(l); answers.Add(l); };
+            HostScene.Setup(_dataPath);
+            HostScene.Build();
+            Assert.True(HostScene.RunUntilLoaded(HostScene.MaxLoadFrames), string.Join("\n", _printed));
+            HostScene.Wait(1);
+            HostScene.Handle(":tap WrapperA/Curtain/Skip");
+            Assert.True(HostScene.RunUntilIntroEnds(HostScene.MaxIntroSeconds));
+            HostScene.Handle("expmaster 1900");
+            HostScene.Handle("coinmaster");
+            ClosePopups();
+        }
+
+        public void Dispose()
+        {
+            HostScene.Print = _print;
+            Engine.Reset();
+            Events.Reset();
+            try { Directory.Delete(_dataPath, true); } catch (IOException) { }
+        }
+    }
+
+    public ShopAndMapTests(Farm farm)
+    {
+        ClosePopups();
+    }
+
+    // The player closes what the game pops up (level-ups, hints, the new day) until it stays quiet.
+    static void ClosePopups()
+    {
+        for (int i = 0, quiet = 0; i < 60 && quiet < 2; i++)
+        {
+            HostScene.Wait(1);
+            if (Panel.current == null || !Panel.current.IsShowing()) { quiet++; continue; }
+            quiet = 0;
+            Panel.current.Dismiss();
+        }
+    }
+
+    static readonly List<string> answers = new List<string>();
+
+    // A line the player types or a touch; a touch must land on an object that shows.
+    static void Do(string line, float wait = 1f)
+    {
+        answers.Clear();
+        HostScene.Handle(line);
+        Assert.DoesNotContain(answers, a => a.StartsWith("no active object"));
+        HostScene.Wait(wait);
+    }
+
+    static int coins { get { return GameController.store.coins; } }
+    static int gems { get { return GameController.store.gems; } }
+
+    // The shop on the given tab (and decoration category), as the player opens it from the HUD.
+    static void OpenShop(string tab, string category = null)
+    {
+        // A HUD that faded out while the farm was left alone comes back at the first touch.
+        if (!UIController.hud.isShowing) Do(":tap ButtonShop");
+        Do(":tap ButtonShop");
+        Assert.True(Panel.IsShowing<ShopPanel>());
+        if (Device.Find("InactiveTabs/" + tab) != null) Do(":tap InactiveTabs/" + tab);
+        if (category != null && Device.Find("CategoryPanel/InactiveTabs/" + category) != null) Do(":tap CategoryPanel/InactiveTabs/" + category);
+    }
+
+    static ListItem[] rows { get { return Panel.current.GetComponentsInChildren<ListItem>(); } }
+
+    // The row the player reads the item's name on, as a device path.
+    static string Row(string name)
+    {
+        int index = Array.FindIndex(rows, r => r.GetCachedComponent<Text>("Description/Name").text == name);
+        Assert.True(index >= 0, name + " is not listed");
+        return "ShopItem#" + (index + 1);
+    }
+
+    static string RowText(string name, string child)
+    {
+        Text text = rows.First(r => r.GetCachedComponent<Text>("Description/Name").text == name).GetCachedComponent<Text>("Description/" + child);
+        return text.gameObject.activeSelf ? text.text : null;
+    }
+
+    static T[] OnMap<T>() where T : MapObject
+    {
+        return UnityEngine.Object.FindObjectsOfType<T>().Where(o => o.isPlacedOnMap && !o.IsDisposed()).ToArray();
+    }
+
+    static Vector3 Spot(int i)
+    {
+        return Device.Find("CameraSpots/Spot" + i).transform.position;
+    }
+
+    static IEnumerable<string> Toasts()
+    {
+        return UnityEngine.Object.FindObjectsOfType<ToastMessage>().SelectMany(t => t.GetComponentsInChildren<Text>()).Select(t => t.text);
+    }
+
+    static void AssertNear(Vector3 expected, Vector3 actual)
+    {
+        Assert.True(Vector3.Distance(expected, actual) <= 1f, expected + " != " + actual);
+    }
+
+    [Fact]
+    public void ADecorationIsBoughtForCoinsAndAnotherForGemsByDraggingThemOntoFreeLand()
+    {
+        OpenShop("Decorations", "Plants");
+        int price = int.Parse(RowText("FlowerPlotBlue", "Price"));
+        int before = coins, exp = GameController.farmLevelController.totalExperience;
+        Do(":drag " + Row("FlowerPlotBlue") + " CameraSpots/Spot3", 2);
+
+        Assert.Equal(Decoration.GetParameter<int>(typeof(FlowerPlotBlue), Params.PRICE), price);
+        Assert.Equal(before - price, coins);
+        Assert.Equal(exp + Decoration.GetParameter<int>(typeof(FlowerPlotBlue), Params.EXPERIENCE), GameController.farmLevelController.totalExperience);
+        AssertNear(Spot(3), OnMap<FlowerPlotBlue>().Single().transform.position);
+        Assert.Contains(OnMap<FlowerPlotBlue>().Single(), GameController.decorations);
+
+        OpenShop("Decorations", "Miscellaneous");
+        int gemPrice = int.Parse(RowText("Snowman", "Price")), gemsBefore = gems;
+        Do(":drag " + Row("Snowman") + " CameraSpots/Spot1", 2);
+
+        Assert.Equal(gemsBefore - gemPrice, gems);
+        AssertNear(Spot(1), OnMap<Snowman>().Single().transform.position);
+        HostScene.PrintCurrencies();
+    }
+
+    [Fact]
+    public void ABuyWithoutTheGemsOrOntoTakenLandIsRefusedAndCostsNothing()
+    {
+        OpenShop("Decorations", "Miscellaneous");
+        int gemsBefore = gems, coinsBefore = coins;
+        Assert.True(gems < int.Parse(RowText("SantasSledge", "Price")));
+        Do(":drag " + Row("SantasSledge") + " CameraSpots/Spot2", 0.5f);
+
+        Assert.Contains("Not enough gems", Toasts());
+        Assert.Empty(OnMap<SantasSledge>());
+        Assert.Equal(gemsBefore, gems);
+        // The shop closes and the gem shop opens, offline here.
+        HostScene.Wait(3);
+        Assert.True(Panel.IsShowing<CurrencyShopPanel>());
+        Assert.Contains(BackendManager.instance.offlineReasonText, Panel.current.GetComponentsInChildren<Text>().Select(t => t.text));
+        Do(":tap CurrencyShopPanel/Wrapper/CloseButton");
+
+        OpenShop("Decorations", "Miscellaneous");
+        int hay = OnMap<Hay>().Length;
+        Do(":drag " + Row("Hay") + " Buildings/Home", 0.5f);
+
+        Assert.Contains("You can't place it here", Toasts());
+        Assert.Equal(hay, OnMap<Hay>().Length);
+        Assert.Equal(coinsBefore, coins);
+    }
+
+    [Fact]
+    public void ABuildingUsesUpItsLimitAndItsNextCopyCostsMore()
+    {
+        OpenShop("Buildings");
+        Assert.Equal("150", RowText("Henhouse", "Price"));
+        Assert.Equal("Used 0/1", RowText("Henhouse", "Used"));
+        int before = coins;
+        Do(":drag " + Row("Henhouse") + " CameraSpots/Spot6", 2);
+
+        Assert.Equal(before - 150, coins);
+        AssertNear(Spot(6), OnMap<Henhouse>().Single().transform.position);
+        // With the limit used up the shop closes; opened again it shows the henhouse used and dearer.
+        Assert.False(Panel.IsShowing<ShopPanel>());
+        OpenShop("Buildings");
+        Assert.Equal("Used 1/1", RowText("Henhouse", "Used"));
+        Assert.Null(RowText("Henhouse", "Price"));
+        Assert.False(rows.First(r => r.GetCachedComponent<Text>("Description/Name").text == "Henhouse").dragEnabled);
+        // 150 * (1 + 0.5 * 1), down to tens.
+        Assert.Equal(220, Shop.GetPrice(typeof(Henhouse)).count);
+    }
+
+    [Fact]
+    public void ADecorationIsRotatedMovedStoredAndPlacedAgainForFree()
+    {
+        OpenShop("Decorations", "Miscellaneous");
+        Do(":drag " + Row("Bench") + " CameraSpots/Spot5", 2);
+        Do(":tap ShopPanel/CloseButton");
+        Bench bench = OnMap<Bench>().Single();
+        string path = HostScene.PathOf(bench.transform);
+
+        // A long press opens its panel.
+        Do(":hold " + path);
+        Assert.True(Panel.IsShowing<DecorationInfoPanel>());
+        Do(":tap ButtonRotate");
+        Assert.Equal(270f, bench.transform.rotation.eulerAngles.y, 1);
+        Do(":drag " + path + " CameraSpots/Spot7", 2);
+        AssertNear(Spot(7), bench.transform.position);
+
+        int stored = Storage.decorationsStorage.Count(typeof(Bench));
+        Do(":tap ButtonStorage", 2);
+        Assert.Empty(OnMap<Bench>());
+        Assert.Equal(stored + 1, Storage.decorationsStorage.Count(typeof(Bench)));
+
+        OpenShop("Decorations", "Miscellaneous");
+        Assert.Null(RowText("Bench", "Price"));
+        int before = coins;
+        Do(":drag " + Row("Bench") + " CameraSpots/Spot5", 2);
+        Assert.Equal(before, coins);
+        Assert.Equal(stored, Storage.decorationsStorage.Count(typeof(Bench)));
+        AssertNear(Spot(5), OnMap<Bench>().Single().transform.position);
+    }
+
+    [Fact]
+    public void ATreeIsClearedWithASawAndGivesItsExperience()
+    {
+        Do("collect Saw 1");
+        ClosePopups();
+        int saws = Storage.GetCount(typeof(Saw)), exp = GameController.farmLevelController.totalExperience;
+        Do(":tap Obstacles/Tree");
+        Assert.True(Panel.IsShowing<ObstaclePanel>());
+        Do(":drag IconicItem Obstacles/Tree", 7);
+
+        Assert.Equal(saws - 1, Storage.GetCount(typeof(Saw)));
+        Assert.Empty(OnMap<TreeSmallObstacle>());
+        Assert.True(GameController.obstacles[new Vector3(-20, 0, -30)].isDestroyed);
+        Assert.Equal(exp + Params.GetGeneralGameParam<int>("OBSTACLE_BIG_EXP"), GameController.farmLevelController.totalExperience);
+    }
+
+    [Fact]
+    public void WithoutAHatchetTheStumpStaysAndTheGameOffersTheToolForGems()
+    {
+        Assert.Equal(0, Storage.GetCount(typeof(Hatchet)));
+        int gemsBefore = gems;
+        Do(":tap Obstacles/Stump");
+        Do(":drag IconicItem Obstacles/Stump", 2);
+
+        Assert.True(Panel.IsShowing<AlertDialog>());
+        string[] texts = Panel.current.GetComponentsInChildren<Text>().Select(t => t.text).ToArray();
+        Assert.Contains("You are missing", texts);
+        Assert.Contains(new Hatchet().GetGemsValue().count.ToString(), texts);
+        // The player declines by tapping beside the dialog.
+        Do(":tap PlayArea");
+        Assert.False(Panel.IsShowing<AlertDialog>());
+        Assert.Single(OnMap<TrunkSmallObstacle>());
+        Assert.Equal(gemsBefore, gems);
+    }
+
+    [Fact]
+    public void LandDeedsBoughtAtTheMayorsHouseBuyThePlotForSale()
+    {
+        AreaForSale area = OnMap<AreaForSale>().Single();
+        Bounds plot = area.GetBounds();
+        int price = area.GetPrice().count;
+        Do(":tap Obstacles/AreaForSale");
+        Assert.True(Panel.IsShowing<AreaForSalePanel>());
+        Assert.Contains("0/" + price, Panel.current.GetComponentsInChildren<Text>().Select(t => t.text));
+
+        // Short of deeds the panel sends the player to the mayor's shop.
+        Do(":tap AreaForSalePanelContent/BuyButton");
+        Assert.True(Panel.IsShowing<MajorShopPanel>());
+        int before = coins, deedPrice = new LandDeed().GetSellPrice();
+        for (int i = 0; i < price; i++) Do(":tap MajorShopPanel/Wrapper/Content/BuyButton", 0.2f);
+        Assert.Equal(price, Storage.GetCount(typeof(LandDeed)));
+        Assert.Equal(before - price * deedPrice, coins);
+        Do(":tap MajorShopPanel/Wrapper/CloseButton");
+
+        int exp = GameController.farmLevelController.totalExperience;
+        Do(":tap Obstacles/AreaForSale");
+        Assert.Contains(price + "/" + price, Panel.current.GetComponentsInChildren<Text>().Select(t => t.text));
+        Do(":drag IconicItem Frame/DropTarget", 4);
+
+        Assert.Equal(0, Storage.GetCount(typeof(LandDeed)));
+        Assert.Empty(OnMap<AreaForSale>());
+        Assert.True(GameController.map.IsOnFreeSpace(plot));
+        Assert.Equal(exp + Params.GetGeneralGameParam<int>("OBSTACLE_BIG_EXP"), GameController.farmLevelController.totalExperience);
+    }
+}
