@@ -141,7 +141,6 @@ public class ShopAndMapTests : IClassFixture<ShopAndMapTests.Farm>
 
         Assert.Equal(gemsBefore - gemPrice, gems);
         AssertNear(Spot(1), OnMap<Snowman>().Single().transform.position);
-        HostScene.PrintCurrencies();
     }
 
     [Fact]
