@@ -33,8 +33,8 @@ public static class Placeholders
 			"StatusBar/Idle/Text:Text; StatusBar/Product/Image:Image; StatusBar/ProgressBar:ProgressBar; StatusBar/ProgressBar/Text:Text; " +
 			"StatusBar/RushButton/Button/Background/Image:Image; StatusBar/RushButton/Button/Background/Text:Text; StatusBar/RushButton/Button:Button; StatusBar/RushButton:RushButton",
 			"ActionSwitch/Feed", "ActionSwitch/Hats", "ActionSwitch/Glasses") },
-		{ "Prefabs/UI/Floating/PetPanelContent", r => AnimalContent(r, "FunStatus:CheckableButton,ProgressButton; FunStatus/Image:Image; FeedStatus:CheckableButton,ProgressButton; FeedStatus/Image:Image; " +
-			"HealthStatus:CheckableButton,ProgressButton; HealthStatus/Image:Image; EnergyStatus:CheckableButton,ProgressButton; EnergyStatus/Image:Image",
+		{ "Prefabs/UI/Floating/PetPanelContent", r => AnimalContent(r, "FunStatus:CheckableButton,ProgressButton; FunStatus/Image:Image; FunStatus/Text:Text; FeedStatus:CheckableButton,ProgressButton; FeedStatus/Image:Image; FeedStatus/Text:Text; " +
+			"HealthStatus:CheckableButton,ProgressButton; HealthStatus/Image:Image; HealthStatus/Text:Text; EnergyStatus:CheckableButton,ProgressButton; EnergyStatus/Image:Image; EnergyStatus/Text:Text",
 			"ActionSwitch/Hats", "ActionSwitch/Glasses", "FunStatus", "FeedStatus", "HealthStatus", "EnergyStatus") },
 		// The diary's book shows one page a side.
 		{ "Prefabs/UI/FarmersDiary/FarmersDiaryPanel", r => {
