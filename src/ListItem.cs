@@ -137,4 +137,32 @@ public class ListItem : DragObject
             return _badge;
         }
     }
+
+    /// <summary>
+    /// The row's ListItem (added if the prefab has none) bound to forObject, sending its clicks to
+    /// onClick.
+    /// </summary>
+    public static ListItem Bind(GameObject row, int position, object forObject, Action<ListItem> onClick)
+    {
+        ListItem item = row.GetOrAddComponent<ListItem>();
+        item.tagObject = forObject;
+        item.index = position;
+        item.onClick = onClick;
+        return item;
+    }
+
+    /// <summary>
+    /// Rebinds every active row under container to its current object.
+    /// </summary>
+    public static void RefreshRows(Transform container, Action<ListItem> updateRow)
+    {
+        foreach (Transform child in container)
+        {
+            ListItem item = child.GetComponent<ListItem>();
+            if (item != null && child.gameObject.activeSelf && item.tagObject != null)
+            {
+                updateRow(item);
+            }
+        }
+    }
 }

@@ -103,11 +103,7 @@ public abstract class ListView : View
     /// </summary>
     protected ListItem GetOrCreateItem(GameObject row, int position, object forObject)
     {
-        ListItem item = row.GetOrAddComponent<ListItem>();
-        item.tagObject = forObject;
-        item.index = position;
-        item.onClick = OnItemClick;
-        return item;
+        return ListItem.Bind(row, position, forObject, OnItemClick);
     }
 
     /// <summary>
@@ -115,14 +111,7 @@ public abstract class ListView : View
     /// </summary>
     public void RefreshList()
     {
-        foreach (Transform child in _listContainer)
-        {
-            ListItem item = child.GetComponent<ListItem>();
-            if (item != null && child.gameObject.activeSelf && item.tagObject != null)
-            {
-                UpdateRow(item);
-            }
-        }
+        ListItem.RefreshRows(_listContainer, UpdateRow);
     }
 
     protected override void LazyUpdate()

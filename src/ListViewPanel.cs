@@ -79,11 +79,7 @@ public abstract class ListViewPanel : Panel
 
     ListItem GetOrCreateItem(GameObject row, int position, object forObject)
     {
-        ListItem item = row.GetOrAddComponent<ListItem>();
-        item.tagObject = forObject;
-        item.index = position;
-        item.onClick = OnItemClick;
-        return item;
+        return ListItem.Bind(row, position, forObject, OnItemClick);
     }
 
     /// <summary>
@@ -91,14 +87,7 @@ public abstract class ListViewPanel : Panel
     /// </summary>
     public void RefreshList()
     {
-        foreach (Transform child in listContainer)
-        {
-            ListItem item = child.GetComponent<ListItem>();
-            if (item != null && child.gameObject.activeSelf && item.tagObject != null)
-            {
-                UpdateRow(item);
-            }
-        }
+        ListItem.RefreshRows(listContainer, UpdateRow);
     }
 
     protected override void LazyUpdate()
