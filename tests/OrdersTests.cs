@@ -14,6 +14,18 @@ public static class OrdersPlay
 {
     public static void Start(string dataPath, List<string> printed, int experience)
     {
+        SkipIntro(dataPath, printed);
+        int before = GameController.farmLevelController.totalExperience;
+        HostScene.Handle("expmaster " + experience);
+        for (int i = 0; i < 30 && GameController.farmLevelController.totalExperience < before + experience; i++) HostScene.Wait(1);
+        HostScene.Handle("coinmaster");
+        HostScene.Handle("gemmaster");
+        ClosePopups();
+    }
+
+    // A new farm started by the host, its intro skipped by the player.
+    public static void SkipIntro(string dataPath, List<string> printed)
+    {
         Events.Reset();
         HostScene.Print = printed.Add;
         HostScene.Setup(dataPath);
@@ -22,12 +34,6 @@ public static class OrdersPlay
         HostScene.Wait(1);
         HostScene.Handle(":tap WrapperA/Curtain/Skip");
         Assert.True(HostScene.RunUntilIntroEnds(HostScene.MaxIntroSeconds));
-        int before = GameController.farmLevelController.totalExperience;
-        HostScene.Handle("expmaster " + experience);
-        for (int i = 0; i < 30 && GameController.farmLevelController.totalExperience < before + experience; i++) HostScene.Wait(1);
-        HostScene.Handle("coinmaster");
-        HostScene.Handle("gemmaster");
-        ClosePopups();
     }
 
     /// <summary>

@@ -20,14 +20,7 @@ public class ProductionTests : IClassFixture<ProductionTests.Farm>
 
         public Farm()
         {
-            Events.Reset();
-            HostScene.Print = printed.Add;
-            HostScene.Setup(_dataPath);
-            HostScene.Build();
-            Assert.True(HostScene.RunUntilLoaded(HostScene.MaxLoadFrames), string.Join("\n", printed));
-            HostScene.Wait(1);
-            HostScene.Handle(":tap WrapperA/Curtain/Skip");
-            Assert.True(HostScene.RunUntilIntroEnds(HostScene.MaxIntroSeconds));
+            OrdersPlay.SkipIntro(_dataPath, printed);
             foreach (string ruin in new[] { "Home", "Silo", "Barn" }) RepairRuin(ruin);
             HostScene.Handle("expmaster 6000");
             for (int i = 0; i < 60 && GameController.farmLevel < 12; i++) HostScene.Wait(1);
@@ -91,8 +84,7 @@ public class ProductionTests : IClassFixture<ProductionTests.Farm>
 
     static void Tap(string path)
     {
-        HostScene.Handle(":tap " + path);
-        HostScene.Wait(0.5f);
+        OrdersPlay.Tap(path);
     }
 
     static void Drag(string from, string to)
@@ -106,18 +98,9 @@ public class ProductionTests : IClassFixture<ProductionTests.Farm>
         return HostScene.PathOf(c.transform);
     }
 
-    /// <summary>
-    /// The player closes what the game pops up (level-ups, hints, tutorial tips) until it stays quiet.
-    /// </summary>
     public static void ClosePopups()
     {
-        for (int i = 0, quiet = 0; i < 60 && quiet < 2; i++)
-        {
-            HostScene.Wait(1);
-            if (Panel.current == null || !Panel.current.IsVisible()) { quiet++; continue; }
-            quiet = 0;
-            Panel.current.Dismiss();
-        }
+        OrdersPlay.ClosePopups();
     }
 
     // The player scrolls the map until the object is in the middle of the screen.
