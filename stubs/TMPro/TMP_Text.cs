@@ -7,43 +7,21 @@ namespace TMPro
 	public abstract class TMP_Text : MaskableGraphic
 	{
 		string m_Text = string.Empty;
-		float m_FontSize = 36f;
-		TMP_FontAsset m_FontAsset;
-		Material m_SharedMaterial;
 
+		// Never null: null is stored as the empty string.
 		public virtual string text
 		{
 			get { return m_Text; }
-			set
-			{
-				value = value ?? string.Empty;
-				if (m_Text == value)
-					return;
-				m_Text = value;
-				SetVerticesDirty();
-				SetLayoutDirty();
-			}
+			set { m_Text = value ?? string.Empty; }
 		}
 
-		public float fontSize
-		{
-			get { return m_FontSize; }
-			set { m_FontSize = value; SetVerticesDirty(); SetLayoutDirty(); }
-		}
+		public float fontSize { get; set; } = 36f;
 
 		public bool enableAutoSizing { get; set; }
 
-		public TMP_FontAsset font
-		{
-			get { return m_FontAsset; }
-			set { m_FontAsset = value; SetAllDirty(); }
-		}
+		public TMP_FontAsset font { get; set; }
 
-		public virtual Material fontSharedMaterial
-		{
-			get { return m_SharedMaterial; }
-			set { m_SharedMaterial = value; SetMaterialDirty(); }
-		}
+		public virtual Material fontSharedMaterial { get; set; }
 	}
 
 	public class TextMeshProUGUI : TMP_Text
