@@ -303,6 +303,29 @@ public class FarmAnimalTests : IClassFixture<FarmAnimalTests.Farm>
         MakeIdle();
     }
 
+    // Nothing in the game adds or starts AnimalStrokeController: a tap on the chicken goes on to
+    // its pen, and its own panel, from the love list, holds it still and facing the camera.
+    [Fact]
+    public void ATappedChickenHandsTheTapToItsPenAndItsOwnPanelHoldsItStillUntilClosed()
+    {
+        AnimalPlay.Tap(chicken);
+        Assert.True(Panel.IsShowing<AnimalBuildingInfoPanel>());
+        Assert.False(chicken.focused);
+        AnimalPlay.ClosePopups();
+
+        AnimalPlay.Tap("FarmLoveIndicator/BadgedButton");
+        AnimalPlay.Tap("AnimalListItem");
+        Assert.True(Panel.IsShowing<ProducingAnimalPanel>());
+        Assert.Same(chicken, ((ProducingAnimalPanel)Panel.current).animal);
+        Assert.True(chicken.focused);
+        Vector3 at = chicken.transform.position;
+        HostScene.Wait(5);
+        Assert.Equal(at, chicken.transform.position);
+        Assert.Equal(0f, Quaternion.Angle(Quaternion.identity, chicken.transform.rotation), 0);
+        AnimalPlay.ClosePopups();
+        Assert.False(chicken.focused);
+    }
+
     [Fact]
     public void LoveFromFeedingIsCollectedFromItsCloudAndTheFarmLoveChestIsClaimed()
     {
@@ -453,7 +476,8 @@ public class PetTests : IClassFixture<PetTests.Farm>
         BuyInPetShop("PetPatronHouse", typeof(PetCrisps));
         BuyInPetShop("PetPatronHouse", typeof(HealthSirup));
         BuyInPetShop("PetPatronHouse", typeof(EnergyDrink));
-        // A virus a saved farm brings along (Virus, ES2UserType_Virus) is in the dog.
+        // No code of the game infects a pet (DiseaseController.Cycle picks one and hands it nothing),
+        // so the virus is put in the dog as Pet.Infect takes it.
         dog.Infect(new Virus());
         Assert.True(dog.IsInfected());
         AnimalState state = dog.state;
@@ -476,6 +500,19 @@ public class PetTests : IClassFixture<PetTests.Farm>
             AnimalPlay.ClosePopups();
         }
         Assert.False(dog.IsInfected());
+    }
+
+    // The stroking the game has: the dog tapped while its panel holds it is petted.
+    [Fact]
+    public void TheDogTappedWhileItsPanelIsOpenIsPetted()
+    {
+        OpenDog();
+        Animator animator = dog.GetComponentsInChildren<Animator>().Single(a => a.GetBool("IsFocused"));
+        animator.ResetTrigger("Petting");
+        AnimalPlay.Tap(dog);
+        Assert.True(animator.GetBool("Petting"));
+        Assert.True(Panel.IsShowing<PetInfoPanel>());
+        AnimalPlay.ClosePopups();
     }
 
     [Fact]
