@@ -39,12 +39,21 @@ public static class Device
 		return "held " + HostScene.PathOf(go.transform);
 	}
 
+	// "TO@X,Z" is the spot X, Z metres beside TO on the ground.
 	public static string Drag(string fromPath, string toPath)
 	{
+		Vector3 offset = Vector3.zero;
+		int at = toPath.LastIndexOf('@');
+		if (at > 0)
+		{
+			string[] xz = toPath.Substring(at + 1).Split(',');
+			offset = new Vector3(float.Parse(xz[0], System.Globalization.CultureInfo.InvariantCulture), 0f, float.Parse(xz[1], System.Globalization.CultureInfo.InvariantCulture));
+			toPath = toPath.Substring(0, at);
+		}
 		GameObject from = Find(fromPath), to = Find(toPath);
 		if (from == null) return "no active object " + fromPath;
 		if (to == null) return "no active object " + toPath;
-		Drag(from, to);
+		Drag(from, to, offset);
 		return "dragged " + HostScene.PathOf(from.transform) + " onto " + HostScene.PathOf(to.transform);
 	}
 
@@ -55,9 +64,9 @@ public static class Device
 		Release(data, go, pos);
 	}
 
-	public static void Drag(GameObject from, GameObject to)
+	public static void Drag(GameObject from, GameObject to, Vector3 offset = default(Vector3))
 	{
-		Vector2 start = ScreenPoint(from), end = ScreenPoint(to);
+		Vector2 start = ScreenPoint(from), end = ScreenPoint(to, offset);
 		Vector3 fromStart = from.transform.position;
 		PointerEventData data = Press(from, start);
 		data.pointerDrag = ExecuteEvents.GetEventHandler<IDragHandler>(from);
@@ -71,7 +80,7 @@ public static class Device
 		for (int i = 1; i <= steps; i++)
 		{
 			// The finger aims at the target where it shows now: the camera may follow the drag.
-			end = Aim(from, fromStart, to, data.position);
+			end = Aim(from, fromStart, to, offset, data.position);
 			corner = new Vector2(Mathf.Max(end.x, start.x + SwipeOut), start.y);
 			float f = i / (float)steps;
 			Vector2 pos = f < 0.5f ? Vector2.Lerp(start, corner, f * 2f) : Vector2.Lerp(corner, end, f * 2f - 1f);
@@ -90,9 +99,9 @@ public static class Device
 		}
 		// The finger rests on the target until the target stays put under it (the camera may be
 		// following the drag).
-		for (int i = 0; i < Settle && (Aim(from, fromStart, to, data.position) - end).sqrMagnitude > 0.25f; i++)
+		for (int i = 0; i < Settle && (Aim(from, fromStart, to, offset, data.position) - end).sqrMagnitude > 0.25f; i++)
 		{
-			end = Aim(from, fromStart, to, data.position);
+			end = Aim(from, fromStart, to, offset, data.position);
 			data.delta = Vector2.zero;
 			data.position = end;
 			SetTouch(end, Vector2.zero, TouchPhase.Stationary);
@@ -101,7 +110,7 @@ public static class Device
 		// Over the target the finger sweeps on a little before it lifts, as it does across a field.
 		for (int i = 1; i <= Sweep; i++)
 		{
-			end = Aim(from, fromStart, to, data.position);
+			end = Aim(from, fromStart, to, offset, data.position);
 			data.delta = Vector2.right;
 			data.position = end + Vector2.right * i;
 			SetTouch(data.position, data.delta, TouchPhase.Moved);
@@ -113,9 +122,9 @@ public static class Device
 
 	// Where the finger aims: at the target; when it carries a map object, so that the object (seen
 	// on the ground) comes onto the target, wherever on the object the finger holds it.
-	static Vector2 Aim(GameObject from, Vector3 fromStart, GameObject to, Vector2 finger)
+	static Vector2 Aim(GameObject from, Vector3 fromStart, GameObject to, Vector3 offset, Vector2 finger)
 	{
-		Vector2 target = ScreenPoint(to);
+		Vector2 target = ScreenPoint(to, offset);
 		Vector3 p = from.transform.position;
 		if (from.transform is RectTransform || Camera.main == null || new Vector2(p.x - fromStart.x, p.z - fromStart.z).sqrMagnitude < 0.01f) return target;
 		return target + finger - (Vector2)Camera.main.WorldToScreenPoint(new Vector3(p.x, 0f, p.z));
@@ -196,9 +205,9 @@ public static class Device
 		typeof(PointerInputModule).GetMethod("RemovePointerData", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(module, new object[] { data });
 	}
 
-	static Vector2 ScreenPoint(GameObject go)
+	static Vector2 ScreenPoint(GameObject go, Vector3 offset = default(Vector3))
 	{
-		Vector3 p = go.transform.position;
+		Vector3 p = go.transform.position + offset;
 		if (go.transform is RectTransform)
 		{
 			Canvas canvas = go.GetComponentInParent<Canvas>();

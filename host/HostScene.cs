@@ -203,7 +203,7 @@ public static class HostScene
 					Print(Device.LongPress(line.Substring(line.IndexOf(' ') + 1).Trim()));
 					return;
 				case "drag":
-					if (parts.Length != 3) { Print("usage: :drag FROM TO"); return; }
+					if (parts.Length != 3) { Print("usage: :drag FROM TO[@X,Z]"); return; }
 					Print(Device.Drag(parts[1], parts[2]));
 					return;
 				case "wait":
@@ -223,7 +223,7 @@ public static class HostScene
 					Engine.Quit();
 					return;
 				default:
-					Print("host commands: :tap PATH | :hold PATH | :drag FROM TO | :wait SECONDS | :look PATH | :panel | :quit");
+					Print("host commands: :tap PATH | :hold PATH | :drag FROM TO[@X,Z] | :wait SECONDS | :look PATH | :panel | :quit");
 					return;
 			}
 		}

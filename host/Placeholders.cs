@@ -81,10 +81,43 @@ public static class Placeholders
 				"Description/UnlockLabel:Text; UnlockBadge:Image; Status/Padlock:Image; Status/Arrow:Image");
 			r.GetComponent<ListItem>().dragObject = r.transform.Find("Avatar").gameObject;
 		} },
+		// The fishing book shows one fish a page (the panel opens the page of a fish by its index).
+		{ "Prefabs/UI/Fishing/FishingBookPanel", r => {
+			Spec(r, Specs()["FishingBookPanel"]);
+			Book book = r.GetComponentInChildren<Book>(true);
+			typeof(Book).GetField("_rows", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).SetValue(book, 1);
+			typeof(Book).GetField("_columns", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).SetValue(book, 1);
+		} },
+		// A fishing sector's panel: a toggle a fish of the sector (FishingSector max level), its picture a button.
+		{ "Prefabs/UI/Floating/FishingSectorInfoPanelContent", r => {
+			Spec(r, Specs()["ProductionBuildingPanelContent"] + "; Fish:ToggleBar; StatusBar/Capacity:ProgressBar; StatusBar/Capacity/Text:Text");
+			for (int i = 0; i < 5; i++)
+			{
+				Spec(r, "Fish/Fish" + i + ":Toggle; Fish/Fish" + i + "/Image:Button");
+				r.transform.Find("Fish/Fish" + i).GetComponent<Toggle>().graphic = r.transform.Find("Fish/Fish" + i + "/Image").GetComponent<Image>();
+			}
+		} },
+		// A thrown net: its model in place (the net, its throw animated), a mesh for each kind of net.
+		{ "Prefabs/Buildings/FishingNet/FishingNet", r => {
+			NewBuilding(r, typeof(FishingNet));
+			Model(Obj(r, "FishingNetLevel1"), "FishingNet", 1);
+			Spec(r, "FishingNetLevel1/Net:Animator,MeshFilter");
+			Field(Obj(r, "", typeof(FishingNet)).GetComponent<FishingNet>(), "_netMeshes", Array.ConvertAll(new[] { "RegularNet", "ProfessionalNet", "MagicNet" }, n => new Mesh { name = n }));
+		} },
 		// The train's panel with a view a wagon.
 		{ "Prefabs/UI/TrainStation/TrainStationPanel", r => {
 			Spec(r, Specs()["TrainStationPanel"]);
 			for (int i = 0; i < 6; i++) Spec(Obj(r, "Wrapper/OrdersPanel/Wagon" + i), Specs()["TrainWagonView"]);
+		} },
+		// The social panel's tabs in the order of its TAB_ constants; it holds three of them in its fields.
+		{ "Prefabs/UI/Social/SocialPanel", r => {
+			Spec(r, ":TabGroup; Wrapper/Content; Wrapper/Header/Title:Text; Wrapper/CloseButton:Button");
+			string[] tabs = { "Tabs/Facebook", "InactiveTabs/Global", "InactiveTabs/Likes", "InactiveTabs/Medals" };
+			foreach (string tab in tabs) Badged(r, tab);
+			SocialPanel panel = Obj(r, "", typeof(SocialPanel)).GetComponent<SocialPanel>();
+			Field(panel, "_facebookButton", r.transform.Find(tabs[0]).GetComponent<BadgedButton>());
+			Field(panel, "_likesButton", r.transform.Find(tabs[2]).GetComponent<BadgedButton>());
+			Field(panel, "_medalsButton", r.transform.Find(tabs[3]).GetComponent<BadgedButton>());
 		} },
 	};
 
@@ -153,6 +186,7 @@ public static class Placeholders
 		else if (type != null && typeof(FishingRod).IsAssignableFrom(type)) Rod(root);
 		else if ((type != null && typeof(Fish).IsAssignableFrom(type)) || name == "GenericFish") FishModel(root);
 		else if (type != null && typeof(Obstacle).IsAssignableFrom(type) && !type.IsAbstract) Obstacle(root, type);
+		else if (type != null && typeof(BasePathDecoration).IsAssignableFrom(type) && !type.IsAbstract) PathPiece(root, type);
 		// A decoration stands on one sector of the map.
 		else if (type != null && typeof(Decoration).IsAssignableFrom(type) && !type.IsAbstract) root.Box(Map.SECTOR_SIZE, 1, Map.SECTOR_SIZE);
 		else if (_types.TryGetValue(name, out build)) build(root);
@@ -304,6 +338,21 @@ public static class Placeholders
 		else if (typeof(AreaForSale).IsAssignableFrom(type)) root.Box(8, 1, 8);
 		else Spec(root.Box(2, 1, 2), "Model:MeshRenderer; Shadow");
 		return Obj(root.Layer("Obstacles"), "", type);
+	}
+
+	// A path or fence piece: a mesh for each shape its neighbours give it (11 path shapes, 4 fence
+	// shapes), the filter that shows one, its body and, for a fence, the second body of a corner and
+	// the shadow place of each shape.
+	static void PathPiece(GameObject root, Type type)
+	{
+		bool fence = typeof(FenceDecoration).IsAssignableFrom(type);
+		Spec(root, "Model:MeshFilter,MeshRenderer; " + (fence ? "Shadow0; Shadow1; Shadow2; Shadow3" : "Shadow"));
+		root.Box(1.5f, 0.1f, 1.5f);
+		if (fence) root.AddComponent<BoxCollider>();
+		Mesh[] variants = new Mesh[fence ? 4 : 11];
+		for (int i = 0; i < variants.Length; i++)
+			variants[i] = new Mesh { name = type.Name + i, bounds = new Bounds(new Vector3(0f, fence ? 0.5f : 0.05f, 0f), new Vector3(1.5f, fence ? 1f : 0.1f, 1.5f)) };
+		Field(Obj(root, "", type).GetComponent(type), "_variants", variants);
 	}
 
 	// A fishing rod: its rope from the tip down to the bait.

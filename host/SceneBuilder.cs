@@ -56,6 +56,8 @@ public static class SceneBuilder
 		Obj(R("EventSystem"), "", typeof(EventSystem), typeof(InputModule));
 		Obj(R("UIController"), "", typeof(UIController), typeof(HUDItemAnimator));
 		Obj(R("SoundManager"), "", typeof(AudioSource), typeof(SoundManager));
+		// The rewarded-video gate the ad callers reach through AdManager.instance.
+		Obj(R("AdManager"), "", typeof(AdManager));
 		DynamicResourcesObject(R("DynamicResources"));
 		Canvas(R("Canvas", true));
 		Canvas3D(R("Canvas3D", true));
@@ -332,6 +334,9 @@ public static class SceneBuilder
 
 		Building(go, "Silo", typeof(Silo)).At(-10, 0, -5);
 		Building(go, "Barn", typeof(Barn)).At(-15, 0, -5);
+		// Two fields, locked until level 1, where the tutorial's second quest sows its wheat.
+		Building(go, "Field1", typeof(Field), typeof(BuildingProductionController), 1).At(-15, 0, 10);
+		Building(go, "Field2", typeof(Field), typeof(BuildingProductionController), 1).At(-20, 0, 10);
 		Building(go, "FishingStorage", typeof(FishingStorage)).At(15, 0, 25);
 		GameObject market = Obj(go, "Market").At(15, 0, -25);
 		Obj(market, "MyRoadsideShop/Shadow");
@@ -342,10 +347,14 @@ public static class SceneBuilder
 		Building(go, "Bridge", typeof(Bridge)).At(5, 0, 30);
 		Building(go, "Well", typeof(Well), typeof(BuildingProductionController)).At(-5, 0, 8);
 		Building(go, "Fisherman", typeof(Fisherman), typeof(QueuedProductionController)).At(20, 0, 30);
-		// Moored on the lake, over its third fishing sector, where a cast lands.
-		Building(go, "Boat", typeof(Boat)).At(25, 0, 45);
+		// Moored on the lake, over its first fishing sector (the one open on a new farm), where a cast lands.
+		Building(go, "Boat", typeof(Boat)).At(15, 0, 45);
 		Building(go, "Tractor", typeof(Tractor)).At(-10, 0, 15);
-		Obj(go, "PostBox", typeof(AdsPoint)).At(5, 0, -15).Box(1, 1, 1);
+		// The post box shakes (its animator) when new shops come in.
+		Obj(go, "PostBox", typeof(Animator), typeof(AdsPoint)).At(5, 0, -15).Box(1, 1, 1);
+		// On the lake shore by the fisherman: his rod shop and the monument holding the fishing book.
+		Obj(go, "FishingShop", typeof(FishingShop)).At(27, 0, 28).Box(2, 2, 2);
+		Obj(go, "FishingBookMonument", typeof(FishingBookMonument)).At(9, 0, 24).Box(2, 2, 2);
 	}
 
 	// The building with its model in place (a child tagged Building named after its level), as the
@@ -401,11 +410,21 @@ public static class SceneBuilder
 		GameObject board = Obj(go, "EventsBoard");
 		Obj(board, "Poster");
 		Obj(board, "", typeof(FishingEventController), typeof(FishingEventsBoard)).Box(2, 2, 1);
-		// The fishing sectors of the lake, by index (the fish of each come from FishingSector).
+		// The fishing sectors of the lake, by index (the fish of each come from FishingSector). Only
+		// the first is open on a new farm (Fisherman.OnRepairStarted fills the one repaired sector);
+		// the others wait at level 0 behind a lock bought with land deeds, its obstacles in its first
+		// child, on the water beyond the play area.
 		for (int i = 1; i <= 6; i++)
 		{
-			GameObject sector = Building(go, "FishingSectors/Sector" + i, typeof(FishingSector), typeof(BuildingProductionController), 1).At(10 + 5 * i, 0, 45);
+			GameObject sector = Building(go, "FishingSectors/Sector" + i, typeof(FishingSector), typeof(BuildingProductionController), i == 1 ? 1 : 0).At(10 + 5 * i, 0, 45);
 			Field(sector.GetComponent<FishingSector>(), "_index", i);
+			if (i == 1) continue;
+			GameObject sectorLock = Obj(go, "FishingSectorLocks/Lock" + i).At(10 + 5 * i, 0, 45);
+			Obj(sectorLock, "Obstacles/Model", typeof(MeshRenderer));
+			Obj(sectorLock, "Obstacles").Box(4, 1, 4);
+			FishingSectorLock lockComponent = Add<FishingSectorLock>(sectorLock.Layer("Obstacles"), "");
+			Field(lockComponent, "_fishingSector", sector.GetComponent<FishingSector>());
+			Field(lockComponent, "_ignoreOutOfPlayBounds", true);
 		}
 	}
 

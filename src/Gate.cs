@@ -58,7 +58,7 @@ public class Gate : ClickableComponent, SerializableObject {
 
     //Click event handler. It simply opens the Farmer's Diary popup.
     public override bool OnClick(PointerEventData eventData) { // eventData => mouse down
-        UIController.instance.ShowFarmersDiaryPanel(3); // the duties page
+        UIController.instance.ShowFarmersDiaryPanel(1); // the player page, where the farm is named
         return true;
     }
     

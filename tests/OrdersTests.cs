@@ -27,6 +27,7 @@ public static class OrdersPlay
     public static void SkipIntro(string dataPath, List<string> printed)
     {
         Events.Reset();
+        TimeSync.DEBUG_OFFSET = 0;
         HostScene.Print = printed.Add;
         HostScene.Setup(dataPath);
         HostScene.Build();

@@ -18,9 +18,11 @@ public class QuestsAndRewardsTests : GameWorld
         Application.logMessageReceived += OnLog;
     }
 
+    // The clock the console's time command shifted is put back.
     public override void Dispose()
     {
         Application.logMessageReceived -= OnLog;
+        TimeSync.DEBUG_OFFSET = 0;
         base.Dispose();
     }
 
@@ -111,8 +113,7 @@ public class QuestsAndRewardsTests : GameWorld
     }
 
     // A farm past the scripted visitor chains, at level 4, with a full silo and barn: visitors
-    // then only come to buy goods (at level 3 only one product of a kind could be asked for, and
-    // the generator fails on the next quest once it is sold).
+    // then only come to buy goods (from level 4 on, as the QuestTemplates sheet says).
     void StartFarmWithABuyingVisitor()
     {
         StartFarm();
@@ -167,6 +168,8 @@ public class QuestsAndRewardsTests : GameWorld
         Task task = quest.tasks[0];
         int stock = Storage.GetCount(task.type), coins = GameController.store.coins;
         int reward = quest.reward.items.Single(i => i.type == typeof(Coins)).count;
+        // The tutorial's visitor may be the same person, with a love point already.
+        int love = GameController.instance.persons[quest.categoryName].love;
 
         Play(":tap City/Visitors/Visitor" + quest.categoryName);
         HostScene.Wait(1);
@@ -176,7 +179,7 @@ public class QuestsAndRewardsTests : GameWorld
 
         Assert.Equal(stock - task.target, Storage.GetCount(task.type));
         Assert.Equal(coins + reward, GameController.store.coins);
-        Assert.Equal(1, GameController.instance.persons[quest.categoryName].love);
+        Assert.Equal(love + 1, GameController.instance.persons[quest.categoryName].love);
         Assert.DoesNotContain(quest, GameController.dailyQuests.quests);
         Assert.True(GameController.parking.GetParkingSlot(quest.categoryName).visitor == null);
     }
@@ -214,6 +217,7 @@ public class QuestsAndRewardsTests : GameWorld
         Play(":tap " + QuestPanelPath + "/Wrapper/Buttons/DismissQuestButton");
         HostScene.Wait(1);
         Assert.DoesNotContain(quest, GameController.dailyQuests.quests);
+        Assert.True(GameController.parking.GetParkingSlot(quest.categoryName).visitor == null);
         Quest next = GameController.dailyQuests.quests.Single();
         Assert.False(next.started);
         Assert.True(next.secondsToStart > 299 * 60);
@@ -439,5 +443,123 @@ public class QuestsAndRewardsTests : GameWorld
         HostScene.Wait(1);
         Assert.False(card.IsWaitingForReveal());
         Assert.Equal(waiting - 1, CollectiblesStorage.GetCollectiblesWaitingForAction(CollectiblesStorage.COLLECTIBLES_CATEGORIES[category]));
+    }
+
+    // Opens the HUD's first quest and claims it.
+    static void ClaimFromTheHud()
+    {
+        Open<QuestPanel>("Canvas3D/HUD/QuestButtons/QuestButton0");
+        Play(":tap " + QuestPanelPath + "/Wrapper/Buttons/ClaimRewardButton");
+        HostScene.Wait(2);
+    }
+
+    // Taps until the panel shows, closing what pops up in between (a late level-up or hint).
+    static void Open<T>(string path) where T : Panel
+    {
+        for (int i = 0; i < 5 && !Panel.IsShowing<T>(); i++)
+        {
+            ClosePopups();
+            Play(":tap " + path);
+            HostScene.Wait(1);
+        }
+        Assert.True(Panel.IsShowing<T>(), Shown);
+    }
+
+    // Taps the object and drags the first action of the panel it opens onto it.
+    static void ActOn<T>(string path) where T : Panel
+    {
+        Open<T>(path);
+        Play(":drag IconicItem#1 " + path);
+        HostScene.Wait(1);
+    }
+
+    [Fact]
+    public void TutorialChainGoesOnFromSowingTheFieldsToTheWindmillAndThenTheFarmersHenhouse()
+    {
+        StartFarm();
+        PlayFirstTutorialQuest();
+        Quest sow = GameController.dailyQuests.quests.Single();
+        // The farm's two fields, unlocked at level 1: the rake plows each, then the wheat of the
+        // level-up reward is sown on it.
+        List<Field> fields = GameController.buildings.OfType<Field>().ToList();
+        Assert.Equal(2, fields.Count);
+        Assert.All(fields, f => Assert.True(f.IsUnplowed()));
+        foreach (Field f in fields) ActOn<FieldInfoPanel>(HostScene.PathOf(f.transform));
+        Assert.All(fields, f => Assert.True(f.IsReadyForSeed()));
+        foreach (Field f in fields) ActOn<FieldInfoPanel>(HostScene.PathOf(f.transform));
+        Assert.All(fields, f => Assert.True(f.productionController.IsBusyWith(typeof(Wheat))));
+        Assert.True(sow.IsCompleted(), Log);
+        Assert.Equal(6 - 2, Storage.GetCount(typeof(Wheat)));
+
+        // Quests sheet 2.1 pays 20 coins; 3.1 asks for four wheat in the silo, which are there, so
+        // it is done at once and pays 30.
+        ClaimFromTheHud();
+        Quest collect = GameController.dailyQuests.quests.Single();
+        Assert.Equal(GameEvent.Type.PRODUCT_COLLECTED, collect.tasks[0].action);
+        Assert.True(collect.IsCompleted());
+        Assert.Equal(570 + 20, GameController.store.coins);
+        ClaimFromTheHud();
+        Quest mill = GameController.dailyQuests.quests.Single();
+        Assert.Equal(new[] { GameEvent.Type.BUILDING_FINISHED, GameEvent.Type.PRODUCTION_STARTED }, mill.tasks.Select(t => t.action));
+        Assert.Equal(570 + 20 + 30, GameController.store.coins);
+
+        // The windmill from the shop's buildings onto a free spot, its 30 s of building passed and
+        // its gift box opened; then it grinds two wheat into chicken feed.
+        Open<ShopPanel>("Canvas3D/HUD/ButtonShop");
+        HostScene.Wait(1);
+        List<ListItem> rows = Panel.current.GetComponentsInChildren<ListItem>().Where(li => li.tagObject != null && li.gameObject.activeInHierarchy).ToList();
+        int row = rows.FindIndex(li => ((ShopItem)li.tagObject).type == typeof(Windmill)) + 1;
+        // The tutorial takes the camera to its own spot; the player looks at a free one.
+        Play(":look CameraSpots/Spot3");
+        HostScene.Wait(1);
+        Play(":drag ShopItem#" + row + " CameraSpots/Spot3");
+        HostScene.Wait(1);
+        Windmill windmill = GameController.buildings.OfType<Windmill>().Single();
+        Assert.Equal(570 + 20 + 30 - 100, GameController.store.coins);
+        HostScene.Submit("time " + (TimeSync.DEBUG_OFFSET - 31));
+        HostScene.Wait(1);
+        ClosePopups();
+        Play(":tap " + HostScene.PathOf(windmill.transform));
+        HostScene.Wait(3);
+        Assert.True(windmill.constructionReady);
+        ActOn<QueuedProductionBuildingPanel>(HostScene.PathOf(windmill.transform));
+        Assert.True(windmill.productionController.IsBusyWith(typeof(ChickenFeed)));
+        Assert.True(mill.IsCompleted(), Log);
+
+        // Claimed, the tutorial's chain hands over to the farmer's: a henhouse.
+        ClaimFromTheHud();
+        Quest farmer = GameController.dailyQuests.quests.Single();
+        Assert.Equal("Farmer", farmer.categoryName);
+        Assert.True(farmer.started);
+        Assert.Equal(typeof(Henhouse), farmer.tasks[0].type);
+        Assert.DoesNotContain(printed, l => l.Contains("QuestController"));
+    }
+
+    // Visitors buy only goods unlocked two levels before (QuestsGenerator.GetSaleProductForLevel),
+    // so their buying templates start at level 4. At level 3 a full silo, which lets the farmer and
+    // the hipster come only to buy, brings a visitor with work of the level's templates instead.
+    [Fact]
+    public void AtLevelThreeAFullSiloBringsAVisitorWithWorkOfTheLevelsTemplatesAndNoBuyer()
+    {
+        StartFarm();
+        QuestsGenerator generator = GameController.dailyQuests.generator;
+        generator.usedPriorityQuests.AddRange(generator.priorityQuests.Select(p => p.groupId).Where(id => id != 1));
+        PlayFirstTutorialQuest();
+        ReachLevel(3);
+        HostScene.Submit("collect Wheat 45");
+        // The player sends the visitor of level 1 away; the one generated next is of level 3.
+        Quest quest = GameController.dailyQuests.quests.Single();
+        WaitUntil(() => quest.started, quest.secondsToStart + 5);
+        Open<QuestPanel>("City/Visitors/Visitor" + quest.categoryName);
+        Play(":tap " + QuestPanelPath + "/Wrapper/Buttons/DismissQuestButton");
+        HostScene.Wait(0.5f);
+        Play(":tap " + QuestPanelPath + "/Wrapper/Buttons/DismissQuestButton");
+        HostScene.Wait(1);
+
+        Quest next = GameController.dailyQuests.quests.Single();
+        Assert.NotSame(quest, next);
+        Assert.False(next.isTradingQuest);
+        Assert.DoesNotContain(next.categoryName, new[] { "Farmer", "Hipster" });
+        Assert.All(next.tasks, t => Assert.True(t.minFarmLevel <= 3));
     }
 }

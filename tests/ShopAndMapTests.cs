@@ -285,4 +285,167 @@ public class ShopAndMapTests : IClassFixture<ShopAndMapTests.Farm>
         Assert.True(GameController.map.IsOnFreeSpace(plot));
         Assert.Equal(exp + Params.GetGeneralGameParam<int>("OBSTACLE_BIG_EXP"), GameController.farmLevelController.totalExperience);
     }
+
+    // The shape a path or fence piece took from its neighbours: the index of the mesh it shows.
+    static int Shape(BasePathDecoration piece)
+    {
+        string mesh = piece.GetComponentInChildren<MeshFilter>().sharedMesh.name;
+        return int.Parse(mesh.Substring(piece.GetType().Name.Length));
+    }
+
+    [Fact]
+    public void PathPiecesLaidSideBySideJoinAndTakeTheirShapesFencesJoinOnlyFencesAndAMovedPieceLetsGo()
+    {
+        OpenShop("Decorations", "PathsFences");
+        int price = int.Parse(RowText("PathStone", "Price")), before = coins;
+        // A corner: a piece, one beside it and one below it, each dragged out of the shop.
+        foreach (string to in new[] { "CameraSpots/Spot3@5,0", "CameraSpots/Spot3@6.5,0", "CameraSpots/Spot3@5,1.5" })
+            Do(":drag " + Row("PathStone") + " " + to, 2);
+
+        Assert.Equal(before - 3 * price, coins);
+        PathStone[] path = OnMap<PathStone>().OrderBy(p => p.transform.position.x).ThenBy(p => p.transform.position.z).ToArray();
+        Assert.Equal(3, path.Length);
+        PathStone corner = path[0], below = path[1], beside = path[2];
+        Assert.Same(beside, corner.left);
+        Assert.Same(below, corner.bottom);
+        Assert.Same(corner, beside.right);
+        Assert.Same(corner, below.top);
+        Assert.Equal(3, Shape(corner));
+        Assert.Equal(1, Shape(beside));
+        Assert.Equal(90f, beside.GetComponentInChildren<MeshFilter>().transform.localRotation.eulerAngles.y, 1);
+        Assert.Equal(0, Shape(below));
+
+        // Fences beside the path join each other, not the path.
+        Do(":drag " + Row("FenceWooden") + " CameraSpots/Spot3@3.5,0", 2);
+        Do(":drag " + Row("FenceBrown") + " CameraSpots/Spot3@2,0", 2);
+        FenceWooden wooden = OnMap<FenceWooden>().Single();
+        FenceBrown brown = OnMap<FenceBrown>().Single();
+        Assert.Null(corner.right);
+        Assert.Same(brown, wooden.right);
+        // The piece on the right draws the shared length; the other stays a post.
+        Assert.Equal(3, Shape(brown));
+        Assert.Equal(0, Shape(wooden));
+        Do(":tap ShopPanel/CloseButton");
+
+        // Moved away, the piece beside lets go and the corner becomes a straight piece.
+        string piece = HostScene.PathOf(beside.transform);
+        piece += "#" + Enumerable.Range(1, 3).First(n => Device.Find(piece + "#" + n) == beside.gameObject);
+        Do(":hold " + piece);
+        Do(":drag " + piece + " CameraSpots/Spot3@8,0", 2);
+        AssertNear(Spot(3) + new Vector3(8f, 0f, 0f), beside.transform.position);
+        Assert.True(beside.isSingle);
+        Assert.Null(corner.left);
+        Assert.Equal(0, Shape(corner));
+    }
+
+    // No code of the game opens the gate choice (UIController.ShowChangeFarmGatePanel has no caller and
+    // Gate.ChangeModel runs only on a load): the gate's sign opens the diary where the farm is named,
+    // as the tutorial's renaming quest leads the player.
+    [Fact]
+    public void TheFarmGateOpensTheDiaryWhereTheFarmIsNamedAndItsSignShowsTheName()
+    {
+        Do(":tap Board/Gate", 2);
+        Assert.True(Panel.IsShowing<FarmersDiaryPanel>());
+        InputField name = ((FarmersDiaryPanel)Panel.current).GetFarmNameInputField();
+        Assert.Same(Device.Find("FarmersDiaryPlayersPage/Name"), name.gameObject);
+
+        // The player types the name into the field, leaves it and closes the diary.
+        Do(":tap FarmersDiaryPlayersPage/Name");
+        name.text = "Sunny Acres";
+        name.DeactivateInputField();
+        Do(":tap FarmersDiaryPanel/Wrapper/CloseButton", 2);
+
+        Assert.False(Panel.IsShowing<FarmersDiaryPanel>());
+        Assert.Equal("Sunny Acres", GameController.farmName);
+        Assert.Equal("Sunny Acres", GameController.farmGate.textMesh.text);
+        Assert.Equal(1, Storage.decorationsStorage.Count(typeof(DefaultGate)));
+    }
+
+    [Fact]
+    public void ALockedFishingSectorIsRefusedWhileTheFishermanIsARuin()
+    {
+        Assert.False(GameController.fisherman.IsRepaired());
+        Do(":tap FishingSectorLocks/Lock2");
+
+        Assert.Contains("Repair the Boat first.", Toasts());
+        Assert.False(Panel.IsShowing<FishingSectorLockPanel>());
+        Assert.Equal(0, GameController.fishingSectors.Single(s => s.index == 2).currentLevel);
+    }
+}
+
+/// <summary>
+/// Issue 18: a fishing sector of the lake bought with land deeds, on a farm past the fisherman's
+/// level whose fisherman the player repaired by taps.
+/// </summary>
+public class FishingSectorLockTests : IClassFixture<FishingSectorLockTests.Lake>
+{
+    public class Lake : IDisposable
+    {
+        readonly string _dataPath = Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N"));
+        readonly Action<string> _print = HostScene.Print;
+        readonly List<string> _printed = new List<string>();
+
+        public Lake()
+        {
+            OrdersPlay.Start(_dataPath, _printed, 20000);
+            // The fisherman's repair is bought on its panel, rushed with gems and its gift taken.
+            OrdersPlay.Tap("Buildings/Fisherman");
+            OrdersPlay.Tap("UpcomingFeaturePanel/Wrapper/ValueButton");
+            OrdersPlay.ClosePopups();
+            OrdersPlay.Tap("Buildings/Fisherman");
+            OrdersPlay.Tap("StatusBar/RushButton/Button");
+            OrdersPlay.ClosePopups();
+            OrdersPlay.Tap("Buildings/Fisherman");
+            OrdersPlay.ClosePopups();
+        }
+
+        public void Dispose()
+        {
+            HostScene.Print = _print;
+            Engine.Reset();
+            Events.Reset();
+            try { Directory.Delete(_dataPath, true); } catch (IOException) { }
+        }
+    }
+
+    public FishingSectorLockTests()
+    {
+        OrdersPlay.ClosePopups();
+    }
+
+    static string[] PanelTexts() { return Panel.current.GetComponentsInChildren<Text>().Select(t => t.text).ToArray(); }
+
+    [Fact]
+    public void LandDeedsFromTheMayorOpenTheNextSectorOfTheLake()
+    {
+        Assert.True(GameController.fisherman.IsRepaired());
+        FishingSector sector = GameController.fishingSectors.Single(s => s.index == 2);
+        FishingSectorLock sectorLock = Device.Find("FishingSectorLocks/Lock2").GetComponent<FishingSectorLock>();
+        Assert.Equal(0, sector.currentLevel);
+        Assert.False(sector.mainCollider.enabled);
+        int price = sectorLock.GetPrice().count, exp = GameController.farmLevelController.totalExperience;
+        Vector3 place = sectorLock.transform.position;
+
+        OrdersPlay.Tap("FishingSectorLocks/Lock2");
+        Assert.True(Panel.IsShowing<FishingSectorLockPanel>());
+        Assert.Contains("0/" + price, PanelTexts());
+        // Short of deeds the panel sends the player to the mayor's shop.
+        OrdersPlay.Tap("FishingSectorLockPanelContent/BuyButton");
+        Assert.True(Panel.IsShowing<MajorShopPanel>());
+        for (int i = 0; i < price; i++) OrdersPlay.Tap("MajorShopPanel/Wrapper/Content/BuyButton");
+        OrdersPlay.Tap("MajorShopPanel/Wrapper/CloseButton");
+        OrdersPlay.Tap("FishingSectorLocks/Lock2");
+        Assert.Contains(price + "/" + price, PanelTexts());
+        HostScene.Handle(":drag IconicItem Frame/DropTarget");
+        HostScene.Wait(4);
+
+        Assert.Equal(0, Storage.GetCount(typeof(LandDeed)));
+        Assert.True(GameController.obstacles[place].isDestroyed);
+        Assert.Null(Device.Find("FishingSectorLocks/Lock2"));
+        // The sector opens at its first level with its first fish in.
+        Assert.Equal(1, sector.currentLevel);
+        Assert.Equal(1, sector.fill);
+        Assert.True(sector.mainCollider.enabled);
+        Assert.Equal(exp + sectorLock.GetResource().count, GameController.farmLevelController.totalExperience);
+    }
 }
