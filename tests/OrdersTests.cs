@@ -168,8 +168,13 @@ public class OrdersTests : IClassFixture<OrdersTests.Farm>
     public void AnOrderIsNotSentWithoutItsProductsNorWhileTheTruckIsOut()
     {
         DeliveryTruck truck = board.deliveryTruck;
-        OrderSlot missing = board.GetOrderSlots().First(s => s.isTruckSlot && s.order != null && !s.order.readyToDeliver);
+        OrderSlot missing = board.GetOrderSlots().First(s => s.isTruckSlot && s.order != null);
         Order order = missing.order;
+        // The farm is one short of the order's first product (an earlier test may have left it in stock).
+        ProductCount need = order.products.First();
+        if (Storage.GetCount(need.type) >= need.count) Storage.Remove(need.type, Storage.GetCount(need.type) - need.count + 1);
+        HostScene.Wait(1);
+        Assert.False(order.readyToDeliver);
         OrderInfoPanel info = OpenOrder(missing);
         Assert.False(info._buttonDeliverTruck.button.interactable);
         Tap("OrderInfoPanel/Buttons/DeliverTruck");

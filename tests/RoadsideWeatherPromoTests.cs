@@ -231,14 +231,20 @@ public class RoadsideWeatherPromoTests : IClassFixture<RoadsideWeatherPromoTests
         HostScene.Wait(3);
 
         if (reward is JackpotStar)
+        {
+            // A jackpot star pays its coins and gives the next spin.
             Assert.Equal(coins + Params.GetGeneralGameParam<int>("CASINO_WHEEL_OF_FORTUNE_JACKPOT_PER_FARM_LEVEL") * GameController.farmLevel, GameController.store.coins);
+            Assert.Equal("Spins: 1", label.text);
+        }
         else
+        {
             Assert.True(Held(reward) > before, reward + " not paid");
-        // With no spin left the ad button stays hidden (no ad is ready) and the wheel no longer turns.
-        Assert.Equal("No ads available", label.text);
-        Assert.False(Panel.current.transform.Find("WheelOfFortunePanel/JackpotPanel/NewSpinButton").gameObject.activeSelf);
-        HostScene.Handle(":drag WheelOfFortunePanel/WheelOfFortune JackpotPanel/Label");
-        Assert.False(wheel.isSpinning);
+            // With no spin left the ad button stays hidden (no ad is ready) and the wheel no longer turns.
+            Assert.Equal("No ads available", label.text);
+            Assert.False(Panel.current.transform.Find("WheelOfFortunePanel/JackpotPanel/NewSpinButton").gameObject.activeSelf);
+            HostScene.Handle(":drag WheelOfFortunePanel/WheelOfFortune JackpotPanel/Label");
+            Assert.False(wheel.isSpinning);
+        }
         Panel.current.Dismiss();
         OrdersPlay.ClosePopups();
     }
