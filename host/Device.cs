@@ -75,13 +75,12 @@ public static class Device
 		HostScene.Wait(Hold);
 		// The finger leaves sideways to the right, then goes on to the target (this game's list items
 		// come out of their list with a swipe to the right).
-		Vector2 corner = new Vector2(Mathf.Max(end.x, start.x + SwipeOut), start.y);
 		int steps = Mathf.Max(2, Mathf.CeilToInt(Move / Engine.FixedStep));
 		for (int i = 1; i <= steps; i++)
 		{
 			// The finger aims at the target where it shows now: the camera may follow the drag.
 			end = Aim(from, fromStart, to, offset, data.position);
-			corner = new Vector2(Mathf.Max(end.x, start.x + SwipeOut), start.y);
+			Vector2 corner = new Vector2(Mathf.Max(end.x, start.x + SwipeOut), start.y);
 			float f = i / (float)steps;
 			Vector2 pos = f < 0.5f ? Vector2.Lerp(start, corner, f * 2f) : Vector2.Lerp(corner, end, f * 2f - 1f);
 			data.delta = pos - data.position;

@@ -66,13 +66,7 @@ public static class Placeholders
 			foreach (string tab in new[] { "Tabs/Buildings", "InactiveTabs/Animals", "InactiveTabs/Decorations" }) Badged(r, tab);
 			foreach (string tab in new[] { "Tabs/Plants", "InactiveTabs/PathsFences", "InactiveTabs/Miscellaneous", "InactiveTabs/PetHouses" }) Badged(Obj(r, "Panel/CategoryPanel"), tab);
 			// The list runs down the whole panel, so every row of a category is on screen.
-			foreach (string part in new[] { "Panel", "Panel/ListView", "Panel/ListView/Viewport" })
-			{
-				RectTransform rt = (RectTransform)r.transform.Find(part);
-				rt.anchorMin = Vector2.zero;
-				rt.anchorMax = Vector2.one;
-				rt.sizeDelta = Vector2.zero;
-			}
+			foreach (string part in new[] { "Panel", "Panel/ListView", "Panel/ListView/Viewport" }) Fill(r.transform.Find(part));
 		} },
 		// A row of the shop: the item's picture is what the player drags out onto the map.
 		{ "Prefabs/UI/ShopItem", r => {
@@ -195,13 +189,7 @@ public static class Placeholders
 		if (!ui && type != null && typeof(Component).IsAssignableFrom(type) && !type.IsAbstract) Obj(root, "", type);
 		if (ui) Obj(root, "", typeof(CanvasGroup), typeof(Animator));
 		// A panel covers the canvas it is shown on.
-		if (type != null && typeof(Panel).IsAssignableFrom(type) && !type.IsAbstract)
-		{
-			RectTransform rt = (RectTransform)root.transform;
-			rt.anchorMin = Vector2.zero;
-			rt.anchorMax = Vector2.one;
-			rt.sizeDelta = Vector2.zero;
-		}
+		if (type != null && typeof(Panel).IsAssignableFrom(type) && !type.IsAbstract) Fill(root.transform);
 		// An input field shows its text and a placeholder in two child texts.
 		foreach (InputField input in root.GetComponentsInChildren<InputField>(true))
 		{
@@ -370,6 +358,15 @@ public static class Placeholders
 	{
 		Obj(root, "Model", typeof(MeshRenderer)).GetComponent<MeshRenderer>().sharedMaterial = new Material(Shader.Find("Fish"));
 		Obj(root, "", typeof(Rigidbody), typeof(FishMovementController));
+	}
+
+	// A UI part stretched over the whole of its parent.
+	static void Fill(Transform part)
+	{
+		RectTransform rt = (RectTransform)part;
+		rt.anchorMin = Vector2.zero;
+		rt.anchorMax = Vector2.one;
+		rt.sizeDelta = Vector2.zero;
 	}
 
 	static void AnimalContent(GameObject root, string spec, params string[] tabs)

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using UnityEngine;
 using Xunit;
@@ -16,42 +15,16 @@ public static class AnimalPlay
     /// </summary>
     public static void Start(string dataPath, List<string> printed, int experience)
     {
-        Events.Reset();
-        TimeSync.DEBUG_OFFSET = 0;
-        HostScene.Print = printed.Add;
-        HostScene.Setup(dataPath);
-        HostScene.Build();
-        Assert.True(HostScene.RunUntilLoaded(HostScene.MaxLoadFrames), string.Join("\n", printed));
-        HostScene.Wait(1);
-        HostScene.Handle(":tap WrapperA/Curtain/Skip");
-        Assert.True(HostScene.RunUntilIntroEnds(HostScene.MaxIntroSeconds));
+        OrdersPlay.SkipIntro(dataPath, printed);
         int before = GameController.farmLevelController.totalExperience;
         HostScene.Handle("expmaster " + experience);
         for (int i = 0; i < 60 && GameController.farmLevelController.totalExperience < before + experience; i++) HostScene.Wait(1);
         ClosePopups();
     }
 
-    public static void Stop(string dataPath, Action<string> print)
-    {
-        HostScene.Print = print;
-        TimeSync.DEBUG_OFFSET = 0;
-        Engine.Reset();
-        Events.Reset();
-        try { Directory.Delete(dataPath, true); } catch (IOException) { }
-    }
-
-    /// <summary>
-    /// The player closes what the game pops up (level-ups, hints, the new day) until it stays quiet.
-    /// </summary>
     public static void ClosePopups()
     {
-        for (int i = 0, quiet = 0; i < 60 && quiet < 2; i++)
-        {
-            HostScene.Wait(1);
-            if (Panel.current == null || !Panel.current.IsVisible()) { quiet++; continue; }
-            quiet = 0;
-            Panel.current.Dismiss();
-        }
+        OrdersPlay.ClosePopups();
     }
 
     public static void Tap(string path)
@@ -131,18 +104,15 @@ public class FarmAnimalTests : IClassFixture<FarmAnimalTests.Farm>
     /// <summary>
     /// A farm at level 5 where the player bought a henhouse (built, its gift box opened) and a chicken.
     /// </summary>
-    public class Farm : IDisposable
+    public class Farm : SharedFarm
     {
-        readonly string _dataPath = Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N"));
-        readonly Action<string> _print = HostScene.Print;
-        public readonly List<string> printed = new List<string>();
         public readonly int coinsAtStart, coinsAfterHenhouse, coinsAfterChicken;
         public readonly Henhouse henhouse;
         public readonly Chicken chicken;
 
         public Farm()
         {
-            AnimalPlay.Start(_dataPath, printed, 300);
+            AnimalPlay.Start(dataPath, printed, 300);
             coinsAtStart = GameController.store.coins;
             AnimalPlay.Tap("Canvas3D/HUD/ButtonShop");
             Device.Drag(AnimalPlay.ShopRow(typeof(Henhouse)), GameObject.Find("CameraSpots/Spot3"));
@@ -160,11 +130,6 @@ public class FarmAnimalTests : IClassFixture<FarmAnimalTests.Farm>
             coinsAfterChicken = GameController.store.coins;
             chicken = henhouse.animals.OfType<Chicken>().FirstOrDefault();
             AnimalPlay.ClosePopups();
-        }
-
-        public void Dispose()
-        {
-            AnimalPlay.Stop(_dataPath, _print);
         }
     }
 
@@ -367,17 +332,14 @@ public class PetTests : IClassFixture<PetTests.Farm>
     /// A farm at level 12: the businessman's truck quest done, so the pet patron comes with his
     /// quest, and the player chose a dog in his panel.
     /// </summary>
-    public class Farm : IDisposable
+    public class Farm : SharedFarm
     {
-        readonly string _dataPath = Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N"));
-        readonly Action<string> _print = HostScene.Print;
-        public readonly List<string> printed = new List<string>();
         public readonly int patronLoveBefore;
         public readonly Quest choiceQuest, nextQuest;
 
         public Farm()
         {
-            AnimalPlay.Start(_dataPath, printed, 7000);
+            AnimalPlay.Start(dataPath, printed, 7000);
             HostScene.Handle("coinmaster");
             HostScene.Handle("gemmaster");
 
@@ -409,11 +371,6 @@ public class PetTests : IClassFixture<PetTests.Farm>
             HostScene.Wait(2);
             nextQuest = GameController.dailyQuests.quests.FirstOrDefault(q => q.categoryName == "PetPatron");
             AnimalPlay.ClosePopups();
-        }
-
-        public void Dispose()
-        {
-            AnimalPlay.Stop(_dataPath, _print);
         }
     }
 

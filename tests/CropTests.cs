@@ -16,18 +16,14 @@ public class CropTests : IClassFixture<CropTests.Farm>
     /// A new farm started once for the class, raised to level 22 and given coins with the
     /// console's cheats.
     /// </summary>
-    public class Farm : IDisposable
+    public class Farm : SharedFarm
     {
-        readonly Action<string> _print = HostScene.Print;
-        readonly string _data = Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N"));
-        public readonly List<string> printed = new List<string>();
-
         public Farm()
         {
-            Directory.CreateDirectory(_data);
+            Directory.CreateDirectory(dataPath);
             Events.Reset();
             HostScene.Print = printed.Add;
-            HostScene.Setup(_data);
+            HostScene.Setup(dataPath);
             HostScene.Build();
             if (!HostScene.RunUntilLoaded(HostScene.MaxLoadFrames) || !HostScene.RunUntilIntroEnds(HostScene.MaxIntroSeconds))
                 throw new InvalidOperationException(string.Join("\n", printed));
@@ -43,14 +39,6 @@ public class CropTests : IClassFixture<CropTests.Farm>
                 }
             }
             HostScene.Submit("coinmaster");
-        }
-
-        public void Dispose()
-        {
-            HostScene.Print = _print;
-            Engine.Reset();
-            Events.Reset();
-            try { Directory.Delete(_data, true); } catch (IOException) { }
         }
     }
 

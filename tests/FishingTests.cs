@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
@@ -12,15 +11,11 @@ using Xunit;
 /// </summary>
 public class FishingTests : IClassFixture<FishingTests.Farm>
 {
-    public class Farm : IDisposable
+    public class Farm : SharedFarm
     {
-        readonly string _dataPath = Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N"));
-        readonly Action<string> _print = HostScene.Print;
-        public readonly List<string> printed = new List<string>();
-
         public Farm()
         {
-            OrdersPlay.Start(_dataPath, printed, 20000);
+            OrdersPlay.Start(dataPath, printed, 20000);
             // The boat: its repair is bought on its panel, rushed with gems and its gift taken.
             OrdersPlay.Tap("Buildings/Boat");
             OrdersPlay.Tap("UpcomingFeaturePanel/Wrapper/ValueButton");
@@ -33,14 +28,6 @@ public class FishingTests : IClassFixture<FishingTests.Farm>
             // The fisherman, built with the boat, gives his gift too; his sector, shop and book open.
             OrdersPlay.Tap("Buildings/Fisherman");
             OrdersPlay.ClosePopups();
-        }
-
-        public void Dispose()
-        {
-            HostScene.Print = _print;
-            Engine.Reset();
-            Events.Reset();
-            try { Directory.Delete(_dataPath, true); } catch (IOException) { }
         }
     }
 

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
@@ -77,23 +76,11 @@ public static class OrdersPlay
 public class OrdersTests : IClassFixture<OrdersTests.Farm>
 {
     // The farm the tests share.
-    public class Farm : IDisposable
+    public class Farm : SharedFarm
     {
-        readonly string _dataPath = Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N"));
-        readonly Action<string> _print = HostScene.Print;
-        public readonly List<string> printed = new List<string>();
-
         public Farm()
         {
-            OrdersPlay.Start(_dataPath, printed, 400);
-        }
-
-        public void Dispose()
-        {
-            HostScene.Print = _print;
-            Engine.Reset();
-            Events.Reset();
-            try { Directory.Delete(_dataPath, true); } catch (IOException) { }
+            OrdersPlay.Start(dataPath, printed, 400);
         }
     }
 

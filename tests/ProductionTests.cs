@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
@@ -12,15 +11,11 @@ using Xunit;
 /// </summary>
 public class ProductionTests : IClassFixture<ProductionTests.Farm>
 {
-    public class Farm : IDisposable
+    public class Farm : SharedFarm
     {
-        readonly string _dataPath = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N"));
-        readonly Action<string> _print = HostScene.Print;
-        public readonly List<string> printed = new List<string>();
-
         public Farm()
         {
-            OrdersPlay.SkipIntro(_dataPath, printed);
+            OrdersPlay.SkipIntro(dataPath, printed);
             foreach (string ruin in new[] { "Home", "Silo", "Barn" }) RepairRuin(ruin);
             HostScene.Handle("expmaster 6000");
             for (int i = 0; i < 60 && GameController.farmLevel < 12; i++) HostScene.Wait(1);
@@ -63,14 +58,6 @@ public class ProductionTests : IClassFixture<ProductionTests.Farm>
             Assert.True(mill.constructionReady);
             Assert.True(mill.productionController.IsIdle() && mill.waitingToCollectCount == 0);
             return mill;
-        }
-
-        public void Dispose()
-        {
-            HostScene.Print = _print;
-            Engine.Reset();
-            Events.Reset();
-            try { Directory.Delete(_dataPath, true); } catch (IOException) { }
         }
     }
 

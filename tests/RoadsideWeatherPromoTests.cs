@@ -13,25 +13,12 @@ using Xunit;
 /// </summary>
 public class RoadsideWeatherPromoTests : IClassFixture<RoadsideWeatherPromoTests.Farm>
 {
-    public class Farm : IDisposable
+    public class Farm : SharedFarm
     {
-        readonly string _dataPath = Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N"));
-        readonly Action<string> _print = HostScene.Print;
-        public readonly List<string> printed = new List<string>();
-
         public Farm()
         {
-            Directory.CreateDirectory(_dataPath);
-            OrdersPlay.Start(_dataPath, printed, 20000);
-        }
-
-        public void Dispose()
-        {
-            HostScene.Print = _print;
-            Engine.Reset();
-            Events.Reset();
-            TimeSync.DEBUG_OFFSET = 0;
-            try { Directory.Delete(_dataPath, true); } catch (IOException) { }
+            Directory.CreateDirectory(dataPath);
+            OrdersPlay.Start(dataPath, printed, 20000);
         }
     }
 

@@ -1,9 +1,7 @@
 using System;
-using System.Collections;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
-using System.Reflection;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -129,23 +127,14 @@ public class SaveLoadTests : GameWorld, IClassFixture<SaveLoadTests.LeftFarm>
         Assert.True(GameController.home.IsRepaired());
 
         // The game's own reading of the controllers file, past the check: every field in step to the end.
-        GameSerializer serializer = GameController.serializer;
-        byte[] data = (byte[])typeof(GameSerializer).GetMethod("ReadStateBytes", BindingFlags.Instance | BindingFlags.NonPublic)
-            .Invoke(serializer, new object[] { Path.Combine(dataPath, GameSerializer.SAVED_OBJECTS) });
-        using (StateReader reader = StateReader.Create(data, GameSerializer.CreateSettings(GameSerializer.SAVED_OBJECTS, ES2Settings.SaveLocation.File)))
+        ReadControllersPastTheCheck(dataPath, reader =>
         {
-            // As GameSerializer.Initialize does: the serializers of the state's own types read through it.
-            typeof(GameSerializer).GetField("_stateReader", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(serializer, reader);
-            object registry = typeof(GameSerializer).GetField("_controllerRegistry", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null);
-            IEnumerator read = (IEnumerator)typeof(GameSerializer).GetMethod("ReadObjectsState", BindingFlags.Instance | BindingFlags.NonPublic)
-                .MakeGenericMethod(typeof(int), typeof(SerializableObject)).Invoke(serializer, new object[] { reader, registry, null, null });
-            while (read.MoveNext()) { }
             Player player = new Player();
             player.ReadState(reader);
             Assert.Equal(GameController.playerManager.playerId, player.id);
             Assert.Null(reader.reader.ReadArray<string>());
             Assert.Throws<EndOfStreamException>(() => reader.Read<byte>());
-        }
+        });
         Assert.Equal(_left.coins, GameController.store.coins);
         Assert.Equal(_left.level, GameController.farmLevel);
         Assert.True(_left.level > 1 && _left.coins > Params.GetGeneralGameParam<int>("START_AMOUNT_COINS"));

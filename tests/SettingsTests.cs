@@ -1,8 +1,5 @@
-using System.Collections;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
-using System.Reflection;
 using SmartLocalization;
 using UnityEngine;
 using UnityEngine.UI;
@@ -67,17 +64,7 @@ public class SettingsTests : GameWorld
         Assert.Equal("en Settings", titles.Last());
         Assert.True(Object.FindObjectOfType<FarmStateErrorPanel>().IsShowing());
         // Read past the check, the saved controllers bring Polish back, as the next start would.
-        GameSerializer serializer = GameController.serializer;
-        byte[] data = (byte[])typeof(GameSerializer).GetMethod("ReadStateBytes", BindingFlags.Instance | BindingFlags.NonPublic)
-            .Invoke(serializer, new object[] { Path.Combine(dataPath, GameSerializer.SAVED_OBJECTS) });
-        using (StateReader reader = StateReader.Create(data, GameSerializer.CreateSettings(GameSerializer.SAVED_OBJECTS, ES2Settings.SaveLocation.File)))
-        {
-            typeof(GameSerializer).GetField("_stateReader", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(serializer, reader);
-            object registry = typeof(GameSerializer).GetField("_controllerRegistry", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null);
-            IEnumerator read = (IEnumerator)typeof(GameSerializer).GetMethod("ReadObjectsState", BindingFlags.Instance | BindingFlags.NonPublic)
-                .MakeGenericMethod(typeof(int), typeof(SerializableObject)).Invoke(serializer, new object[] { reader, registry, null, null });
-            while (read.MoveNext()) { }
-        }
+        ReadControllersPastTheCheck(dataPath);
         LanguageManager.Instance.OnChangeLanguage -= changed;
         Assert.Equal("pl Ustawienia", titles.Last());
         Assert.Equal("pl", GameController.settings.languageCode);

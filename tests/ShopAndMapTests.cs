@@ -13,33 +13,21 @@ using Xunit;
 public class ShopAndMapTests : IClassFixture<ShopAndMapTests.Farm>
 {
     // The farm the tests share: intro skipped, experience and coins from the console.
-    public class Farm : IDisposable
+    public class Farm : SharedFarm
     {
-        readonly string _dataPath = Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N"));
-        readonly Action<string> _print = HostScene.Print;
-        readonly List<string> _printed = new List<string>();
-
         public Farm()
         {
             Events.Reset();
-            HostScene.Print = l => { _printed.Add(l); answers.Add(l); };
-            HostScene.Setup(_dataPath);
+            HostScene.Print = l => { printed.Add(l); answers.Add(l); };
+            HostScene.Setup(dataPath);
             HostScene.Build();
-            Assert.True(HostScene.RunUntilLoaded(HostScene.MaxLoadFrames), string.Join("\n", _printed));
+            Assert.True(HostScene.RunUntilLoaded(HostScene.MaxLoadFrames), string.Join("\n", printed));
             HostScene.Wait(1);
             HostScene.Handle(":tap WrapperA/Curtain/Skip");
             Assert.True(HostScene.RunUntilIntroEnds(HostScene.MaxIntroSeconds));
             HostScene.Handle("expmaster 1900");
             HostScene.Handle("coinmaster");
             ClosePopups();
-        }
-
-        public void Dispose()
-        {
-            HostScene.Print = _print;
-            Engine.Reset();
-            Events.Reset();
-            try { Directory.Delete(_dataPath, true); } catch (IOException) { }
         }
     }
 
@@ -379,15 +367,11 @@ public class ShopAndMapTests : IClassFixture<ShopAndMapTests.Farm>
 /// </summary>
 public class FishingSectorLockTests : IClassFixture<FishingSectorLockTests.Lake>
 {
-    public class Lake : IDisposable
+    public class Lake : SharedFarm
     {
-        readonly string _dataPath = Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N"));
-        readonly Action<string> _print = HostScene.Print;
-        readonly List<string> _printed = new List<string>();
-
         public Lake()
         {
-            OrdersPlay.Start(_dataPath, _printed, 20000);
+            OrdersPlay.Start(dataPath, printed, 20000);
             // The fisherman's repair is bought on its panel, rushed with gems and its gift taken.
             OrdersPlay.Tap("Buildings/Fisherman");
             OrdersPlay.Tap("UpcomingFeaturePanel/Wrapper/ValueButton");
@@ -397,14 +381,6 @@ public class FishingSectorLockTests : IClassFixture<FishingSectorLockTests.Lake>
             OrdersPlay.ClosePopups();
             OrdersPlay.Tap("Buildings/Fisherman");
             OrdersPlay.ClosePopups();
-        }
-
-        public void Dispose()
-        {
-            HostScene.Print = _print;
-            Engine.Reset();
-            Events.Reset();
-            try { Directory.Delete(_dataPath, true); } catch (IOException) { }
         }
     }
 
