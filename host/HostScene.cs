@@ -55,6 +55,9 @@ public static class HostScene
 		typeof(InstancesLimitManager).GetField("instance", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).SetValue(null, null);
 		((System.Collections.IDictionary)typeof(InstancesLimitManager).GetField("_dict", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).GetValue(null)).Clear();
 		((Queue<Action>)typeof(Panel).GetField("_panelsQueue", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).GetValue(null)).Clear();
+		// Nor does anything of the reset engine listen to panels being shown or dismissed.
+		foreach (string e in new[] { "onBeforePanelShow", "onPanelShow", "onPanelDismiss" })
+			typeof(Panel).GetField(e, System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).SetValue(null, (Action<Panel>)(p => { }));
 		foreach (System.Reflection.FieldInfo f in typeof(ObjectPool).GetFields(System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic))
 		{
 			if (f.FieldType == typeof(int)) f.SetValue(null, 0);
