@@ -383,7 +383,7 @@ public static class Placeholders
 
 	// An animal: its model with an animator, a renderer and the wearable places, a shadow, its
 	// movement and, for a pet, the controller of its behaviour.
-	static void Animal(GameObject root, Type type)
+	public static void Animal(GameObject root, Type type)
 	{
 		root.tag = "Animal";
 		root.layer = LayerMask.NameToLayer("Animals");

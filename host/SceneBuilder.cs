@@ -70,7 +70,38 @@ public static class SceneBuilder
 		Obstacles(R("Obstacles"));
 		Waypoints();
 		OrderRoads();
+		if (Loader.demoMode) DemoFarm();
 		Wake();
+		if (Loader.demoMode) PlaceDemoObjects();
+	}
+
+	// The showcase farm DemoMode works on (scene 2): fields sown with their default crop, fruit
+	// trees, animal buildings with their producing animals (children tagged Animal), the pets and
+	// the workshop the tractor is parked by.
+	static void DemoFarm()
+	{
+		GameObject buildings = Built("Buildings"), map = Built("PlayArea");
+		int[] crops = { 0, 1, 4 };
+		for (int i = 0; i < crops.Length; i++)
+			Building(buildings, "DemoField" + i, typeof(Field), typeof(BuildingProductionController), 1).At(15 + 5 * i, 0, 0).GetComponent<Field>().defaultTypeIndex = crops[i];
+		Building(buildings, "AppleTree", typeof(AppleTree), typeof(BuildingProductionController), 1).At(15, 0, -5);
+		Building(buildings, "CherryTree", typeof(CherryTree), typeof(BuildingProductionController), 1).At(18, 0, -5);
+		Type[][] pens = { new[] { typeof(Henhouse), typeof(Chicken) }, new[] { typeof(Cowshed), typeof(Cow) } };
+		for (int p = 0; p < pens.Length; p++)
+		{
+			GameObject pen = Building(buildings, pens[p][0].Name, pens[p][0], null, 1).At(30 + 5 * p, 0, 0);
+			for (int i = 0; i < 2; i++) Placeholders.Animal(Obj(pen, pens[p][1].Name + i).At(29.5f + 5 * p + i, 0, 0), pens[p][1]);
+		}
+		Placeholders.Animal(Obj(map, "Dog").At(5, 0, 5), typeof(Dog));
+		Placeholders.Animal(Obj(map, "Cat").At(7, 0, 5), typeof(Cat));
+		Obj(map, "Workshop", typeof(Workshop)).At(5, 0, 10).Box(Map.SECTOR_SIZE, 1, Map.SECTOR_SIZE);
+	}
+
+	// Once awake, the scene's pets and decorations are placed on the map as those of a saved farm
+	// are when read (ES2UserType_Pet, ES2UserType_Decoration); its buildings place themselves.
+	static void PlaceDemoObjects()
+	{
+		foreach (MapObject o in GameObject.Find("/PlayArea").GetComponentsInChildren<MapObject>()) o.OnBeforeMapPlace();
 	}
 
 	static void GameControllerObject(GameObject go)

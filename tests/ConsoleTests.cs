@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using UnityEngine;
@@ -55,12 +56,31 @@ public class ConsoleTests : GameWorld
     public void DemoLoadsTheShowcaseFarmAndMainTheFarmBack()
     {
         StartFarm();
+        var thrown = new List<string>();
+        Application.LogCallback caught = (c, st, t) => { if (t == LogType.Exception && st.Contains("DemoMode")) thrown.Add(st); };
+        Application.logMessageReceived += caught;
 
         Assert.Equal("Loading scene...", Type("DEMO"));
         Assert.True(HostScene.RunUntilLoaded(HostScene.MaxLoadFrames), string.Join("\n", printed));
         Assert.NotNull(GameController.demoMode);
         Assert.Equal(45, GameController.farmLevel);
         Assert.Equal(1, PlayerPrefs.GetInt("demo"));
+        // What the demo scene holds for DemoMode: sown fields rushed ready, growing fruit trees,
+        // producing animals in their buildings loved and with their food in store, pets half
+        // cared for, and the tractor parked by the workshop.
+        HostScene.Wait(3);
+        Application.logMessageReceived -= caught;
+        Assert.Empty(thrown);
+        Field[] sown = GameController.buildings.OfType<Field>().Where(f => f.defaultTypeIndex >= 0).ToArray();
+        FruitTree[] trees = GameController.buildings.OfType<FruitTree>().ToArray();
+        ProducingAnimal[] animals = GameController.animals.OfType<ProducingAnimal>().ToArray();
+        Assert.True(sown.Length > 0 && trees.Length > 0 && animals.Length > 0 && GameController.pets.Count > 0);
+        Assert.All(sown, f => Assert.True(f.productionController.IsProductReady()));
+        Assert.All(trees, t => Assert.True(t.productionController.IsInProduction()));
+        Assert.All(animals, a => Assert.True(a.building != null && a.love >= 1 && Storage.GetCount(a.GetFood().GetType()) > 0));
+        Assert.All(GameController.pets, p => Assert.InRange(p.state.fed, 0.2f, 0.7f));
+        Workshop workshop = (Workshop)GameController.decorations.Single(d => d is Workshop);
+        Assert.Equal(workshop.transform.position + Vector3.up * 0.4f + Vector3.forward * 0.3f, GameController.tractor.transform.position);
 
         Assert.Equal("Loading scene...", Type("MAIN"));
         Assert.True(HostScene.RunUntilLoaded(HostScene.MaxLoadFrames), string.Join("\n", printed));
