@@ -103,6 +103,13 @@ public static class Placeholders
 			Spec(r, Specs()["TrainStationPanel"]);
 			for (int i = 0; i < 6; i++) Spec(Obj(r, "Wrapper/OrdersPanel/Wagon" + i), Specs()["TrainWagonView"]);
 		} },
+		// The notifications tab waits hidden until it is chosen: its toggles come a frame after it wakes.
+		{ "Prefabs/UI/Settings/SettingsView", r => {
+			Spec(r, Specs()["SettingsView"] + "; :SettingsView");
+			GameObject notifications = Obj(r, "Content/NotificationsPanel");
+			Spec(notifications, Specs()["NotificationsPanel"]);
+			notifications.SetActive(false);
+		} },
 		// The social panel's tabs in the order of its TAB_ constants; it holds three of them in its fields.
 		{ "Prefabs/UI/Social/SocialPanel", r => {
 			Spec(r, ":TabGroup; Wrapper/Content; Wrapper/Header/Title:Text; Wrapper/CloseButton:Button");

@@ -213,7 +213,8 @@ public static class SceneBuilder
 		Button(info, "Medals", typeof(CheckableButton));
 
 		Badged(hud, "PromoButtons/TimeLimitedOfferButton", typeof(TimeLimitedOfferButton), typeof(ButtonTransitionAnimator));
-		Badged(hud, "PromoButtons/IAPSaleButton", typeof(TimeLimitedOfferButton), typeof(ButtonTransitionAnimator));
+		// The sale button shows only when the game shows it.
+		Badged(hud, "PromoButtons/IAPSaleButton", typeof(TimeLimitedOfferButton), typeof(ButtonTransitionAnimator)).SetActive(false);
 		Badged(hud, "PromoButtons/GiftButton", typeof(BadgedButton), typeof(ButtonTransitionAnimator));
 		// An offer button shows the chest of its offer.
 		Obj(hud, "PromoButtons/TimeLimitedOfferButton/TreasureChestImage", typeof(Image), typeof(Animator), typeof(TreasureChestImage));
