@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.Reflection;
 using UnityEngine;
 using UnityEngine.EventSystems;
+using UnityEngine.UI;
 
 /// <summary>
 /// What a touch screen gives: a tap on an object and a drag from one object onto another, as
@@ -55,6 +56,23 @@ public static class Device
 		if (to == null) return "no active object " + toPath;
 		Drag(from, to, offset);
 		return "dragged " + HostScene.PathOf(from.transform) + " onto " + HostScene.PathOf(to.transform);
+	}
+
+	// A device keyboard: the finger taps the field, the text typed takes the place of its text, and
+	// the keyboard's done key ends the edit.
+	public static string TypeInto(string path, string text)
+	{
+		GameObject go = Find(path);
+		if (go == null) return "no active object " + path;
+		InputField field = go.GetComponent<InputField>();
+		if (field == null) return "no input field " + HostScene.PathOf(go.transform);
+		Tap(go);
+		if (!field.isFocused) return "no keyboard for " + HostScene.PathOf(go.transform);
+		field.text = text;
+		HostScene.Frame();
+		field.DeactivateInputField();
+		HostScene.Frame();
+		return "typed \"" + field.text + "\" into " + HostScene.PathOf(go.transform);
 	}
 
 	public static void Tap(GameObject go)

@@ -209,6 +209,12 @@ public static class HostScene
 					if (parts.Length != 3) { Print("usage: :drag FROM TO[@X,Z]"); return; }
 					Print(Device.Drag(parts[1], parts[2]));
 					return;
+				case "type":
+					// The field's path, then the text to the end of the line (spaces kept; none types an empty text).
+					if (parts.Length < 2) { Print("usage: :type PATH TEXT"); return; }
+					string typed = line.Substring(line.IndexOf(parts[1], line.IndexOf(' ')) + parts[1].Length);
+					Print(Device.TypeInto(parts[1], typed.Length > 0 ? typed.Substring(1) : ""));
+					return;
 				case "wait":
 					float s;
 					if (parts.Length != 2 || !float.TryParse(parts[1], System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out s)) { Print("usage: :wait SECONDS"); return; }
@@ -226,7 +232,7 @@ public static class HostScene
 					Engine.Quit();
 					return;
 				default:
-					Print("host commands: :tap PATH | :hold PATH | :drag FROM TO[@X,Z] | :wait SECONDS | :look PATH | :panel | :quit");
+					Print("host commands: :tap PATH | :hold PATH | :drag FROM TO[@X,Z] | :type PATH TEXT | :wait SECONDS | :look PATH | :panel | :quit");
 					return;
 			}
 		}

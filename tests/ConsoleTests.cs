@@ -302,7 +302,7 @@ public class ConsoleTests : GameWorld
         Assert.IsType<RedeemCodeView>(dialog.contentView);
         Assert.False(dialog.button.interactable);
         // The player types the code on the keyboard.
-        dialog.GetComponentInChildren<UnityEngine.UI.InputField>().text = "SPRING24";
+        HostScene.Handle(":type RedeemCodeView/InputField SPRING24");
         Assert.True(dialog.button.interactable);
         Device.Tap(dialog.transform.Find("Wrapper/ConfirmButton").gameObject);
         for (int i = 0; i < 30 && !(Panel.current is AlertDialog && ((AlertDialog)Panel.current).contentView is MessageView); i++) HostScene.Frame();

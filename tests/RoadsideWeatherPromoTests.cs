@@ -150,6 +150,13 @@ public class RoadsideWeatherPromoTests : IClassFixture<RoadsideWeatherPromoTests
         }
     }
 
+    // The game shows no sale (IAPSaleManager.CanShowSales is false): its HUD button stays hidden.
+    [Fact]
+    public void TheSaleButtonStaysHidden()
+    {
+        Assert.False(UIController.hud.iapSaleButton.gameObject.activeInHierarchy);
+    }
+
     [Fact]
     public void ATimeLimitedOfferShowsItsHudButtonOpensOnlyTheOfflineAlertAndEndsOnItsTime()
     {

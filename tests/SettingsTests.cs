@@ -70,14 +70,48 @@ public class SettingsTests : GameWorld
         Assert.Equal("pl", GameController.settings.languageCode);
     }
 
+    // The name typed into the diary's farm-name field; an empty name and a bad word leave the farm's name.
     [Fact]
-    public void ARenameIsTakenAndABadWordRefused()
+    public void ANameTypedInTheDiaryRenamesTheFarmAndAnEmptyNameOrABadWordIsRefused()
     {
         StartGame();
-        HostScene.Submit("CALL GameController.RenameFarm Sunnyside");
+        Assert.True(HostScene.RunUntilIntroEnds(HostScene.MaxIntroSeconds));
+        OrdersPlay.ClosePopups();
+        OrdersPlay.Tap("Board/Gate");
+        HostScene.Handle(":type FarmersDiaryPlayersPage/Name Sunnyside");
         Assert.Equal("Sunnyside", GameController.farmName);
-        HostScene.Submit("CALL GameController.RenameFarm shit");
+        HostScene.Handle(":type FarmersDiaryPlayersPage/Name");
         Assert.Equal("Sunnyside", GameController.farmName);
+        HostScene.Handle(":type FarmersDiaryPlayersPage/Name shit");
+        Assert.Equal("Sunnyside", GameController.farmName);
+        Assert.Contains(Utils.GetLocalized("UI.BadWordDetected"), Object.FindObjectsOfType<ToastMessage>().SelectMany(t => t.GetComponentsInChildren<Text>()).Select(t => t.text));
+    }
+
+    // Each kind of notification has its toggle in the settings; one switched off stays off, in the saved farm too.
+    [Fact]
+    public void EachNotificationKindHasItsToggleAndOneSwitchedOffIsKept()
+    {
+        StartGame();
+        Assert.True(HostScene.RunUntilIntroEnds(HostScene.MaxIntroSeconds));
+        OrdersPlay.ClosePopups();
+        // A HUD that faded out comes back at the first touch.
+        if (!UIController.hud.isShowing) OrdersPlay.Tap("SettingsButton");
+        OrdersPlay.Tap("SettingsButton");
+        OrdersPlay.Tap("InactiveTabs/Notifications");
+        Toggle[] toggles = Panel.current.GetComponentsInChildren<Toggle>().Where(t => t.transform.parent.name == "Notifications").ToArray();
+        Assert.Equal(System.Enum.GetValues(typeof(Notifications.NOTIF_TYPE)).Length, toggles.Length);
+        Assert.All(toggles, t => Assert.True(t.isOn));
+
+        Device.Tap(toggles[(int)Notifications.NOTIF_TYPE.BUILDINGS_PRODUCTION].gameObject);
+        Assert.False(GameController.notifications.GetNotificationsActive(Notifications.NOTIF_TYPE.BUILDINGS_PRODUCTION));
+        OrdersPlay.ClosePopups();
+
+        Restart();
+        HostScene.Build();
+        Assert.False(HostScene.RunUntilLoaded(HostScene.MaxLoadFrames));
+        Assert.True(GameController.notifications.GetNotificationsActive(Notifications.NOTIF_TYPE.BUILDINGS_PRODUCTION));
+        ReadControllersPastTheCheck(dataPath);
+        Assert.False(GameController.notifications.GetNotificationsActive(Notifications.NOTIF_TYPE.BUILDINGS_PRODUCTION));
     }
 
     [Fact]
@@ -248,7 +282,7 @@ public class SettingsTests : GameWorld
         // A code redeemed in the settings meets the offline alert; nothing is granted.
         OrdersPlay.Tap("SettingsButton");
         OrdersPlay.Tap("RedeemButton");
-        Panel.current.GetComponentInChildren<InputField>().text = "FREEGEMS";
+        HostScene.Handle(":type RedeemCodeView/InputField FREEGEMS");
         OrdersPlay.Tap("AlertDialog/Wrapper/ConfirmButton");
         // The alert waits its turn behind the settings, which stay open.
         Assert.IsType<HomePanel>(Panel.current);
@@ -269,7 +303,7 @@ public class SettingsTests : GameWorld
         HostScene.Build();
         Assert.False(HostScene.RunUntilLoaded(HostScene.MaxLoadFrames));
         OrdersPlay.Tap("FarmStateErrorPanel/Wrapper/RecoverButton");
-        Panel.current.GetComponentInChildren<InputField>().text = "RECOVER1";
+        HostScene.Handle(":type RecoveryCodeView/InputField RECOVER1");
         OrdersPlay.Tap("AlertDialog/Wrapper/ConfirmButton");
         AssertAlertShows(offline);
     }

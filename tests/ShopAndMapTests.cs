@@ -326,6 +326,27 @@ public class ShopAndMapTests : IClassFixture<ShopAndMapTests.Farm>
         Assert.Equal(0, Shape(corner));
     }
 
+    // The HUD's coins open the coins tab, a button a chest or coin pack; a coin pack is paid in gems.
+    [Fact]
+    public void TheCoinsTabListsItsPacksAndAPackTradesItsGemsForItsCoins()
+    {
+        if (!UIController.hud.isShowing) Do(":tap CoinsIndicator/Button");
+        Do(":tap CoinsIndicator/Button");
+        Assert.True(Panel.IsShowing<CurrencyShopPanel>());
+        int price = Params.GetGeneralGameParam<int>("IAP_COINS_PACK1_PRICE"), amount = Params.GetGeneralGameParam<int>("IAP_COINS_PACK1_AMOUNT");
+        Transform pack = Device.Find("AdditionalShopView/CoinsPack1").transform;
+        Assert.Equal(amount.ToString(), pack.Find("Amount").GetComponent<Text>().text);
+        Assert.Equal(price.ToString(), pack.Find("Price/Text").GetComponent<Text>().text);
+        Assert.Null(Device.Find("AdditionalShopView/ChestSilver/Price"));
+
+        int coinsBefore = coins, gemsBefore = gems;
+        Assert.True(gems >= price);
+        Do(":tap AdditionalShopView/CoinsPack1", 2);
+        Assert.False(Panel.IsShowing<CurrencyShopPanel>());
+        Assert.Equal(gemsBefore - price, gems);
+        Assert.Equal(coinsBefore + amount, coins);
+    }
+
     // No code of the game opens the gate choice (UIController.ShowChangeFarmGatePanel has no caller and
     // Gate.ChangeModel runs only on a load): the gate's sign opens the diary where the farm is named,
     // as the tutorial's renaming quest leads the player.
@@ -337,10 +358,8 @@ public class ShopAndMapTests : IClassFixture<ShopAndMapTests.Farm>
         InputField name = ((FarmersDiaryPanel)Panel.current).GetFarmNameInputField();
         Assert.Same(Device.Find("FarmersDiaryPlayersPage/Name"), name.gameObject);
 
-        // The player types the name into the field, leaves it and closes the diary.
-        Do(":tap FarmersDiaryPlayersPage/Name");
-        name.text = "Sunny Acres";
-        name.DeactivateInputField();
+        // The player types the name into the field and closes the diary.
+        Do(":type FarmersDiaryPlayersPage/Name Sunny Acres");
         Do(":tap FarmersDiaryPanel/Wrapper/CloseButton", 2);
 
         Assert.False(Panel.IsShowing<FarmersDiaryPanel>());
