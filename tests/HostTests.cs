@@ -94,4 +94,28 @@ public class HostTests : TestWorld
         Assert.True(GameController.home.IsRepaired());
         Assert.Contains("dragged", string.Join("\n", _printed));
     }
+
+    [Fact]
+    public void TheClockGuardKeepsTheDeviceUptimeAtQuitAndReadsItOnTheNextStart()
+    {
+        var exceptions = new List<string>();
+        Application.LogCallback log = (text, trace, type) => { if (type == LogType.Exception) exceptions.Add(text); };
+        Application.logMessageReceived += log;
+        try
+        {
+            Load();
+            HostScene.Quit();
+            long now = Utils.LocalTimeSeconds();
+            Assert.InRange(long.Parse(PlayerPrefs.GetString("lastBootTime")) + long.Parse(PlayerPrefs.GetString("lastUptime")), now - 5, now + 1);
+
+            PlayerPrefs.SetInt("timeOffset", 90);
+            PlayerPrefs.Save();
+            HostScene.Setup(dataPath);
+            HostScene.Build();
+            Load();
+            Assert.Equal(90, GameController.unbiasedTime.timeOffset);
+        }
+        finally { Application.logMessageReceived -= log; }
+        Assert.Empty(exceptions);
+    }
 }

@@ -1,4 +1,5 @@
-// Stand-in for the Unity engine (UnityEngine): the Android Java bridge. There is no Android runtime here, so every call throws.
+// Stand-in for the Unity engine (UnityEngine): the Android Java bridge. There is no Android runtime here, so every call
+// throws, but android.os.SystemClock.elapsedRealtime, which answers this machine's uptime in milliseconds.
 using System;
 
 namespace UnityEngine
@@ -12,13 +13,20 @@ namespace UnityEngine
 	{
 		internal static Exception NoRuntime() { return new AndroidJavaException("Android runtime not available"); }
 
-		public AndroidJavaObject(string className, params object[] args) { throw NoRuntime(); }
+		const string SystemClock = "android.os.SystemClock";
+		readonly string _className;
+
+		public AndroidJavaObject(string className, params object[] args) { if (className != SystemClock) throw NoRuntime(); _className = className; }
 		protected AndroidJavaObject() { }
 
 		public void Call(string methodName, params object[] args) { throw NoRuntime(); }
 		public ReturnType Call<ReturnType>(string methodName, params object[] args) { throw NoRuntime(); }
 		public void CallStatic(string methodName, params object[] args) { throw NoRuntime(); }
-		public ReturnType CallStatic<ReturnType>(string methodName, params object[] args) { throw NoRuntime(); }
+		public ReturnType CallStatic<ReturnType>(string methodName, params object[] args)
+		{
+			if (_className == SystemClock && methodName == "elapsedRealtime") return (ReturnType)(object)Environment.TickCount64;
+			throw NoRuntime();
+		}
 		public FieldType Get<FieldType>(string fieldName) { throw NoRuntime(); }
 		public void Set<FieldType>(string fieldName, FieldType val) { throw NoRuntime(); }
 		public FieldType GetStatic<FieldType>(string fieldName) { throw NoRuntime(); }
@@ -28,7 +36,7 @@ namespace UnityEngine
 
 	public class AndroidJavaClass : AndroidJavaObject
 	{
-		public AndroidJavaClass(string className) { throw NoRuntime(); }
+		public AndroidJavaClass(string className) : base(className) { }
 	}
 
 	public class AndroidJavaProxy
