@@ -42,9 +42,11 @@ public class Loader : MonoBehaviour
 
 	void Start()
 	{
-		// Without a game running this is the loading scene, which hands over to the level.
+		// Without a game running this is the loading scene, which hands over to the level. Each load
+		// starts from no phase, as a new process does, also after a load that never reached NONE.
 		if (GameController.instance == null && !string.IsNullOrEmpty(levelToLoad))
 		{
+			LazyMonoBehaviour.initPhase = GameEvent.Type.NONE;
 			DontDestroyOnLoad(transform.root.gameObject);
 			SceneManager.LoadScene(levelToLoad);
 		}

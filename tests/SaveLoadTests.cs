@@ -168,4 +168,34 @@ public class SaveLoadTests : GameWorld, IClassFixture<SaveLoadTests.LeftFarm>
         Assert.Single(_exceptions, e => e.Contains("AccessViolationException") && e.Contains("Can't read state of a different player"));
         Assert.True(StateMarkerShown(panel));
     }
+
+    [Fact]
+    public void AfterTheRefusedLoadMainComesBackToThePanelAndResetStartsANewFarm()
+    {
+        StartFromLeftFarm();
+        string player = GameController.playerManager.playerId;
+
+        HostScene.Submit("MAIN");
+        HostScene.Wait(3);
+        Assert.Equal(6, Refusals().Count);
+        Assert.True(UnityEngine.Object.FindObjectOfType<FarmStateErrorPanel>().IsShowing());
+
+        Assert.Contains("Resetting...", HostScene.Submit("RESET"));
+        Assert.True(HostScene.RunUntilLoaded(HostScene.MaxLoadFrames), string.Join("\n", printed));
+        Assert.Equal(Params.GetGeneralGameParam<int>("START_AMOUNT_COINS"), GameController.store.coins);
+        Assert.NotEqual(player, GameController.playerManager.playerId);
+    }
+
+    [Fact]
+    public void ThePanelsQuitRunsTheGamesQuitHandling()
+    {
+        StartFromLeftFarm();
+        PlayerPrefs.DeleteKey("lastUptime");
+        PlayerPrefs.Save();
+
+        HostScene.Handle(":tap FarmStateErrorPanel/Wrapper/QuitButton");
+
+        Assert.True(HostScene.QuitRequested);
+        Assert.Contains("lastUptime", File.ReadAllText(Path.Combine(dataPath, "PlayerPrefs.json")));
+    }
 }

@@ -60,6 +60,6 @@ namespace UnityEngine
 		}
 
 		public static void OpenURL(string url) { Debug.Log("OpenURL: " + url); }
-		public static void Quit() { Engine.QuitRequested = true; }
+		public static void Quit() { Engine.Quit(); }
 	}
 }
