@@ -227,7 +227,8 @@ public class BackendManager : LazyMonoBehaviour {
 
 	private void OnBackendError(GameEvent ev) {
 		_offlineReason = ev.type;
-		if (_offlineReason == GameEvent.Type.BACKEND_ERROR) {
+		// The console's offline command fires the error with no failed request.
+		if (_offlineReason == GameEvent.Type.BACKEND_ERROR && ev.GetObject() != null) {
 			UnityWebRequest request = ev.GetObject<UnityWebRequest>();
 			_lastFailedRespose = request.responseCode;
 			_lastFailedUrl = request.url;

@@ -92,8 +92,8 @@ public class CredentialProvider {
 				String.Format("{0}.{1}", headerJSONForURL, payloadJSONForURL));
 		
 		string signature;
-		RSACryptoServiceProvider rsa = _certificate.PrivateKey as RSACryptoServiceProvider;
-		byte[] sign = rsa.SignData(signdata, "SHA256");
+		RSA rsa = _certificate.GetRSAPrivateKey();
+		byte[] sign = rsa.SignData(signdata, HashAlgorithmName.SHA256, RSASignaturePadding.Pkcs1);
 		signature = URLSafeBase64(sign);
 			
 		return String.Format("{0}.{1}.{2}", headerJSONForURL, payloadJSONForURL, signature);
@@ -119,8 +119,8 @@ public class CredentialProvider {
 				String.Format("{0}.{1}", headerJSONForURL, payloadJSONForURL));
 		
 		string signature;
-		RSACryptoServiceProvider rsa = _certificate.PrivateKey as RSACryptoServiceProvider;
-		byte[] sign = rsa.SignData(signdata, "SHA256");
+		RSA rsa = _certificate.GetRSAPrivateKey();
+		byte[] sign = rsa.SignData(signdata, HashAlgorithmName.SHA256, RSASignaturePadding.Pkcs1);
 		signature = URLSafeBase64(sign);
 			
 		return String.Format("{0}.{1}.{2}", headerJSONForURL, payloadJSONForURL, signature);

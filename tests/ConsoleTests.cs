@@ -288,11 +288,11 @@ public class ConsoleTests : GameWorld
         Assert.Equal("No argument specified", Type("recovery"));
         Assert.Equal("No argument specified", Type("open b"));
 
-        // The game's own handler of BACKEND_ERROR reads the failed request, which this command
-        // does not give; the reason is kept before that.
-        Type("offline");
+        // The command fires the backend error with no failed request; the game goes offline.
+        Assert.Equal("Offline mode triggered", Type("offline"));
         Assert.Equal(GameEvent.Type.BACKEND_ERROR, BackendManager.instance.offlineReason);
         Assert.False(BackendManager.IsBackendAvailable);
+        Assert.Contains("Backend status: OFFLINE", Type("netstat"));
 
         // The code typed is not used: the panel asks for it, and offline its confirm gives the
         // offline alert. (A popup of the tutorial would take the panel's place later.)
@@ -308,5 +308,26 @@ public class ConsoleTests : GameWorld
         for (int i = 0; i < 30 && !(Panel.current is AlertDialog && ((AlertDialog)Panel.current).contentView is MessageView); i++) HostScene.Frame();
         Assert.True(Panel.IsShowing<AlertDialog>());
         Assert.IsType<MessageView>(((AlertDialog)Panel.current).contentView);
+    }
+
+    [Fact]
+    public void OpenAndRecoverySignTheirCallsAndMeetTheGamesErrorAlert()
+    {
+        StartFarm();
+        OrdersPlay.ClosePopups();
+        var exceptions = new System.Collections.Generic.List<string>();
+        Application.LogCallback log = (text, trace, type) => { if (type == LogType.Exception) exceptions.Add(text + trace); };
+        Application.logMessageReceived += log;
+        try
+        {
+            Assert.Equal("Loading...", Type("open b 1234"));
+            Assert.Equal("Recovering...", Type("recovery 1234"));
+            HostScene.Wait(3);
+        }
+        finally { Application.logMessageReceived -= log; }
+
+        Assert.Empty(exceptions);
+        Assert.True(Panel.IsShowing<AlertDialog>());
+        Assert.Contains(Utils.GetLocalized("Panel.FarmState.UnableShort"), Panel.current.GetComponentsInChildren<UnityEngine.UI.Text>().Select(t => t.text));
     }
 }
