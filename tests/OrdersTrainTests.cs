@@ -1,4 +1,7 @@
+using System.Collections.Generic;
 using System.Linq;
+using UnityEngine;
+using UnityEngine.UI;
 using Xunit;
 
 /// <summary>
@@ -33,15 +36,49 @@ public class OrdersTrainTests : GameWorld
     }
 
     // The station shows how long until the train comes; its gems button calls it at once.
-    static void CallTrainEarly()
+    static TrainAwaitView CallTrainEarly()
     {
         Assert.Equal(Train.TrainState.OFF, train.state);
         Tap("Buildings/Train Station");
         Assert.True(Panel.IsShowing<AlertDialog>());
-        Assert.NotNull(Panel.current.GetComponentInChildren<TrainAwaitView>());
+        TrainAwaitView view = Panel.current.GetComponentInChildren<TrainAwaitView>();
+        Assert.NotNull(view);
         Tap("AlertDialog/Wrapper/ValueButton");
         HostScene.Wait(5);
         Assert.Equal(Train.TrainState.WAITING, train.state);
+        return view;
+    }
+
+    // Issue 33: the await view goes back to the pool with its dialog and stops counting down, so the
+    // arrival time it counted to passes with no exception.
+    [Fact]
+    public void TheAwaitViewOfATrainCalledEarlyStopsWithItsDialog()
+    {
+        List<string> exceptions = new List<string>();
+        Application.LogCallback log = (message, stack, type) => { if (type == LogType.Exception) exceptions.Add(message + "\n" + stack); };
+        RepairStation();
+        Application.logMessageReceived += log;
+        try
+        {
+            TrainAwaitView view = CallTrainEarly();
+            Assert.True(ObjectPool.IsDisposed(view.gameObject));
+            Text countdown = view.transform.Find("Countdown").GetComponent<Text>();
+            string shown = countdown.text;
+            int due = (int)station.GetTimeToArrival().TotalSeconds;
+            Assert.True(due > 60);
+
+            HostScene.Handle("time -" + due / 2);
+            HostScene.Wait(2);
+            Assert.Equal(shown, countdown.text);
+            HostScene.Handle("time -" + (due + 60));
+            HostScene.Wait(3);
+            Assert.True(station.GetTimeToArrival().TotalSeconds < 0);
+            Assert.Empty(exceptions);
+        }
+        finally
+        {
+            Application.logMessageReceived -= log;
+        }
     }
 
     [Fact]

@@ -249,18 +249,25 @@ namespace UnityEngine
 			else if (!b.m_Enabled && b.m_OnEnableCalled) { b.m_OnEnableCalled = false; Send(b, "OnDisable"); }
 		}
 		// The object's place in the running world changed (SetActive, SetParent, prefab registration).
-		internal static void ActivationChanged(GameObject go) { Walk(go.m_Transform, go.IsLive, true); }
-		static void Walk(Transform t, bool live, bool top)
+		// The objects it reaches are listed before any callback, so one that a callback moves or switches off still gets its
+		// message once; one that a callback puts back in the state it had gets none.
+		internal static void ActivationChanged(GameObject go)
 		{
-			GameObject g = t.m_GameObject;
-			if (!top && !g.m_ActiveSelf) return;
-			foreach (Component c in g.m_Components.ToArray())
-			{
-				if (g.IsLive != live) break;
-				if (live) Activate(c); else Deactivate(c);
-			}
-			foreach (Transform child in t.m_Children.ToArray())
-				if (child.m_Parent == t) Walk(child, live, false);
+			bool live = go.IsLive;
+			List<GameObject> reached = new List<GameObject>();
+			Walk(go.m_Transform, reached, true);
+			foreach (GameObject g in reached)
+				foreach (Component c in g.m_Components.ToArray())
+				{
+					if (g.m_Destroyed || g.IsLive != live) break;
+					if (live) Activate(c); else Deactivate(c);
+				}
+		}
+		static void Walk(Transform t, List<GameObject> reached, bool top)
+		{
+			if (!top && !t.m_GameObject.m_ActiveSelf) return;
+			reached.Add(t.m_GameObject);
+			foreach (Transform child in t.m_Children) Walk(child, reached, false);
 		}
 
 		static void RunPendingStarts()
