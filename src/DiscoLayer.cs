@@ -15,6 +15,9 @@ public class DiscoLayer : MonoBehaviour
     {
         _targetColor = new Color(0.5f, 0.2f, 0.5f, 0.5f);
         _light = FindObjectOfType<Light>();
+        // The ball hangs on the canvas beside the layer, so it can play its leave after the layer is gone.
+        _discoBall = ObjectPool.GetObject<GameObject>(Prefabs.UI_DISCO_BALL).GetComponent<Image>();
+        _discoBall.transform.SetParent(transform.parent, false);
         // Colour changes start after three seconds; until then _speed is zero and Update leaves
         // the light alone.
         Invoke("ChangeColor", 3);

@@ -29,8 +29,8 @@ public class DiscoPanel : Panel
     protected override void ApplyObject(object obj)
     {
         _discoHummer = obj as DiscoHummer;
-        // A listener is added on every ApplyObject, so a reused panel can hold more than one.
-        _activateButton.onClick.AddListener(() =>
+        // A reused panel keeps one listener, so one tap starts one disco.
+        _activateButton.onClick.SetListener(() =>
         {
             StartDiscoAndClose();
         });

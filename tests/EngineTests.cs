@@ -8,6 +8,8 @@ public class EngineTests : TestWorld
     {
         var light = new GameObject("Light").AddComponent<Light>();
         light.color = Color.white;
+        // The layer takes its ball from the host's placeholder prefabs.
+        Engine.PrefabProvider = Placeholders.Make;
         new GameObject("DiscoLayer").AddComponent<DiscoLayer>();
 
         Engine.Advance(2.5f);

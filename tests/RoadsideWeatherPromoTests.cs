@@ -40,24 +40,33 @@ public class RoadsideWeatherPromoTests : IClassFixture<RoadsideWeatherPromoTests
     static string PanelTitle() { return Panel.current.transform.Find("Wrapper/Title").GetComponent<Text>().text; }
 
     [Fact]
-    public void TheDiscoStartedFromItsPanelSpeedsUpProductionUntilItEnds()
+    public void TheDiscoStartedFromItsPanelSpeedsUpProductionUntilItEndsTwiceInARow()
     {
         DiscoHummer hummer = GameController.instance.discoHummer;
+        AudioSource music = hummer.GetComponent<AudioSource>();
         var well = GameController.well.GetComponent<BuildingProductionController>();
         Assert.Equal(1f, well.GetProductionSpeedMultiplier());
 
-        // What another job left open (a medal's panel) is closed first.
-        OrdersPlay.ClosePopups();
-        HostScene.Handle(":tap Board/DiscoHummer");
-        HostScene.Wait(1);
-        HostScene.Handle(":tap DiscoPanel/Wrapper/OfferPanel/ActivateButton");
-        HostScene.Wait(4);
-        Assert.True(hummer.DiscoStarted());
-        Assert.Equal(1 + Params.GetGeneralGameParam<float>("DISCO_PRODUCTION_BONUS"), well.GetProductionSpeedMultiplier());
+        for (int round = 0; round < 2; round++)
+        {
+            // What another job left open (a medal's panel) is closed first.
+            OrdersPlay.ClosePopups();
+            HostScene.Handle(":tap Board/DiscoHummer");
+            HostScene.Wait(1);
+            HostScene.Handle(":tap DiscoPanel/Wrapper/OfferPanel/ActivateButton");
+            HostScene.Wait(4);
+            Assert.True(hummer.DiscoStarted());
+            Assert.True(music.isPlaying);
+            Assert.Single(UnityEngine.Object.FindObjectsOfType<DiscoLayer>());
+            Assert.Equal(1 + Params.GetGeneralGameParam<float>("DISCO_PRODUCTION_BONUS"), well.GetProductionSpeedMultiplier());
 
-        HostScene.Wait(hummer.duration);
-        Assert.False(hummer.DiscoStarted());
-        Assert.Equal(1f, well.GetProductionSpeedMultiplier());
+            // Its end takes the layer off the canvas and stops the music.
+            HostScene.Wait(hummer.duration);
+            Assert.False(hummer.DiscoStarted());
+            Assert.Equal(1f, well.GetProductionSpeedMultiplier());
+            Assert.Empty(UnityEngine.Object.FindObjectsOfType<DiscoLayer>());
+            Assert.False(music.isPlaying);
+        }
     }
 
     [Fact]
