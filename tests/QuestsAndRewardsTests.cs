@@ -400,6 +400,34 @@ public class QuestsAndRewardsTests : GameWorld
     }
 
     [Fact]
+    public void AtLevelTwoANewDaysDutyRewardsAndItsChestGiveTheFirstTools()
+    {
+        StartFarm();
+        ReachLevel(2);
+        DutyController duties = GameController.dutyController;
+        int day = duties.gameDayNumber;
+        HostScene.Submit("time " + (TimeSync.DEBUG_OFFSET - 86400));
+        WaitUntil(() => Panel.IsShowing<NewDayPanel>());
+        ClosePopups();
+        Assert.Equal(day + 1, duties.gameDayNumber);
+        // The rewards take turns from coins and experience; the third is a tool.
+        Assert.True(typeof(FarmTool).IsAssignableFrom(duties.rewards[2].items.Single().type), Log);
+
+        // The day's silver chest pays two tools among its steps.
+        System.Func<int> tools = () => Product.GetProductsOfType(typeof(FarmTool)).Sum(t => Storage.GetCount(t));
+        int held = tools();
+        TreasureChest chest = Object.FindObjectsOfType<TreasureChest>().Single();
+        string path = HostScene.PathOf(chest.transform);
+        for (int step = 0; step < chest.stepCount; step++)
+        {
+            Play(":tap " + path);
+            HostScene.Wait(0.5f);
+            ClosePopups();
+        }
+        Assert.True(tools() > held, Log);
+    }
+
+    [Fact]
     public void ACardFromAChestIsRevealedAndThenMarkedSeenInTheCollection()
     {
         StartFarm();
