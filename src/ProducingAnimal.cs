@@ -1,5 +1,6 @@
 using System;
 using UnityEngine;
+using UnityEngine.EventSystems;
 
 /// <summary>
 /// Farm animal that lives in an AnimalBuilding and makes a product: feeding starts a production
@@ -25,6 +26,14 @@ public abstract class ProducingAnimal : FarmAnimal {
 	}
 
 	public override void DiscoEnd() {
+	}
+
+	/// <summary>
+	/// A tap that dismisses no love cloud opens the animal's own panel, as a pet's does.
+	/// </summary>
+	public override bool OnClick(PointerEventData eventData) {
+		if (!base.OnClick(eventData)) UIController.instance.ShowAnimalInfoPanel(this);
+		return true;
 	}
 
 	public override bool CanEat() {

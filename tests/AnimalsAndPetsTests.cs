@@ -268,12 +268,20 @@ public class FarmAnimalTests : IClassFixture<FarmAnimalTests.Farm>
         MakeIdle();
     }
 
-    // Nothing in the game adds or starts AnimalStrokeController: a tap on the chicken goes on to
-    // its pen, and its own panel, from the love list, holds it still and facing the camera.
+    // Nothing in the game adds or starts AnimalStrokeController: a tap on the chicken opens its own
+    // panel; made untappable, as the tutorial's feeding makes it, the tap goes on to its pen. Its
+    // panel, also from the love list, holds it still and facing the camera.
     [Fact]
-    public void ATappedChickenHandsTheTapToItsPenAndItsOwnPanelHoldsItStillUntilClosed()
+    public void ATappedChickenOpensItsOwnPanelOrWhenUntappableItsPensAndItsPanelHoldsItStillUntilClosed()
     {
+        if (chicken.hasLoveToCollect) AnimalPlay.Tap(AnimalPlay.CloudOver(chicken, typeof(Love)).transform);
         AnimalPlay.Tap(chicken);
+        Assert.True(Panel.IsShowing<ProducingAnimalPanel>());
+        Assert.Same(chicken, ((ProducingAnimalPanel)Panel.current).animal);
+        AnimalPlay.ClosePopups();
+        chicken.interactable = false;
+        AnimalPlay.Tap(chicken);
+        chicken.interactable = true;
         Assert.True(Panel.IsShowing<AnimalBuildingInfoPanel>());
         Assert.False(chicken.focused);
         AnimalPlay.ClosePopups();

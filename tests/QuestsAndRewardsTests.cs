@@ -502,7 +502,7 @@ public class QuestsAndRewardsTests : GameWorld
     }
 
     [Fact]
-    public void TutorialChainGoesOnFromSowingTheFieldsToTheWindmillAndThenTheFarmersHenhouse()
+    public void TutorialChainGoesOnFromSowingTheFieldsToTheWindmillAndTheFarmersHenhouseAndEggsToTheBakery()
     {
         StartFarm();
         PlayFirstTutorialQuest();
@@ -561,6 +561,82 @@ public class QuestsAndRewardsTests : GameWorld
         Assert.True(farmer.started);
         Assert.Equal(typeof(Henhouse), farmer.tasks[0].type);
         Assert.DoesNotContain(printed, l => l.Contains("QuestController"));
+
+        // The henhouse from the shop, built and its gift box opened; an empty pen tapped opens the
+        // shop at its animal, and two chickens go into it side by side.
+        Open<ShopPanel>("Canvas3D/HUD/ButtonShop");
+        HostScene.Wait(1);
+        rows = Panel.current.GetComponentsInChildren<ListItem>().Where(li => li.tagObject != null && li.gameObject.activeInHierarchy).ToList();
+        row = rows.FindIndex(li => ((ShopItem)li.tagObject).type == typeof(Henhouse)) + 1;
+        Play(":look CameraSpots/Spot5");
+        HostScene.Wait(1);
+        Play(":drag ShopItem#" + row + " CameraSpots/Spot5");
+        HostScene.Wait(1);
+        Henhouse henhouse = GameController.buildings.OfType<Henhouse>().Single();
+        string pen = HostScene.PathOf(henhouse.transform);
+        HostScene.Submit("time " + (TimeSync.DEBUG_OFFSET - 61));
+        HostScene.Wait(1);
+        ClosePopups();
+        Play(":tap " + pen);
+        HostScene.Wait(3);
+        Assert.True(henhouse.constructionReady, Log);
+        Open<ShopPanel>(pen);
+        for (int i = 0; i < 2; i++)
+        {
+            rows = Panel.current.GetComponentsInChildren<ListItem>().Where(li => li.tagObject is ShopItem && li.gameObject.activeInHierarchy).ToList();
+            row = rows.FindIndex(li => ((ShopItem)li.tagObject).type == typeof(Chicken)) + 1;
+            Play(":drag ShopItem#" + row + " " + pen + "@" + (3 * i - 1.5f) + ",0");
+            HostScene.Wait(2);
+        }
+        Assert.True(farmer.IsCompleted(), Log);
+        ClosePopups();
+        Play(":tap " + Shown + "/CloseButton");
+        HostScene.Wait(1);
+
+        // The egg quest: the windmill's feed, dragged from the pen's panel onto each chicken.
+        ClaimFromTheHud();
+        Quest eggs = GameController.dailyQuests.quests.Single();
+        Assert.Equal(new[] { GameEvent.Type.ANIMAL_FEED, GameEvent.Type.PRODUCT_COLLECTED }, eggs.tasks.Select(t => t.action));
+        Assert.Equal(2, eggs.tasks[1].target);
+        HostScene.Submit("time " + (TimeSync.DEBUG_OFFSET - 301));
+        HostScene.Wait(1);
+        ClosePopups();
+        Play(":tap " + HostScene.PathOf(windmill.transform));
+        HostScene.Wait(2);
+        List<Chicken> chickens = henhouse.animals.OfType<Chicken>().ToList();
+        foreach (Chicken c in chickens)
+        {
+            Open<AnimalBuildingInfoPanel>(pen);
+            AnimalPlay.Drag("IconicItem#1", c);
+        }
+        Assert.Equal(2, eggs.tasks[0].counter);
+
+        // The guide leaves the pen untappable and the chickens tappable: a tap on a chicken that
+        // shows a love cloud dismisses it, the next opens its own panel, whose rush lays the egg.
+        ClosePopups();
+        Assert.False(henhouse.interactable);
+        for (int i = 0; i < 2; i++)
+        {
+            Chicken laying = chickens.First(c => c.interactable && c.productionController.IsInProduction());
+            for (int tap = 0; tap < 2 && !Panel.IsShowing<ProducingAnimalPanel>(); tap++) AnimalPlay.Tap(laying);
+            Assert.True(Panel.IsShowing<ProducingAnimalPanel>(), Shown);
+            Assert.Same(laying, Panel.current.contextObject);
+            Play(":tap AnimalPanelContent/StatusBar/RushButton/Button");
+            HostScene.Wait(2);
+            Assert.True(laying.productionController.IsProductReady());
+            ClosePopups();
+        }
+        // Then the pen's collect action takes both eggs, and the tutorial's bakery comes next.
+        foreach (Chicken c in chickens)
+        {
+            Open<AnimalBuildingInfoPanel>(pen);
+            AnimalPlay.Drag("IconicItem#2", c);
+        }
+        Assert.Equal(2, Storage.GetCount(typeof(Egg)));
+        Assert.True(eggs.IsCompleted(), Log);
+        ClosePopups();
+        ClaimFromTheHud();
+        Assert.Equal(typeof(Bakery), GameController.dailyQuests.quests.Single().tasks[0].type);
     }
 
     // Visitors buy only goods unlocked two levels before (QuestsGenerator.GetSaleProductForLevel),
