@@ -110,11 +110,6 @@ public static class Placeholders
 			Spec(notifications, Specs()["NotificationsPanel"]);
 			notifications.SetActive(false);
 		} },
-		// The coins and gems shop shows its loading state only while a purchase runs.
-		{ "Prefabs/UI/IAP/CurrencyShopPanel", r => {
-			Spec(r, Specs()["CurrencyShopPanel"]);
-			r.transform.Find("Wrapper/Wrapper/Loading").gameObject.SetActive(false);
-		} },
 		// The social panel's tabs in the order of its TAB_ constants; it holds three of them in its fields.
 		{ "Prefabs/UI/Social/SocialPanel", r => {
 			Spec(r, ":TabGroup; Wrapper/Content; Wrapper/Header/Title:Text; Wrapper/CloseButton:Button");

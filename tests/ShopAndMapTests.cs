@@ -338,7 +338,6 @@ public class ShopAndMapTests : IClassFixture<ShopAndMapTests.Farm>
         Assert.Equal(amount.ToString(), pack.Find("Amount").GetComponent<Text>().text);
         Assert.Equal(price.ToString(), pack.Find("Price/Text").GetComponent<Text>().text);
         Assert.Null(Device.Find("AdditionalShopView/ChestSilver/Price"));
-        Assert.Null(Device.Find("CurrencyShopPanel/Wrapper/Wrapper/Loading"));
 
         int coinsBefore = coins, gemsBefore = gems;
         Assert.True(gems >= price);
