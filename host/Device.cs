@@ -204,6 +204,123 @@ public static class Device
 		typeof(PointerInputModule).GetMethod("RemovePointerData", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(module, new object[] { data });
 	}
 
+	// A finger that stays down on an object while frames run: ":press PATH [X]" puts it down at X
+	// across the object (0 its left edge, 1 its right; a UI object), ":move X [SECONDS]" slides it
+	// there over that time, ":release" lifts it.
+	static PointerEventData _finger;
+	static GameObject _fingerOn;
+
+	// The words of the line, the command first.
+	public static string HeldFinger(string[] words)
+	{
+		float x, seconds = 0f;
+		int n = words.Length;
+		switch (words[0])
+		{
+			case "press":
+				if (n > 2 && Number(words[n - 1], out x)) n--;
+				else x = 0.5f;
+				return n < 2 ? "usage: :press PATH [X]" : PressAt(string.Join(" ", words, 1, n - 1), x);
+			case "move":
+				if (n < 2 || n > 3 || !Number(words[1], out x) || n == 3 && !Number(words[2], out seconds)) return "usage: :move X [SECONDS]";
+				return Slide(x, seconds);
+			default:
+				return Lift();
+		}
+	}
+
+	static bool Number(string s, out float f)
+	{
+		return float.TryParse(s, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out f);
+	}
+
+	public static string PressAt(string path, float x)
+	{
+		GameObject go = Find(path);
+		if (go == null) return "no active object " + path;
+		Lift();
+		_fingerOn = go;
+		_finger = Press(go, Across(go, x));
+		_finger.pointerDrag = ExecuteEvents.GetEventHandler<IDragHandler>(go);
+		if (_finger.pointerDrag != null) ExecuteEvents.Execute(_finger.pointerDrag, _finger, ExecuteEvents.initializePotentialDrag);
+		return "finger down at " + x + " on " + HostScene.PathOf(go.transform);
+	}
+
+	public static string Slide(float x, float seconds)
+	{
+		if (_finger == null) return "no finger down";
+		Vector2 start = _finger.position;
+		int steps = Mathf.Max(1, Mathf.CeilToInt(seconds / Engine.FixedStep));
+		for (int i = 1; i <= steps; i++)
+		{
+			Vector2 pos = Vector2.Lerp(start, Across(_fingerOn, x), i / (float)steps);
+			_finger.delta = pos - _finger.position;
+			_finger.position = pos;
+			_finger.pointerCurrentRaycast = Hit(_fingerOn, pos);
+			SetTouch(pos, _finger.delta, TouchPhase.Moved);
+			if (!_finger.dragging && _finger.pointerDrag != null)
+			{
+				ExecuteEvents.Execute(_finger.pointerDrag, _finger, ExecuteEvents.beginDragHandler);
+				_finger.dragging = true;
+			}
+			if (_finger.dragging) ExecuteEvents.Execute(_finger.pointerDrag, _finger, ExecuteEvents.dragHandler);
+			_finger.eligibleForClick = false;
+			HostScene.Frame();
+		}
+		return "finger at " + x + " on " + HostScene.PathOf(_fingerOn.transform);
+	}
+
+	public static string Lift()
+	{
+		if (_finger == null) return "no finger down";
+		PointerEventData data = _finger;
+		_finger = null;
+		Release(data, _fingerOn, data.position);
+		return "finger lifted from " + HostScene.PathOf(_fingerOn.transform);
+	}
+
+	// The screen point at x across a UI object's rect, halfway up it.
+	static Vector2 Across(GameObject go, float x)
+	{
+		RectTransform rt = go.transform as RectTransform;
+		if (rt == null) return ScreenPoint(go);
+		Rect r = rt.rect;
+		return ScreenPoint(go, rt.TransformPoint(new Vector3(r.xMin + x * r.width, r.center.y, 0f)) - rt.position);
+	}
+
+	/// <summary>
+	/// What the sliders and bars at the path and under it show, out of 100; a bar's background may
+	/// show a band too (the rod's catchability on the fishing resistance bar).
+	/// </summary>
+	public static string Read(string path)
+	{
+		GameObject go = Find(path);
+		if (go == null) return "no active object " + path;
+		string root = HostScene.PathOf(go.transform), shown = "";
+		foreach (Component c in go.GetComponentsInChildren<Component>())
+		{
+			string value = null;
+			if (c is UnityEngine.UI.Slider s) value = Percent(s.normalizedValue);
+			else if (c is ProgressBar b) value = Percent(b.progressInt / (float)b.maxValue) + Band(b);
+			if (value != null) shown += "\n  " + HostScene.PathOf(c.transform).Substring(root.Length - go.name.Length) + ": " + value;
+		}
+		return root + (shown.Length > 0 ? shown : ": no slider or bar");
+	}
+
+	static string Band(ProgressBar bar)
+	{
+		RectTransform bg = bar.transform.Find("Background") as RectTransform;
+		if (bg == null || bg.childCount == 0 || !bg.GetChild(0).gameObject.activeInHierarchy) return "";
+		RectTransform band = (RectTransform)bg.GetChild(0);
+		float h = bg.rect.height;
+		return " (band " + Percent(band.anchorMin.y + band.offsetMin.y / h) + "-" + Percent(band.anchorMax.y + band.offsetMax.y / h) + ")";
+	}
+
+	static string Percent(float f)
+	{
+		return Mathf.RoundToInt(f * 100f).ToString();
+	}
+
 	static Vector2 ScreenPoint(GameObject go, Vector3 offset = default(Vector3))
 	{
 		Vector3 p = go.transform.position + offset;

@@ -209,6 +209,13 @@ public static class HostScene
 					if (parts.Length != 3) { Print("usage: :drag FROM TO[@X,Z]"); return; }
 					Print(Device.Drag(parts[1], parts[2]));
 					return;
+				case "press": case "move": case "release":
+					Print(Device.HeldFinger(parts));
+					return;
+				case "read":
+					if (parts.Length < 2) { Print("usage: :read PATH"); return; }
+					Print(Device.Read(line.Substring(line.IndexOf(' ') + 1).Trim()));
+					return;
 				case "wait":
 					float s;
 					if (parts.Length != 2 || !float.TryParse(parts[1], System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out s)) { Print("usage: :wait SECONDS"); return; }
@@ -226,7 +233,7 @@ public static class HostScene
 					Engine.Quit();
 					return;
 				default:
-					Print("host commands: :tap PATH | :hold PATH | :drag FROM TO[@X,Z] | :wait SECONDS | :look PATH | :panel | :quit");
+					Print("host commands: :tap PATH | :hold PATH | :drag FROM TO[@X,Z] | :press PATH [X] | :move X [SECONDS] | :release | :read PATH | :wait SECONDS | :look PATH | :panel | :quit");
 					return;
 			}
 		}

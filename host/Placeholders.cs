@@ -360,15 +360,6 @@ public static class Placeholders
 		Obj(root, "", typeof(Rigidbody), typeof(FishMovementController));
 	}
 
-	// A UI part stretched over the whole of its parent.
-	static void Fill(Transform part)
-	{
-		RectTransform rt = (RectTransform)part;
-		rt.anchorMin = Vector2.zero;
-		rt.anchorMax = Vector2.one;
-		rt.sizeDelta = Vector2.zero;
-	}
-
 	static void AnimalContent(GameObject root, string spec, params string[] tabs)
 	{
 		Spec(root, "Name:InputField; Hearts:ToggleBar; ActionSwitch/Hats:CheckableButton; ActionSwitch/Hats/Icon:Image; ActionSwitch/Glasses:CheckableButton; ActionSwitch/Glasses/Icon:Image; " + spec);

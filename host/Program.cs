@@ -11,7 +11,7 @@ using System.Threading;
 public static class Program
 {
 	const string Usage = "Usage: Host [--data DIR] [--step SECONDS]\n" +
-		"stdin: a console line, or :tap PATH | :hold PATH | :drag FROM TO[@X,Z] | :wait SECONDS | :look PATH | :panel | :quit";
+		"stdin: a console line, or :tap PATH | :hold PATH | :drag FROM TO[@X,Z] | :press PATH [X] | :move X [SECONDS] | :release | :read PATH | :wait SECONDS | :look PATH | :panel | :quit";
 
 	public static int Main(string[] args)
 	{

@@ -115,7 +115,7 @@ public static class SceneBuilder
 		Obj(fishing, "FishingRodInput/Slider", typeof(Slider), typeof(VelocitySlider));
 		Obj(fishing, "FishingRodInput/ProgressBar/Background", typeof(Image));
 		// The band of the rod's catchability inside the resistance bar.
-		Obj(fishing, "FishingRodInput/ProgressBar/Background/Band", typeof(Image));
+		Fill(Obj(fishing, "FishingRodInput/ProgressBar/Background/Band", typeof(Image)).transform);
 		Obj(fishing, "FishingRodInput/ProgressBar", typeof(ProgressBar));
 		Obj(fishing, "FishingRodInput/CatchBar", typeof(Image), typeof(ProgressButton));
 		Obj(fishing, "CatchIndicator", typeof(ProgressBar));

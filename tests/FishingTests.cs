@@ -56,15 +56,14 @@ public class FishingTests : IClassFixture<FishingTests.Farm>
         HostScene.Wait(7);
         Assert.Equal(FishingController.State.BaitTaken, boat.fishingController.state);
 
-        // The player pulls the rod's slider up, then keeps the fish's resistance in the middle.
+        // The player's finger pulls the rod's slider up, then keeps the fish's resistance in the middle.
         Slider slider = UIController.boatPanel.Find("FishingRodInput/Slider").GetComponent<Slider>();
+        HostScene.Handle(":press FishingRodInput/Slider 0");
         for (int i = 0; i < 1800 && boat.fishingController.isFishing; i++)
-        {
-            slider.value = boat.fishingController.state == FishingController.State.BaitTaken
+            Move(boat.fishingController.state == FishingController.State.BaitTaken
                 ? Mathf.Min(1f, slider.value + 0.05f)
-                : Mathf.Clamp01(slider.value + (0.5f - boat.fishingController.fishResistance) * 0.5f);
-            HostScene.Frame();
-        }
+                : Mathf.Clamp01(slider.value + (0.5f - boat.fishingController.fishResistance) * 0.5f));
+        HostScene.Handle(":release");
         HostScene.Wait(5);
 
         Assert.True(Panel.IsShowing<FishCaughtPanel>());
@@ -79,6 +78,44 @@ public class FishingTests : IClassFixture<FishingTests.Farm>
         Assert.Equal(experience + reward, GameController.farmLevelController.totalExperience);
         Assert.True(UIController.boatPanel.Find("Wheel").gameObject.activeSelf);
         Assert.Equal(FishingController.State.Idle, boat.fishingController.state);
+    }
+
+    // The finger on the slider slides to x in one frame.
+    static void Move(float x)
+    {
+        HostScene.Handle(":move " + x.ToString(System.Globalization.CultureInfo.InvariantCulture));
+    }
+
+    [Fact]
+    public void AFishLeftToPullOnASlackLineBreaksItAndTheLureIsKept()
+    {
+        HostScene.Handle("collect BlueLure 1");
+        int lures = Storage.GetCount(typeof(BlueLure));
+        int caught = FishingRegistry.instance.GetFishingEntries().Sum(e => e.catchCount);
+        OpenLures();
+        OrdersPlay.Tap("LureSelectionPanel/Prefabs/UI/IconicItem");
+        HostScene.Wait(7);
+        Assert.Equal(FishingController.State.BaitTaken, boat.fishingController.state);
+
+        // The finger pulls the slider halfway up and the fish is on; while the finger rests the fish
+        // pulls the resistance. Then the finger lets the line go slack and lifts, and the fish pulls
+        // the resistance out of the rod's band.
+        HostScene.Handle(":press FishingRodInput/Slider 0");
+        HostScene.Handle(":move 0.5 0.5");
+        Assert.Equal(FishingController.State.FishTaken, boat.fishingController.state);
+        float resistance = boat.fishingController.fishResistance;
+        HostScene.Frame();
+        Assert.NotEqual(resistance, boat.fishingController.fishResistance);
+        HostScene.Handle(":move 0 0.5");
+        HostScene.Handle(":release");
+        for (int i = 0; i < 60 && boat.fishingController.isFishing; i++) HostScene.Wait(0.5f);
+
+        Assert.Equal(FishingController.State.Idle, boat.fishingController.state);
+        Assert.Contains("UI.LineBroken", Toasts());
+        Assert.Equal(caught, FishingRegistry.instance.GetFishingEntries().Sum(e => e.catchCount));
+        Assert.Equal(lures, Storage.GetCount(typeof(BlueLure)));
+        Assert.False(UIController.boatPanel.Find("FishingRodInput/Slider").gameObject.activeSelf);
+        Assert.True(UIController.boatPanel.Find("Wheel").gameObject.activeSelf);
     }
 
     [Fact]

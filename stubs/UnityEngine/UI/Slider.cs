@@ -1,9 +1,10 @@
-// Stand-in for the Unity engine (UnityEngine.UI): Slider, a value clamped between minValue and maxValue; a change is reported through onValueChanged.
+// Stand-in for the Unity engine (UnityEngine.UI): Slider, a value clamped between minValue and maxValue; a change is reported through onValueChanged. A finger pressed or dragged on it sets the value from its place along the slider's rect, left to right.
 using UnityEngine.Events;
+using UnityEngine.EventSystems;
 
 namespace UnityEngine.UI
 {
-	public class Slider : Selectable
+	public class Slider : Selectable, IDragHandler
 	{
 		public class SliderEvent : UnityEvent<float> {}
 
@@ -52,6 +53,37 @@ namespace UnityEngine.UI
 		public void SetValueWithoutNotify(float input)
 		{
 			Set(input, false);
+		}
+
+		public override void OnPointerDown(PointerEventData eventData)
+		{
+			if (!MayDrag(eventData))
+				return;
+			base.OnPointerDown(eventData);
+			UpdateDrag(eventData);
+		}
+
+		public virtual void OnDrag(PointerEventData eventData)
+		{
+			if (MayDrag(eventData))
+				UpdateDrag(eventData);
+		}
+
+		bool MayDrag(PointerEventData eventData)
+		{
+			return IsActive() && IsInteractable() && eventData.button == PointerEventData.InputButton.Left;
+		}
+
+		// The pointer's place across the rect, seen through the camera of the slider's canvas.
+		void UpdateDrag(PointerEventData eventData)
+		{
+			RectTransform rt = (RectTransform)transform;
+			Canvas canvas = GetComponentInParent<Canvas>();
+			Camera cam = canvas != null && canvas.renderMode != RenderMode.ScreenSpaceOverlay ? canvas.worldCamera : null;
+			Rect r = rt.rect;
+			Vector2 local;
+			if (r.width > 0f && RectTransformUtility.ScreenPointToLocalPointInRectangle(rt, eventData.position, cam, out local))
+				normalizedValue = Mathf.Clamp01((local.x - r.xMin) / r.width);
 		}
 
 		float ClampValue(float input)
