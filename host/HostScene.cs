@@ -215,6 +215,13 @@ public static class HostScene
 					string typed = line.Substring(line.IndexOf(parts[1], line.IndexOf(' ')) + parts[1].Length);
 					Print(Device.TypeInto(parts[1], typed.Length > 0 ? typed.Substring(1) : ""));
 					return;
+				case "press": case "move": case "release":
+					Print(Device.HeldFinger(parts));
+					return;
+				case "read":
+					if (parts.Length < 2) { Print("usage: :read PATH"); return; }
+					Print(Device.Read(line.Substring(line.IndexOf(' ') + 1).Trim()));
+					return;
 				case "wait":
 					float s;
 					if (parts.Length != 2 || !float.TryParse(parts[1], System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out s)) { Print("usage: :wait SECONDS"); return; }
@@ -232,7 +239,7 @@ public static class HostScene
 					Engine.Quit();
 					return;
 				default:
-					Print("host commands: :tap PATH | :hold PATH | :drag FROM TO[@X,Z] | :type PATH TEXT | :wait SECONDS | :look PATH | :panel | :quit");
+					Print("host commands: :tap PATH | :hold PATH | :drag FROM TO[@X,Z] | :type PATH TEXT | :press PATH [X] | :move X [SECONDS] | :release | :read PATH | :wait SECONDS | :look PATH | :panel | :quit");
 					return;
 			}
 		}
