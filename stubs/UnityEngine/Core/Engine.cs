@@ -72,6 +72,7 @@ namespace UnityEngine
 			{
 				s_Phase = Phase.FixedUpdate;
 				CallAll("FixedUpdate");
+				Physics.StepBodies();
 				Physics.StepTriggers();
 				TickCoroutines(Phase.FixedCoroutines);
 				RunPendingStarts();

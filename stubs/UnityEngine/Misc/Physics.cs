@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine (UnityEngine): Physics queries answered from the world bounds (AABB) of the active enabled colliders; trigger contacts from overlapping bounds after each FixedUpdate; no other simulation runs.
+// Stand-in for the Unity engine (UnityEngine): Physics queries answered from the world bounds (AABB) of the active enabled colliders; after each FixedUpdate, bodies with gravity fall onto the collider tops under them and trigger contacts come from overlapping bounds; no other simulation runs.
 using System;
 using System.Collections.Generic;
 
@@ -182,6 +182,57 @@ namespace UnityEngine
 			return n;
 		}
 
+		// Gravity: a body that is not kinematic and uses gravity, with its bottom above the highest collider
+		// top under it, moves by its velocity (gravity added) until its bottom reaches that top; there it
+		// stops and OnCollisionEnter goes to both sides. A body resting on a top stays put, and so does one
+		// with no top under it (inside a collider, or where this scene has no ground).
+		internal static void StepBodies()
+		{
+			List<Rigidbody> bodies = new List<Rigidbody>();
+			foreach (Rigidbody r in Object.FindObjectsOfType<Rigidbody>()) if (!r.isKinematic && r.useGravity) bodies.Add(r);
+			if (bodies.Count == 0) return;
+			List<(Collider, Bounds, Rigidbody)> all = new List<(Collider, Bounds, Rigidbody)>();
+			foreach (Collider c in Object.FindObjectsOfType<Collider>())
+				if (c.enabled && !c.isTrigger) all.Add((c, c.bounds, c.attachedRigidbody));
+			float dt = Time.fixedDeltaTime;
+			foreach (Rigidbody body in bodies)
+			{
+				Collider own = null, ground = null;
+				Bounds b = new Bounds();
+				foreach ((Collider c, Bounds cb, Rigidbody r) in all)
+					if (r == body) { if (own == null) b = cb; else b.Encapsulate(cb); own = own ?? c; }
+				if (own == null) continue;
+				float top = float.MinValue;
+				foreach ((Collider c, Bounds cb, Rigidbody r) in all)
+				{
+					if (r == body || cb.max.y > b.min.y + own.contactOffset || cb.max.y <= top || GetIgnoreLayerCollision(own.gameObject.layer, c.gameObject.layer)) continue;
+					if (cb.min.x >= b.max.x || cb.max.x <= b.min.x || cb.min.z >= b.max.z || cb.max.z <= b.min.z) continue;
+					ground = c;
+					top = cb.max.y;
+				}
+				if (ground == null || b.min.y - top <= own.contactOffset) continue;
+				Vector3 v = body.velocity + gravity * dt, move = v * dt;
+				bool lands = b.min.y + move.y - top <= own.contactOffset;
+				if (lands) move.y = top - b.min.y;
+				body.position += move;
+				body.velocity = lands ? Vector3.zero : v;
+				if (lands) Land(own, ground, v);
+			}
+		}
+
+		// The contact of a landing body: each side is told of the other's collider, the velocity of the other
+		// relative to it and the impulse that stopped the fall.
+		static void Land(Collider own, Collider ground, Vector3 velocity)
+		{
+			Rigidbody other = ground.attachedRigidbody;
+			Vector3 relative = velocity - (other != null ? other.velocity : Vector3.zero);
+			Vector3 impulse = new Vector3(0f, -relative.y * own.attachedRigidbody.mass, 0f);
+			Bounds b = own.bounds;
+			Vector3 point = new Vector3(b.center.x, b.min.y, b.center.z);
+			Send(own, "OnCollisionEnter", new Collision(ground, -relative, impulse, new ContactPoint(point, Vector3.up, own, ground, 0f)));
+			Send(ground, "OnCollisionEnter", new Collision(own, relative, -impulse, new ContactPoint(point, Vector3.down, ground, own, 0f)));
+		}
+
 		// Trigger contacts of the last physics step: a trigger and another collider, one of them on a
 		// rigidbody, whose bounds overlap.
 		static HashSet<(Collider, Collider)> s_Touching = new HashSet<(Collider, Collider)>();
@@ -230,10 +281,15 @@ namespace UnityEngine
 		static void Notify(Collider self, Collider other, string message)
 		{
 			if (self == null || other == null) return;
+			Send(self, message, other);
+		}
+
+		static void Send(Collider self, string message, object arg)
+		{
 			Rigidbody body = self.attachedRigidbody;
 			foreach (GameObject go in body != null && body.gameObject != self.gameObject ? new[] { self.gameObject, body.gameObject } : new[] { self.gameObject })
 				foreach (MonoBehaviour b in go.GetComponents<MonoBehaviour>())
-					if (b != null && b.m_Awoken) Engine.Send(b, message, other, true);
+					if (b != null && b.m_Awoken) Engine.Send(b, message, arg, true);
 		}
 	}
 
@@ -453,7 +509,7 @@ namespace UnityEngine
 		public float separation { get { return m_Separation; } }
 	}
 
-	// Filled by whoever reports a contact (no simulation here); the host builds it with the public constructor.
+	// A contact as Physics reports it to OnCollisionEnter (a falling body's landing).
 	public class Collision
 	{
 		ContactPoint[] m_Contacts = new ContactPoint[0];
@@ -479,7 +535,7 @@ namespace UnityEngine
 		public GameObject gameObject { get { return collider != null ? collider.gameObject : null; } }
 	}
 
-	// Keeps its values; forces change the velocity at once (there is no simulation step to integrate them).
+	// Keeps its values; forces change the velocity at once, which only a falling body moves by (Physics.StepBodies).
 	public class Rigidbody : Component
 	{
 		Vector3 m_Velocity, m_AngularVelocity;
