@@ -157,7 +157,8 @@ public static class Placeholders
 		string name = path.Substring(path.LastIndexOf('/') + 1);
 		bool ui = path.StartsWith("Prefabs/UI/", StringComparison.OrdinalIgnoreCase) || path == "Prefabs/LoaderCanvas";
 		GameObject root = Root(name, ui);
-		Type type = GameType(name);
+		Type type;
+		if (!path.StartsWith("Prefabs/Animals/") || !_wildAnimals.TryGetValue(name, out type)) type = GameType(name);
 		Action<GameObject> build;
 		string spec;
 		Match model = BuildingModel.Match(path);
@@ -182,7 +183,12 @@ public static class Placeholders
 		else if (type != null && typeof(Obstacle).IsAssignableFrom(type) && !type.IsAbstract) Obstacle(root, type);
 		else if (type != null && typeof(BasePathDecoration).IsAssignableFrom(type) && !type.IsAbstract) PathPiece(root, type);
 		// A decoration stands on one sector of the map.
-		else if (type != null && typeof(Decoration).IsAssignableFrom(type) && !type.IsAbstract) root.Box(Map.SECTOR_SIZE, 1, Map.SECTOR_SIZE);
+		else if (type != null && typeof(Decoration).IsAssignableFrom(type) && !type.IsAbstract)
+		{
+			root.Box(Map.SECTOR_SIZE, 1, Map.SECTOR_SIZE);
+			// One that draws birds holds the place a bird perches on, on top of it.
+			if (type.GetMethod("AttractsBirds").DeclaringType != typeof(Decoration)) Obj(root, "Model/SpawnPoint").transform.localPosition = new Vector3(0f, 0.5f, 0f);
+		}
 		else if (_types.TryGetValue(name, out build)) build(root);
 		else if (type != null && typeof(Building).IsAssignableFrom(type)) NewBuilding(root, type);
 		else if (Specs().TryGetValue(name, out spec)) Spec(root, spec);
@@ -214,6 +220,13 @@ public static class Placeholders
 		new KeyValuePair<Type, string>(typeof(Panel), "Wrapper/Title:Text"),
 		new KeyValuePair<Type, string>(typeof(TabbedPanel), ":CheckableButtonGroup; Wrapper/Header/Title:Text; Wrapper/Content"),
 		new KeyValuePair<Type, string>(typeof(TextInputView), "InputField:InputField"),
+	};
+
+	// The wild animals the wildlife spawns under names of their own: kinds of water bird, butterfly colours.
+	static readonly Dictionary<string, Type> _wildAnimals = new Dictionary<string, Type>
+	{
+		{ "Duck", typeof(WaterBird) }, { "Swan", typeof(WaterBird) },
+		{ "ButterflyRed", typeof(Butterfly) }, { "ButterflyBlue", typeof(Butterfly) }, { "ButterflyWhite", typeof(Butterfly) },
 	};
 
 	// Other prefabs by the last part of their path.
@@ -319,10 +332,15 @@ public static class Placeholders
 	}
 
 	// An obstacle (Prefabs/Scene/<Type>, also laid out on the farm by the scene): a body on the
-	// Obstacles layer, the model its clearing hides, and for a tree what sways and drops leaves.
+	// Obstacles layer, the model its clearing hides, and for a tree what sways and drops leaves and
+	// the place a bird perches on, at the top of its crown.
 	public static GameObject Obstacle(GameObject root, Type type)
 	{
-		if (typeof(TreeObstacle).IsAssignableFrom(type)) Spec(root.Box(2, 4, 2), "Model:Animator,MeshRenderer; Leaves:ParticleSystem; Shadow; :Tree");
+		if (typeof(TreeObstacle).IsAssignableFrom(type))
+		{
+			Spec(root.Box(2, 4, 2), "Model:Animator,MeshRenderer; Model/SpawnPoint; Leaves:ParticleSystem; Shadow; :Tree");
+			root.transform.Find("Model/SpawnPoint").localPosition = new Vector3(0f, 2f, 0f);
+		}
 		else if (typeof(AreaForSale).IsAssignableFrom(type)) root.Box(8, 1, 8);
 		else Spec(root.Box(2, 1, 2), "Model:MeshRenderer; Shadow");
 		return Obj(root.Layer("Obstacles"), "", type);
@@ -382,7 +400,8 @@ public static class Placeholders
 	}
 
 	// An animal: its model with an animator, a renderer and the wearable places, a shadow, its
-	// movement and, for a pet, the controller of its behaviour.
+	// movement and, for a pet, the controller of its behaviour. A bird or butterfly flies: its body
+	// is moved by its flight, not by gravity.
 	static void Animal(GameObject root, Type type)
 	{
 		root.tag = "Animal";
@@ -390,8 +409,10 @@ public static class Placeholders
 		Spec(root, "Model:Animator; Model/Body:SkinnedMeshRenderer; Model/Glasses:Animator; Model/Hat:Animator; Shadow; SleepingParticles:ParticleSystem; SelfiePoint");
 		// The body is a metre high and wide: the animal's size comes from it.
 		root.transform.Find("Model/Body").GetComponent<SkinnedMeshRenderer>().sharedMesh = new Mesh { bounds = new Bounds(new Vector3(0f, 0.5f, 0f), Vector3.one) };
-		Type movement = typeof(Pet).IsAssignableFrom(type) ? typeof(PetMovementController) : GameType(type.Name + "MovementController") ?? typeof(AnimalMovementController);
-		Obj(root, "", typeof(Rigidbody), movement).Box(1, 1, 1);
+		bool flies = typeof(Bird).IsAssignableFrom(type) || typeof(Butterfly).IsAssignableFrom(type);
+		Type movement = typeof(Pet).IsAssignableFrom(type) ? typeof(PetMovementController) : flies ? typeof(FlyingMovementController)
+			: GameType(type.Name + "MovementController") ?? typeof(AnimalMovementController);
+		Obj(root, "", typeof(Rigidbody), movement).Box(1, 1, 1).GetComponent<Rigidbody>().isKinematic = flies;
 		Type controller = GameType(type.Name + "Controller");
 		if (controller != null && typeof(PetController).IsAssignableFrom(controller))
 			Obj(root, "Controller", typeof(SphereCollider), controller);
@@ -406,5 +427,7 @@ public static class Placeholders
 			Field(animal, "hatLocation", root.transform.Find("Model/Hat"));
 		}
 		if (animal is Pet) Field(animal, "mouth", Obj(root, "Model/Mouth").transform);
+		// A water bird's panic changes the material of its model.
+		if (animal is WaterBird) root.GetComponentInChildren<MeshRenderer>(true).sharedMaterial = new Material(Shader.Find("WaterBird"));
 	}
 }

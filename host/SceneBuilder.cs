@@ -68,6 +68,7 @@ public static class SceneBuilder
 		Lake(R("Lake"));
 		City(R("City"));
 		Obstacles(R("Obstacles"));
+		WildLife(R("WildLifeController"));
 		Waypoints();
 		OrderRoads();
 		Wake();
@@ -264,8 +265,9 @@ public static class SceneBuilder
 		Visitor(Obj(go, "PromoGuy"), typeof(PromoGuyVisitor));
 		HomeRoad(go, "PromoGuy");
 
-		Obj(go, "CameraBounds/Bounds").Box(80, 1, 80);
-		Obj(go, "CameraBoundsVisitor/Bounds").Box(80, 1, 80);
+		// The camera reads the width and depth of its bounds; they lie under the ground, as the play area.
+		Obj(go, "CameraBounds/Bounds").Box(80, 1, 80).GetComponent<BoxCollider>().center = new Vector3(0, -0.5f, 0);
+		Obj(go, "CameraBoundsVisitor/Bounds").Box(80, 1, 80).GetComponent<BoxCollider>().center = new Vector3(0, -0.5f, 0);
 		Obj(go, "Trees");
 
 		Obj(go, "DiscoHummer/Model");
@@ -389,6 +391,26 @@ public static class SceneBuilder
 		Placeholders.Obstacle(Obj(go, "Stump").At(-25, 0, -30), typeof(TrunkSmallObstacle));
 		Placeholders.Obstacle(Obj(go, "Rocks").At(-15, 0, -30), typeof(StonesSmallObstacle));
 		Placeholders.Obstacle(Obj(go, "AreaForSale").At(-30, 0, 5), typeof(AreaForSale));
+	}
+
+	// The wild life: the spawn points of each kind, by the trees, the fields and on the lake; the
+	// pet patron's rabbits come out at the points of his house.
+	static void WildLife(GameObject go)
+	{
+		WildLifeController wildLife = Add<WildLifeController>(go, "");
+		Field(wildLife, "_frogsSpawnPoints", Points(go, "Frogs", new Vector3(2, 0, 28), new Vector3(12, 0, 29), new Vector3(30, 0, 29)));
+		Field(wildLife, "_foxSpawnPoints", Points(go, "Foxes", new Vector3(-35, 0, -35), new Vector3(-35, 0, 30)));
+		Field(wildLife, "_rabbitsSpawnPoints", Points(go, "Rabbits", new Vector3(-25, 0, 15), new Vector3(-10, 0, 18), new Vector3(-25, 0, -25)));
+		Field(wildLife, "_butterfliesSpawnPoints", Points(go, "Butterflies", new Vector3(-18, 0, 16), new Vector3(-22, 0, -26), new Vector3(-8, 0, 20)));
+		Field(wildLife, "_waterBirdSpawnPoints", Points(go, "WaterBirds", new Vector3(10, 0, 38), new Vector3(25, 0, 42), new Vector3(35, 0, 36)));
+		Points(Built("City/Buildings/PetPatronHouse/housePetPatroneA"), "SpawnPoints", new Vector3(-3, 0, -63), new Vector3(3, 0, -63), new Vector3(-3, 0, -57), new Vector3(3, 0, -57), new Vector3(0, 0, -64));
+	}
+
+	static Transform[] Points(GameObject parent, string name, params Vector3[] at)
+	{
+		Transform[] points = new Transform[at.Length];
+		for (int i = 0; i < at.Length; i++) points[i] = Obj(parent, name + "/Point" + i).At(at[i].x, at[i].y, at[i].z).transform;
+		return points;
 	}
 
 	static void TrainBarrier(GameObject go)
