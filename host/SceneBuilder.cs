@@ -393,16 +393,17 @@ public static class SceneBuilder
 		Placeholders.Obstacle(Obj(go, "AreaForSale").At(-30, 0, 5), typeof(AreaForSale));
 	}
 
-	// The wild life: the spawn points of each kind, by the trees, the fields and on the lake; the
-	// pet patron's rabbits come out at the points of his house.
+	// The wild life: the spawn points of each kind, out on the edges of the farm by the tree, the
+	// fields and the lake (frogs on its far shore, water birds on its far side); the pet patron's
+	// rabbits come out at the points of his house.
 	static void WildLife(GameObject go)
 	{
 		WildLifeController wildLife = Add<WildLifeController>(go, "");
-		Field(wildLife, "_frogsSpawnPoints", Points(go, "Frogs", new Vector3(2, 0, 28), new Vector3(12, 0, 29), new Vector3(30, 0, 29)));
-		Field(wildLife, "_foxSpawnPoints", Points(go, "Foxes", new Vector3(-35, 0, -35), new Vector3(-35, 0, 30)));
-		Field(wildLife, "_rabbitsSpawnPoints", Points(go, "Rabbits", new Vector3(-25, 0, 15), new Vector3(-10, 0, 18), new Vector3(-25, 0, -25)));
-		Field(wildLife, "_butterfliesSpawnPoints", Points(go, "Butterflies", new Vector3(-18, 0, 16), new Vector3(-22, 0, -26), new Vector3(-8, 0, 20)));
-		Field(wildLife, "_waterBirdSpawnPoints", Points(go, "WaterBirds", new Vector3(10, 0, 38), new Vector3(25, 0, 42), new Vector3(35, 0, 36)));
+		Field(wildLife, "_frogsSpawnPoints", Points(go, "Frogs", new Vector3(5, 0, 53), new Vector3(20, 0, 53), new Vector3(35, 0, 53)));
+		Field(wildLife, "_foxSpawnPoints", Points(go, "Foxes", new Vector3(-50, 0, -35), new Vector3(-50, 0, 30)));
+		Field(wildLife, "_rabbitsSpawnPoints", Points(go, "Rabbits", new Vector3(-48, 0, 10), new Vector3(-48, 0, 18), new Vector3(-35, 0, -45)));
+		Field(wildLife, "_butterfliesSpawnPoints", Points(go, "Butterflies", new Vector3(-46, 0, 14), new Vector3(-30, 0, -45), new Vector3(45, 0, 30)));
+		Field(wildLife, "_waterBirdSpawnPoints", Points(go, "WaterBirds", new Vector3(8, 0, 48), new Vector3(22, 0, 48), new Vector3(36, 0, 48)));
 		Points(Built("City/Buildings/PetPatronHouse/housePetPatroneA"), "SpawnPoints", new Vector3(-3, 0, -63), new Vector3(3, 0, -63), new Vector3(-3, 0, -57), new Vector3(3, 0, -57), new Vector3(0, 0, -64));
 	}
 

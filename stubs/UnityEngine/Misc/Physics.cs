@@ -182,14 +182,21 @@ namespace UnityEngine
 			return n;
 		}
 
-		// Gravity: a body that is not kinematic and uses gravity, with its bottom above the highest collider
-		// top under it, moves by its velocity (gravity added) until its bottom reaches that top; there it
-		// stops and OnCollisionEnter goes to both sides. A body resting on a top stays put, and so does one
-		// with no top under it (inside a collider, or where this scene has no ground).
+		// Bodies awake: new, made dynamic, given a velocity or a force; a body sleeps once it rests.
+		static readonly HashSet<Rigidbody> s_Awake = new HashSet<Rigidbody>(ReferenceEqualityComparer.Instance);
+
+		internal static void Wake(Rigidbody body) { s_Awake.Add(body); }
+
+		// Gravity: an awake body that is not kinematic and uses gravity, with its bottom above the highest
+		// collider top under it, moves by its velocity (gravity added) until its bottom reaches that top;
+		// there it stops and OnCollisionEnter goes to both sides. A body resting on a top stays put, and so
+		// does one with no top under it (inside a collider, or where this scene has no ground).
 		internal static void StepBodies()
 		{
 			List<Rigidbody> bodies = new List<Rigidbody>();
-			foreach (Rigidbody r in Object.FindObjectsOfType<Rigidbody>()) if (!r.isKinematic && r.useGravity) bodies.Add(r);
+			foreach (Rigidbody r in new List<Rigidbody>(s_Awake))
+				if (r == null || r.isKinematic || !r.useGravity) s_Awake.Remove(r);
+				else if (r.gameObject != null && r.gameObject.IsLive) bodies.Add(r);
 			if (bodies.Count == 0) return;
 			List<(Collider, Bounds, Rigidbody)> all = new List<(Collider, Bounds, Rigidbody)>();
 			foreach (Collider c in Object.FindObjectsOfType<Collider>())
@@ -201,7 +208,7 @@ namespace UnityEngine
 				Bounds b = new Bounds();
 				foreach ((Collider c, Bounds cb, Rigidbody r) in all)
 					if (r == body) { if (own == null) b = cb; else b.Encapsulate(cb); own = own ?? c; }
-				if (own == null) continue;
+				if (own == null) { s_Awake.Remove(body); continue; }
 				float top = float.MinValue;
 				foreach ((Collider c, Bounds cb, Rigidbody r) in all)
 				{
@@ -210,13 +217,13 @@ namespace UnityEngine
 					ground = c;
 					top = cb.max.y;
 				}
-				if (ground == null || b.min.y - top <= own.contactOffset) continue;
+				if (ground == null || b.min.y - top <= own.contactOffset) { s_Awake.Remove(body); continue; }
 				Vector3 v = body.velocity + gravity * dt, move = v * dt;
 				bool lands = b.min.y + move.y - top <= own.contactOffset;
 				if (lands) move.y = top - b.min.y;
 				body.position += move;
 				body.velocity = lands ? Vector3.zero : v;
-				if (lands) Land(own, ground, v);
+				if (lands) { s_Awake.Remove(body); Land(own, ground, v); }
 			}
 		}
 
@@ -536,18 +543,22 @@ namespace UnityEngine
 	}
 
 	// Keeps its values; forces change the velocity at once, which only a falling body moves by (Physics.StepBodies).
+	// Setting it up or pushing it wakes it.
 	public class Rigidbody : Component
 	{
 		Vector3 m_Velocity, m_AngularVelocity;
 		float m_Mass = 1f;
 
-		public Vector3 velocity { get { return m_Velocity; } set { m_Velocity = value; } }
+		public Rigidbody() { Physics.Wake(this); }
+
+		public Vector3 velocity { get { return m_Velocity; } set { m_Velocity = value; Physics.Wake(this); } }
 		public Vector3 angularVelocity { get { return m_AngularVelocity; } set { m_AngularVelocity = value; } }
 		public float mass { get { return m_Mass; } set { m_Mass = Math.Max(1E-07f, value); } }
 		public float drag { get; set; }
 		public float angularDrag { get; set; } = 0.05f;
-		public bool useGravity { get; set; } = true;
-		public bool isKinematic { get; set; }
+		bool m_UseGravity = true, m_IsKinematic;
+		public bool useGravity { get { return m_UseGravity; } set { m_UseGravity = value; Physics.Wake(this); } }
+		public bool isKinematic { get { return m_IsKinematic; } set { m_IsKinematic = value; Physics.Wake(this); } }
 		public bool detectCollisions { get; set; } = true;
 		public bool freezeRotation { get; set; }
 		public float maxAngularVelocity { get; set; } = 7f;
@@ -569,6 +580,7 @@ namespace UnityEngine
 		{
 			if (isKinematic) return;
 			m_Velocity += Change(force, mode);
+			Physics.Wake(this);
 		}
 
 		public void AddRelativeForce(Vector3 force, ForceMode mode = ForceMode.Force) { AddForce(transform.TransformDirection(force), mode); }
@@ -602,7 +614,7 @@ namespace UnityEngine
 
 		public Vector3 GetPointVelocity(Vector3 worldPoint) { return m_Velocity + Vector3.Cross(m_AngularVelocity, worldPoint - worldCenterOfMass); }
 		public void Sleep() { m_Velocity = Vector3.zero; m_AngularVelocity = Vector3.zero; }
-		public void WakeUp() { }
+		public void WakeUp() { Physics.Wake(this); }
 		public bool IsSleeping() { return m_Velocity == Vector3.zero && m_AngularVelocity == Vector3.zero; }
 	}
 
