@@ -427,7 +427,11 @@ public static class Placeholders
 			Field(animal, "hatLocation", root.transform.Find("Model/Hat"));
 		}
 		if (animal is Pet) Field(animal, "mouth", Obj(root, "Model/Mouth").transform);
-		// A water bird's panic changes the material of its model.
-		if (animal is WaterBird) root.GetComponentInChildren<MeshRenderer>(true).sharedMaterial = new Material(Shader.Find("WaterBird"));
+		// A water bird's panic changes the material of its model; the ground is what it does not sail into.
+		if (animal is WaterBird)
+		{
+			root.GetComponentInChildren<MeshRenderer>(true).sharedMaterial = new Material(Shader.Find("WaterBird"));
+			Field(root.GetComponent<AnimalMovementController>(), "_collisionMask", (LayerMask)LayerMask.GetMask("Ground"));
+		}
 	}
 }

@@ -393,17 +393,21 @@ public static class SceneBuilder
 		Placeholders.Obstacle(Obj(go, "AreaForSale").At(-30, 0, 5), typeof(AreaForSale));
 	}
 
-	// The wild life: the spawn points of each kind, out on the edges of the farm by the tree, the
-	// fields and the lake (frogs on its far shore, water birds on its far side); the pet patron's
-	// rabbits come out at the points of his house.
+	// The wild life: the spawn points of each kind, out beyond the edges of the farm by the tree, the
+	// fields and the lake (frogs on its far shore, water birds on its far side, kept on the water by
+	// its banks); the pet patron's rabbits come out at the points of his house.
 	static void WildLife(GameObject go)
 	{
 		WildLifeController wildLife = Add<WildLifeController>(go, "");
-		Field(wildLife, "_frogsSpawnPoints", Points(go, "Frogs", new Vector3(5, 0, 53), new Vector3(20, 0, 53), new Vector3(35, 0, 53)));
-		Field(wildLife, "_foxSpawnPoints", Points(go, "Foxes", new Vector3(-50, 0, -35), new Vector3(-50, 0, 30)));
-		Field(wildLife, "_rabbitsSpawnPoints", Points(go, "Rabbits", new Vector3(-48, 0, 10), new Vector3(-48, 0, 18), new Vector3(-35, 0, -45)));
-		Field(wildLife, "_butterfliesSpawnPoints", Points(go, "Butterflies", new Vector3(-46, 0, 14), new Vector3(-30, 0, -45), new Vector3(45, 0, 30)));
+		Field(wildLife, "_frogsSpawnPoints", Points(go, "Frogs", new Vector3(5, 0, 54), new Vector3(20, 0, 54), new Vector3(35, 0, 54)));
+		Field(wildLife, "_foxSpawnPoints", Points(go, "Foxes", new Vector3(-62, 0, -35), new Vector3(-62, 0, 30)));
+		Field(wildLife, "_rabbitsSpawnPoints", Points(go, "Rabbits", new Vector3(-60, 0, 10), new Vector3(-60, 0, 18), new Vector3(-40, 0, -55)));
+		Field(wildLife, "_butterfliesSpawnPoints", Points(go, "Butterflies", new Vector3(-58, 0, 14), new Vector3(-30, 0, -55), new Vector3(55, 0, 30)));
 		Field(wildLife, "_waterBirdSpawnPoints", Points(go, "WaterBirds", new Vector3(8, 0, 48), new Vector3(22, 0, 48), new Vector3(36, 0, 48)));
+		// The banks round the lake's water (Lake), flush with the ground.
+		Vector3[] banks = { new Vector3(20, 29, 42), new Vector3(20, 51, 42), new Vector3(-1, 40, 2), new Vector3(41, 40, 2) };
+		for (int i = 0; i < banks.Length; i++)
+			Obj(go, "LakeBanks/Bank" + i).At(banks[i].x, -0.5f, banks[i].y).Box(banks[i].z, 1, i < 2 ? 2 : 22).Layer("Ground").tag = "Ground";
 		Points(Built("City/Buildings/PetPatronHouse/housePetPatroneA"), "SpawnPoints", new Vector3(-3, 0, -63), new Vector3(3, 0, -63), new Vector3(-3, 0, -57), new Vector3(3, 0, -57), new Vector3(0, 0, -64));
 	}
 
