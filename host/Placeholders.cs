@@ -400,8 +400,7 @@ public static class Placeholders
 	}
 
 	// An animal: its model with an animator, a renderer and the wearable places, a shadow, its
-	// movement and, for a pet, the controller of its behaviour. A bird or butterfly flies: its body
-	// is moved by its flight, not by gravity.
+	// movement and, for a pet, the controller of its behaviour.
 	static void Animal(GameObject root, Type type)
 	{
 		root.tag = "Animal";
@@ -409,6 +408,7 @@ public static class Placeholders
 		Spec(root, "Model:Animator; Model/Body:SkinnedMeshRenderer; Model/Glasses:Animator; Model/Hat:Animator; Shadow; SleepingParticles:ParticleSystem; SelfiePoint");
 		// The body is a metre high and wide: the animal's size comes from it.
 		root.transform.Find("Model/Body").GetComponent<SkinnedMeshRenderer>().sharedMesh = new Mesh { bounds = new Bounds(new Vector3(0f, 0.5f, 0f), Vector3.one) };
+		// A bird or butterfly flies: its body is moved by its flight, not by gravity.
 		bool flies = typeof(Bird).IsAssignableFrom(type) || typeof(Butterfly).IsAssignableFrom(type);
 		Type movement = typeof(Pet).IsAssignableFrom(type) ? typeof(PetMovementController) : flies ? typeof(FlyingMovementController)
 			: GameType(type.Name + "MovementController") ?? typeof(AnimalMovementController);
