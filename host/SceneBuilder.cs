@@ -68,6 +68,7 @@ public static class SceneBuilder
 		Lake(R("Lake"));
 		City(R("City"));
 		Obstacles(R("Obstacles"));
+		WildLife(R("WildLifeController"));
 		Waypoints();
 		OrderRoads();
 		if (Loader.demoMode) DemoFarm();
@@ -296,8 +297,9 @@ public static class SceneBuilder
 		Visitor(Obj(go, "PromoGuy"), typeof(PromoGuyVisitor));
 		HomeRoad(go, "PromoGuy");
 
-		Obj(go, "CameraBounds/Bounds").Box(80, 1, 80);
-		Obj(go, "CameraBoundsVisitor/Bounds").Box(80, 1, 80);
+		// The camera reads the width and depth of its bounds; they lie under the ground, as the play area.
+		Obj(go, "CameraBounds/Bounds").Box(80, 1, 80).GetComponent<BoxCollider>().center = new Vector3(0, -0.5f, 0);
+		Obj(go, "CameraBoundsVisitor/Bounds").Box(80, 1, 80).GetComponent<BoxCollider>().center = new Vector3(0, -0.5f, 0);
 		Obj(go, "Trees");
 
 		Obj(go, "DiscoHummer/Model");
@@ -421,6 +423,31 @@ public static class SceneBuilder
 		Placeholders.Obstacle(Obj(go, "Stump").At(-25, 0, -30), typeof(TrunkSmallObstacle));
 		Placeholders.Obstacle(Obj(go, "Rocks").At(-15, 0, -30), typeof(StonesSmallObstacle));
 		Placeholders.Obstacle(Obj(go, "AreaForSale").At(-30, 0, 5), typeof(AreaForSale));
+	}
+
+	// The wild life: the spawn points of each kind, out beyond the edges of the farm by the tree, the
+	// fields and the lake (frogs on its far shore, water birds on its far side, kept on the water by
+	// its banks); the pet patron's rabbits come out at the points of his house.
+	static void WildLife(GameObject go)
+	{
+		WildLifeController wildLife = Add<WildLifeController>(go, "");
+		Field(wildLife, "_frogsSpawnPoints", Points(go, "Frogs", new Vector3(5, 0, 54), new Vector3(20, 0, 54), new Vector3(35, 0, 54)));
+		Field(wildLife, "_foxSpawnPoints", Points(go, "Foxes", new Vector3(-62, 0, -35), new Vector3(-62, 0, 30)));
+		Field(wildLife, "_rabbitsSpawnPoints", Points(go, "Rabbits", new Vector3(-60, 0, 10), new Vector3(-60, 0, 18), new Vector3(-40, 0, -55)));
+		Field(wildLife, "_butterfliesSpawnPoints", Points(go, "Butterflies", new Vector3(-58, 0, 14), new Vector3(-30, 0, -55), new Vector3(55, 0, 30)));
+		Field(wildLife, "_waterBirdSpawnPoints", Points(go, "WaterBirds", new Vector3(8, 0, 48), new Vector3(22, 0, 48), new Vector3(36, 0, 48)));
+		// The banks round the lake's water (Lake), flush with the ground.
+		Vector3[] banks = { new Vector3(20, 29, 42), new Vector3(20, 51, 42), new Vector3(-1, 40, 2), new Vector3(41, 40, 2) };
+		for (int i = 0; i < banks.Length; i++)
+			Obj(go, "LakeBanks/Bank" + i).At(banks[i].x, -0.5f, banks[i].y).Box(banks[i].z, 1, i < 2 ? 2 : 22).Layer("Ground").tag = "Ground";
+		Points(Built("City/Buildings/PetPatronHouse/housePetPatroneA"), "SpawnPoints", new Vector3(-3, 0, -63), new Vector3(3, 0, -63), new Vector3(-3, 0, -57), new Vector3(3, 0, -57), new Vector3(0, 0, -64));
+	}
+
+	static Transform[] Points(GameObject parent, string name, params Vector3[] at)
+	{
+		Transform[] points = new Transform[at.Length];
+		for (int i = 0; i < at.Length; i++) points[i] = Obj(parent, name + "/Point" + i).At(at[i].x, at[i].y, at[i].z).transform;
+		return points;
 	}
 
 	static void TrainBarrier(GameObject go)
