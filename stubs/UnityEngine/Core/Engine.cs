@@ -127,6 +127,8 @@ namespace UnityEngine
 			s_Coroutines.Clear(); s_Invokes.Clear(); s_Destroys.Clear(); s_Prefabs.Clear();
 			Resources.ClearCache();
 			Physics.ResetTriggers();
+			// Keys and buttons are kept by frame number, and the frames count from 0 again.
+			Input.ResetInputAxes();
 			s_PendingScene = null;
 			s_Context.Clear();
 			s_Frame = 0; s_Phase = Phase.Idle;
