@@ -109,6 +109,8 @@ public class FishingTests : IClassFixture<FishingTests.Farm>
         HostScene.Handle(":move 0 0.5");
         HostScene.Handle(":release");
         for (int i = 0; i < 60 && boat.fishingController.isFishing; i++) HostScene.Wait(0.5f);
+        // The toast comes out of the pool some frames after the break.
+        HostScene.Wait(0.5f);
 
         Assert.Equal(FishingController.State.Idle, boat.fishingController.state);
         Assert.Contains("UI.LineBroken", Toasts());

@@ -172,7 +172,8 @@ namespace UnityEngine
 			}
 			foreach (GameObject go in s_GameObjects.ToArray())
 			{
-				if (!go.IsLive) continue;
+				// The type is looked for before the object's place in the tree, which is the slower test.
+				if (!type.IsInstanceOfType(go) && !go.m_Components.Exists(type.IsInstanceOfType) || !go.IsLive) continue;
 				if (type.IsInstanceOfType(go)) yield return go;
 				foreach (Component c in go.m_Components.ToArray()) if (!c.m_Destroyed && type.IsInstanceOfType(c)) yield return c;
 			}
