@@ -330,10 +330,11 @@ public class QuestsAndRewardsTests : GameWorld
         WaitUntil(() => Panel.IsShowing<NewDayPanel>());
         ClosePopups();
 
-        // The clock is set to eight in the morning (the console's offset is subtracted from the
-        // device time); skipping the day starts the next one a day later, with a fresh list.
+        // The clock is set to a minute past eight in the morning (the console's offset, whole
+        // seconds, is subtracted from the device time); skipping the day starts the next one a day
+        // later, with a fresh list.
         System.DateTime now = Utils.CurrentTime();
-        HostScene.Submit("time " + (TimeSync.DEBUG_OFFSET - (long)(now.Date.AddHours(8) - now).TotalSeconds));
+        HostScene.Submit("time " + (TimeSync.DEBUG_OFFSET - (long)(now.Date.AddHours(8).AddMinutes(1) - now).TotalSeconds));
         HostScene.Wait(1);
         ClosePopups();
         int day = duties.gameDayNumber;
