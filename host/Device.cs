@@ -86,9 +86,7 @@ public static class Device
 	{
 		Vector2 start = ScreenPoint(from), end = ScreenPoint(to, offset);
 		Vector3 fromStart = from.transform.position;
-		PointerEventData data = Press(from, start);
-		data.pointerDrag = ExecuteEvents.GetEventHandler<IDragHandler>(from);
-		if (data.pointerDrag != null) ExecuteEvents.Execute(data.pointerDrag, data, ExecuteEvents.initializePotentialDrag);
+		PointerEventData data = PressToDrag(from, start);
 		SetTouch(start, Vector2.zero, TouchPhase.Stationary);
 		HostScene.Wait(Hold);
 		// The finger leaves sideways to the right, then goes on to the target (this game's list items
@@ -101,18 +99,7 @@ public static class Device
 			Vector2 corner = new Vector2(Mathf.Max(end.x, start.x + SwipeOut), start.y);
 			float f = i / (float)steps;
 			Vector2 pos = f < 0.5f ? Vector2.Lerp(start, corner, f * 2f) : Vector2.Lerp(corner, end, f * 2f - 1f);
-			data.delta = pos - data.position;
-			data.position = pos;
-			data.pointerCurrentRaycast = Hit(i == steps ? to : from, pos);
-			SetTouch(pos, data.delta, TouchPhase.Moved);
-			if (!data.dragging && data.pointerDrag != null)
-			{
-				ExecuteEvents.Execute(data.pointerDrag, data, ExecuteEvents.beginDragHandler);
-				data.dragging = true;
-			}
-			if (data.dragging) ExecuteEvents.Execute(data.pointerDrag, data, ExecuteEvents.dragHandler);
-			data.eligibleForClick = false;
-			HostScene.Frame();
+			MoveFinger(data, i == steps ? to : from, pos);
 		}
 		// The finger rests on the target until the target stays put under it (the camera may be
 		// following the drag).
@@ -165,6 +152,33 @@ public static class Device
 		data.pointerPress = pressed ?? ExecuteEvents.GetEventHandler<IPointerClickHandler>(go);
 		HostScene.Frame();
 		return data;
+	}
+
+	// A press that may turn into a drag of what is under it.
+	static PointerEventData PressToDrag(GameObject go, Vector2 pos)
+	{
+		PointerEventData data = Press(go, pos);
+		data.pointerDrag = ExecuteEvents.GetEventHandler<IDragHandler>(go);
+		if (data.pointerDrag != null) ExecuteEvents.Execute(data.pointerDrag, data, ExecuteEvents.initializePotentialDrag);
+		return data;
+	}
+
+	// One frame of a finger moving over an object to pos: the drag begins with the first move, and
+	// the press is no longer a click.
+	static void MoveFinger(PointerEventData data, GameObject over, Vector2 pos)
+	{
+		data.delta = pos - data.position;
+		data.position = pos;
+		data.pointerCurrentRaycast = Hit(over, pos);
+		SetTouch(pos, data.delta, TouchPhase.Moved);
+		if (!data.dragging && data.pointerDrag != null)
+		{
+			ExecuteEvents.Execute(data.pointerDrag, data, ExecuteEvents.beginDragHandler);
+			data.dragging = true;
+		}
+		if (data.dragging) ExecuteEvents.Execute(data.pointerDrag, data, ExecuteEvents.dragHandler);
+		data.eligibleForClick = false;
+		HostScene.Frame();
 	}
 
 	static void Release(PointerEventData data, GameObject over, Vector2 pos)
@@ -258,9 +272,7 @@ public static class Device
 		if (go == null) return "no active object " + path;
 		Lift();
 		_fingerOn = go;
-		_finger = Press(go, Across(go, x));
-		_finger.pointerDrag = ExecuteEvents.GetEventHandler<IDragHandler>(go);
-		if (_finger.pointerDrag != null) ExecuteEvents.Execute(_finger.pointerDrag, _finger, ExecuteEvents.initializePotentialDrag);
+		_finger = PressToDrag(go, Across(go, x));
 		return "finger down at " + x + " on " + HostScene.PathOf(go.transform);
 	}
 
@@ -272,18 +284,7 @@ public static class Device
 		for (int i = 1; i <= steps; i++)
 		{
 			Vector2 pos = Vector2.Lerp(start, Across(_fingerOn, x), i / (float)steps);
-			_finger.delta = pos - _finger.position;
-			_finger.position = pos;
-			_finger.pointerCurrentRaycast = Hit(_fingerOn, pos);
-			SetTouch(pos, _finger.delta, TouchPhase.Moved);
-			if (!_finger.dragging && _finger.pointerDrag != null)
-			{
-				ExecuteEvents.Execute(_finger.pointerDrag, _finger, ExecuteEvents.beginDragHandler);
-				_finger.dragging = true;
-			}
-			if (_finger.dragging) ExecuteEvents.Execute(_finger.pointerDrag, _finger, ExecuteEvents.dragHandler);
-			_finger.eligibleForClick = false;
-			HostScene.Frame();
+			MoveFinger(_finger, _fingerOn, pos);
 		}
 		return "finger at " + x + " on " + HostScene.PathOf(_fingerOn.transform);
 	}
