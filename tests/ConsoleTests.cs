@@ -56,21 +56,19 @@ public class ConsoleTests : GameWorld
     public void DemoLoadsTheShowcaseFarmAndMainTheFarmBack()
     {
         StartFarm();
-        var thrown = new List<string>();
-        Application.LogCallback caught = (c, st, t) => { if (t == LogType.Exception && st.Contains("DemoMode")) thrown.Add(st); };
-        Application.logMessageReceived += caught;
-
-        Assert.Equal("Loading scene...", Type("DEMO"));
-        Assert.True(HostScene.RunUntilLoaded(HostScene.MaxLoadFrames), string.Join("\n", printed));
-        Assert.NotNull(GameController.demoMode);
-        Assert.Equal(45, GameController.farmLevel);
-        Assert.Equal(1, PlayerPrefs.GetInt("demo"));
-        // What the demo scene holds for DemoMode: sown fields rushed ready, growing fruit trees,
-        // producing animals in their buildings loved and with their food in store, pets half
-        // cared for, and the tractor parked by the workshop.
-        HostScene.Wait(3);
-        Application.logMessageReceived -= caught;
-        Assert.Empty(thrown);
+        List<string> thrown = ExceptionsDuring(() =>
+        {
+            Assert.Equal("Loading scene...", Type("DEMO"));
+            Assert.True(HostScene.RunUntilLoaded(HostScene.MaxLoadFrames), string.Join("\n", printed));
+            Assert.NotNull(GameController.demoMode);
+            Assert.Equal(45, GameController.farmLevel);
+            Assert.Equal(1, PlayerPrefs.GetInt("demo"));
+            // What the demo scene holds for DemoMode: sown fields rushed ready, growing fruit trees,
+            // producing animals in their buildings loved and with their food in store, pets half
+            // cared for, and the tractor parked by the workshop.
+            HostScene.Wait(3);
+        });
+        Assert.Empty(thrown.Where(e => e.Contains("DemoMode")));
         Field[] sown = GameController.buildings.OfType<Field>().Where(f => f.defaultTypeIndex >= 0).ToArray();
         FruitTree[] trees = GameController.buildings.OfType<FruitTree>().ToArray();
         ProducingAnimal[] animals = GameController.animals.OfType<ProducingAnimal>().ToArray();
@@ -335,18 +333,12 @@ public class ConsoleTests : GameWorld
     {
         StartFarm();
         OrdersPlay.ClosePopups();
-        var exceptions = new System.Collections.Generic.List<string>();
-        Application.LogCallback log = (text, trace, type) => { if (type == LogType.Exception) exceptions.Add(text + trace); };
-        Application.logMessageReceived += log;
-        try
+        Assert.Empty(ExceptionsDuring(() =>
         {
             Assert.Equal("Loading...", Type("open b 1234"));
             Assert.Equal("Recovering...", Type("recovery 1234"));
             HostScene.Wait(3);
-        }
-        finally { Application.logMessageReceived -= log; }
-
-        Assert.Empty(exceptions);
+        }));
         Assert.True(Panel.IsShowing<AlertDialog>());
         Assert.Contains(Utils.GetLocalized("Panel.FarmState.UnableShort"), Panel.current.GetComponentsInChildren<UnityEngine.UI.Text>().Select(t => t.text));
     }

@@ -98,10 +98,7 @@ public class HostTests : TestWorld
     [Fact]
     public void TheClockGuardKeepsTheDeviceUptimeAtQuitAndReadsItOnTheNextStart()
     {
-        var exceptions = new List<string>();
-        Application.LogCallback log = (text, trace, type) => { if (type == LogType.Exception) exceptions.Add(text); };
-        Application.logMessageReceived += log;
-        try
+        Assert.Empty(ExceptionsDuring(() =>
         {
             Load();
             HostScene.Quit();
@@ -114,8 +111,6 @@ public class HostTests : TestWorld
             HostScene.Build();
             Load();
             Assert.Equal(90, GameController.unbiasedTime.timeOffset);
-        }
-        finally { Application.logMessageReceived -= log; }
-        Assert.Empty(exceptions);
+        }));
     }
 }

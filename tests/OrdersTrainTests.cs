@@ -1,4 +1,3 @@
-using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
@@ -54,11 +53,8 @@ public class OrdersTrainTests : GameWorld
     [Fact]
     public void TheAwaitViewOfATrainCalledEarlyStopsWithItsDialog()
     {
-        List<string> exceptions = new List<string>();
-        Application.LogCallback log = (message, stack, type) => { if (type == LogType.Exception) exceptions.Add(message + "\n" + stack); };
         RepairStation();
-        Application.logMessageReceived += log;
-        try
+        Assert.Empty(ExceptionsDuring(() =>
         {
             TrainAwaitView view = CallTrainEarly();
             Assert.True(ObjectPool.IsDisposed(view.gameObject));
@@ -73,12 +69,7 @@ public class OrdersTrainTests : GameWorld
             HostScene.Handle("time -" + (due + 60));
             HostScene.Wait(3);
             Assert.True(station.GetTimeToArrival().TotalSeconds < 0);
-            Assert.Empty(exceptions);
-        }
-        finally
-        {
-            Application.logMessageReceived -= log;
-        }
+        }));
     }
 
     [Fact]

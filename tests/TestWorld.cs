@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using UnityEngine;
 using Xunit;
@@ -18,6 +19,19 @@ public abstract class TestWorld : IDisposable
         dataPath = Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N"));
         Directory.CreateDirectory(dataPath);
         Engine.Setup(dataPath, Path.Combine(AppContext.BaseDirectory, "Resources"));
+    }
+
+    /// <summary>
+    /// The exceptions the game logs while <paramref name="play"/> runs, each with its stack.
+    /// </summary>
+    protected static List<string> ExceptionsDuring(Action play)
+    {
+        var exceptions = new List<string>();
+        Application.LogCallback log = (message, stack, type) => { if (type == LogType.Exception) exceptions.Add(message + "\n" + stack); };
+        Application.logMessageReceived += log;
+        try { play(); }
+        finally { Application.logMessageReceived -= log; }
+        return exceptions;
     }
 
     public virtual void Dispose()
