@@ -26,6 +26,8 @@ public class SettingsTests : GameWorld
         GameSettings settings = GameController.settings;
         UIController.instance.ShowSettingsPanel();
         HostScene.Wait(1f);
+        // The labels the panel reads straight from the English table (a missing key would leave them empty).
+        Assert.StartsWith("Player ID: ", Device.Find("PlayerIDText").GetComponent<Text>().text);
         Device.Tap("MusicButton");
         Device.Tap("EcoToggle");
         Device.Tap("ConfirmGemsToggle");
@@ -101,6 +103,7 @@ public class SettingsTests : GameWorld
         Toggle[] toggles = Panel.current.GetComponentsInChildren<Toggle>().Where(t => t.transform.parent.name == "Notifications").ToArray();
         Assert.Equal(System.Enum.GetValues(typeof(Notifications.NOTIF_TYPE)).Length, toggles.Length);
         Assert.All(toggles, t => Assert.True(t.isOn));
+        Assert.All(toggles, t => Assert.False(string.IsNullOrEmpty(t.GetComponentInChildren<Text>().text)));
 
         Device.Tap(toggles[(int)Notifications.NOTIF_TYPE.BUILDINGS_PRODUCTION].gameObject);
         Assert.False(GameController.notifications.GetNotificationsActive(Notifications.NOTIF_TYPE.BUILDINGS_PRODUCTION));
