@@ -72,9 +72,9 @@ public class AnimalStrokeController : MonoBehaviour {
 
         float xMin = designTimeResolution.x * xScale;
         float yMin = designTimeResolution.y * yScale;
-        // The area spans from the rect's offset to the far edges of the design resolution, not the
-        // rect's own size.
-        TKRect rect = new TKRect(xMin, yMin, designTimeResolution.x - xMin, designTimeResolution.y - yMin);
+        // The area spans from the rect's offset over the rect's own size, scaled to the design
+        // resolution.
+        TKRect rect = new TKRect(xMin, yMin, designTimeResolution.x * (screenArea.width / Screen.width), designTimeResolution.y * (screenArea.height / Screen.height));
         _tapRecognizer.boundaryFrame = rect;
         _horSwipeRecognizer.boundaryFrame = rect;
         _verSwipeRecognizer.boundaryFrame = rect;
