@@ -70,7 +70,10 @@ public class Backend: LazyMonoBehaviour
 
         // Shutdown also unsubscribes every publisher and resets the event handler of the shared
         // messaging client.
-        _cloudMessaging.Shutdown();
+        if (instance == this)
+        {
+            _cloudMessaging.Shutdown();
+        }
         _restClient.Shutdown();
     }
 
