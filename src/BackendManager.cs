@@ -24,6 +24,7 @@ public class BackendManager : LazyMonoBehaviour {
 
 	private Queue<Initializer> _initializers = new Queue<Initializer>();
 	private int _pendingConcurrentInitializers = 0;
+	private int _initializerGeneration = 0;
 
 	private NetworkReachability _networkState;
 
@@ -185,14 +186,20 @@ public class BackendManager : LazyMonoBehaviour {
 			Invoke(() => { init.initDelegate(RunSequentialInitializers); }, 0.05f);
 		} else {
 			++_pendingConcurrentInitializers;
+			int generation = _initializerGeneration;
 			Invoke(() => {
-				init.initDelegate(() => { --_pendingConcurrentInitializers; });
+				init.initDelegate(() => {
+					if (generation == _initializerGeneration) {
+						--_pendingConcurrentInitializers;
+					}
+				});
 			}, 0.05f);
 			RunSequentialInitializers();
 		}
 	}
 
 	private void ResetInitializers() {
+		++_initializerGeneration;
 		_pendingConcurrentInitializers = 0;
 		_initializers.Clear();
 	}
