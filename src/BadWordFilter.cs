@@ -21,10 +21,10 @@ public class BadWordFilter
         if (badWordsText != null)
         {
             string text = badWordsText.text;
-            // Each line of the word list becomes one regex alternative, and spaces are stripped. A
-            // trailing newline leaves an empty alternative that matches any text.
+            // Each line of the word list becomes one regex alternative, and spaces are stripped.
+            // Trailing newlines are trimmed so they do not add an empty alternative.
             string delimiter = text.Contains("\r\n") ? "\r\n" : "\n";
-            string res = badWordsText.text
+            string res = text.TrimEnd('\r', '\n')
                 .Replace(delimiter, "|")
                 .Replace(" ", string.Empty);
             string pattern = string.Format(".*({0}).*", res);
