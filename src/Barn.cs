@@ -11,8 +11,8 @@ public class Barn : StorageBuilding {
         // Level 0 has no door wings, so they are only set up from level 1.
         if (currentLevel > 0) {
             Transform wings = model.transform.Find("Model");
-            wings.GetChild(0).GetChild(0).position = Vector3.zero;
-            wings.GetChild(1).GetChild(0).position = Vector3.zero;
+            wings.GetChild(0).GetChild(0).localPosition = Vector3.zero;
+            wings.GetChild(1).GetChild(0).localPosition = Vector3.zero;
         }
     }
 
