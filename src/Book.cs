@@ -596,6 +596,7 @@ public class Book : Handler
     container.gameObject.SetActive(true);
     container.SetParent(transform, false);
     LayoutSheet(container);
+    container.localRotation = IsLeftPage(visiblePage) ? leftPageRotation : rightPageRotation;
 
     OnPageVisible(container, visiblePage);
 
