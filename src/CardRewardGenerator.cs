@@ -48,12 +48,6 @@ public class CardRewardGenerator : ChestRewardGenerator
                 }
             }
         }
-        // Whenever more than one entry is left, the first one is dropped, even if it passed the
-        // check above.
-        if (_possibleRewards.Count > 1)
-        {
-            _possibleRewards.RemoveAt(0);
-        }
     }
 
     public override Reward Generate(Predicate<Type> filter)
