@@ -99,8 +99,13 @@ public class ChristmasGiftTree : AdBuilding
 		_endTime = _startTime.AddDays(DURATION);
 		if (_endTime < year)
 		{
-			_startTime.AddYears(1);
-			_endTime.AddYears(1);
+			_startTime = _startTime.AddYears(1);
+			_endTime = _endTime.AddYears(1);
+		}
+		else if (_startTime.AddYears(-1).AddDays(DURATION) >= year)
+		{
+			_startTime = _startTime.AddYears(-1);
+			_endTime = _startTime.AddDays(DURATION);
 		}
 	}
 	
