@@ -51,9 +51,8 @@ public class Cinema : AdBuilding, UnlockableFeature
 		base.OnAdWatched();
 
 		_adsWatched++;
-		// Equality check: the counter resets to 0 once the count is reached; if it is already
-		// above the threshold, it is not reset here.
-		if (_adsWatched == _adsForReward)
+		// The counter resets to 0 once the count is reached or exceeded.
+		if (_adsWatched >= _adsForReward)
 		{
 			SpawnTreasureChest(typeof(TreasureChestGold));
 			_adsWatched = 0;
