@@ -76,7 +76,7 @@ public class CloudMessagingClient
 
                     // Subscriptions requested before initialization are replayed here and then
                     // cleared.
-                    SubscribeWhenReady(callback, _awaitingSubscriptions.ToArray());
+                    SubscribeWhenReady(() => {}, _awaitingSubscriptions.ToArray());
                     _awaitingSubscriptions.Clear();
 
                     _initialized = true;
