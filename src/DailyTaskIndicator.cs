@@ -18,6 +18,7 @@ public class DailyTaskIndicator : MonoBehaviour {
 	private float _width;
 	private Vector2 _sizeDelta;
 	private Queue<Duty> _displayQueue = new Queue<Duty>();
+	private bool _hiding;
 
 	protected void Awake() {
 		_checkmarkFrame = transform.Find("Background/TaskStatus/Frame").GetComponent<Image>();
@@ -44,8 +45,9 @@ public class DailyTaskIndicator : MonoBehaviour {
 			_displayQueue.Enqueue(duty);
 		}
 
-		// Only start showing when this is the sole entry; otherwise the hide chain will reach it.
-		if (_displayQueue.Count == 1) {
+		// Only start showing when this is the sole entry and nothing is shrinking; otherwise the hide
+		// chain will reach it.
+		if (_displayQueue.Count == 1 && !_hiding) {
 			AnimateShow();
 		}
 	}
@@ -84,6 +86,7 @@ public class DailyTaskIndicator : MonoBehaviour {
 		// Dequeue happens at hide start, so Contains no longer sees the outgoing task while it
 		// shrinks.
 		_displayQueue.Dequeue();
+		_hiding = true;
 
 		_valueInterpolator = new ValueInterpolator(new AccelerateInterpolator(2f), 0.5f);
 		_valueInterpolator.onTransformationEnd = OnAnimationEnd;
@@ -99,6 +102,7 @@ public class DailyTaskIndicator : MonoBehaviour {
 	/// Chains to the next queued task; AnimateShow returns at once when the queue is empty.
 	/// </summary>
 	private void OnAnimationEnd() {
+		_hiding = false;
 		AnimateShow();
 	}
 
