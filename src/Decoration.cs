@@ -293,7 +293,9 @@ public abstract class Decoration : MapObject, SerializableObject {
 
 	protected override void OnInputEnd(int pointerId, bool canceled) {
 		base.OnInputEnd(pointerId, canceled);
-		DisableAnimator();
+		if(!IsAnimated()) {
+			DisableAnimator();
+		}
 	}
 
 	private void DisableAnimator() {
