@@ -135,7 +135,7 @@ public class DiscoHummer : ClickableComponent
 
     private void ChangeHummerModel()
     {
-        // The model is destroyed, not swapped, so it is gone after the first call.
-        Destroy(_model);
+        // The model is hidden when the disco starts and shown again when it stops.
+        _model.SetActive(!_model.activeSelf);
     }
 }
