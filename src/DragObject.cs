@@ -32,6 +32,7 @@ public class DragObject : ClickableComponent
     bool _keepAsFirstSibling = true;
 
     bool _dragging;
+    int _dragPointerId;
     Vector3 _originalPosition;
     Transform _originalParent;
 
@@ -184,6 +185,7 @@ public class DragObject : ClickableComponent
         else if (dragObject != null)
         {
             _dragging = true;
+            _dragPointerId = trackedPointerId;
 
             // The local position and parent are saved so the object can be put back where it was
             // after the drop.
@@ -214,6 +216,11 @@ public class DragObject : ClickableComponent
     /// </summary>
     protected virtual void OnDragEnd(int pointerId, bool canceled)
     {
+        if (pointerId != _dragPointerId)
+        {
+            return;
+        }
+
         _dragging = false;
 
         if (onDragEndEvent != null)
@@ -271,7 +278,7 @@ public class DragObject : ClickableComponent
 
     public void StopDrag()
     {
-        OnDragEnd(trackedPointerId, false);
+        OnDragEnd(_dragPointerId, false);
     }
 
     /// <summary>
