@@ -154,7 +154,7 @@ public abstract class DraggableComponent : ClickableComponent {
 	private void OnDropAnimationEnd() {
 		// The DROPPED state is set a frame later, so FinishDrag runs from the position loop and
 		// not inside the animation callback.
-		RunNextFrame( () => _dragState = State.DROPPED );
+		RunNextFrame( () => { if( _dragState == State.DROPPING ) _dragState = State.DROPPED; } );
 	}
 
 	protected Vector3 GetCameraTarget() {
@@ -185,8 +185,7 @@ public abstract class DraggableComponent : ClickableComponent {
 						_dragGroundPoint = newGroundPoint;
 						var dragDestinationPoint = _dragGroundPoint + offset;
 
-						// Release is checked only after a valid ground hit, and it decides between
-						// a real drop and a return to the start.
+						// Release decides between a real drop and a return to the start.
 						if( InputModule.GetInputUp( trackedPointerId ) ) {
 							BeginDrop( CanDrop() );
 
@@ -197,6 +196,8 @@ public abstract class DraggableComponent : ClickableComponent {
 
 						}
 
+					} else if( InputModule.GetInputUp( trackedPointerId ) ) {
+						BeginDrop( CanDrop() );
 					}
 
 				}
