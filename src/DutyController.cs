@@ -130,6 +130,7 @@ public class DutyController : LazyMonoBehaviour, SerializableObject {
 			
 				if(todayTime >= nextDaylightStartTime) {
 					OnDaylightStart();
+					Invoke(RefreshDaylightStatus, (float) GetTimeToDaylightEnd().TotalSeconds);
 				} else {
 					Invoke(RefreshDaylightStatus, (float) (nextDaylightStartTime - todayTime).TotalSeconds);
 				}
