@@ -50,12 +50,12 @@ public class FacebookLoginView : View {
 
                 PlayerPreferences prefs = GameController.playerPreferences;
                 // The flag is set before collecting, so the reward is one-time per preferences.
-                // The amount granted is fixed at 3 and does not use _gemsForLogin, the amount
+                // The amount granted is _gemsForLogin, the amount
                 // shown on the button.
-                if ( !prefs.wasEverLoggedToFacebook ) { // If now first login, give reward of 3 gems
+                if ( !prefs.wasEverLoggedToFacebook ) { // If now first login, give reward of gems
                     prefs.wasEverLoggedToFacebook = true;
                     Reward reward = new Reward();
-                    reward.SetGems( 3 );
+                    reward.SetGems( _gemsForLogin );
                     reward.Collect();
                 }
             }
