@@ -122,6 +122,8 @@ public abstract class FarmAnimal : Animal, Lover, StateMachineCallback {
 						_loveCloudMessage.interactable = interactable;
 						OnLoveCloudStateChanged();
 					}, o => _loveToCollect > 0);
+				} else if (amount < 0) {
+					amount = 0;
 				}
 			}
 			if (amount < 0) AddLove(amount);
@@ -347,7 +349,7 @@ public abstract class FarmAnimal : Animal, Lover, StateMachineCallback {
 		// the saved amount.
 		_loveToCollect = 0;
 		int loveToCollect = reader.Read<int>();
-		OnLove(loveToCollect);
+		OnLove(true, loveToCollect);
 		// The save time is kept as the hibernation time.
 		_hibernationTime = reader.Read<double>();
 		int wc = reader.Read<int>();
