@@ -123,13 +123,15 @@ public class FarmLoveController : LazyMonoBehaviour, SerializableObject {
 			_farmHappiness = Mathf.Clamp(Mathf.FloorToInt(_heartsCount / _maxFarmLove * 100), 0, 100);
 
 			var rewardActive = IsRewardActive();
-			var rewardType = GetRewardType();
 
 			if (!rewardActive) {
 				// The score is frozen while a reward waits, so the chest tier matches the score
 				// when it became claimable.
 				_lastFarmHappiness = _farmHappiness;
+				rewardActive = IsRewardActive();
 			}
+
+			var rewardType = GetRewardType();
 
 			// Before any claim, the button shows as soon as a threshold is reached, regardless of
 			// the timer.
