@@ -20,8 +20,8 @@ public class FishingBookMonument : MapObject {
         // The badge reflects only the local player's collection.
         if (GameController.playerManager.IsCurrentPlayerMe()) {
             int firstFishWithRewardIndex = FishingRegistry.instance.GetFirstFishIndexWithReward();
-            // An index of zero is treated as no reward, just like a negative one.
-            if (firstFishWithRewardIndex > 0) {
+            // A negative index means no reward.
+            if (firstFishWithRewardIndex >= 0) {
                 ShowNotification();
             } else {
                 RemoveNotification();
