@@ -111,7 +111,7 @@ public class FishingController : LazyMonoBehaviour
         StartCoroutine(WaitForRodTake());
 
         // The prefab path is built from the fish class name. The last argument drops the pooled
-        // object if the state has left BaitTaken before it finishes loading.
+        // object if the state is neither BaitTaken nor FishTaken when it finishes loading.
         ObjectPool.GetObjectAsync("Prefabs/Buildings/Fisherman/" + fish.GetType().Name,
             go =>
             {
@@ -122,7 +122,7 @@ public class FishingController : LazyMonoBehaviour
                 _fishObject.SetVisible(false);
                 _fishObject.MoveAround(_fishingRod.catchPoint);
                 _fishingRod.AttachToObject(() => _fishObject.transform.position);
-            }, go => _state == State.BaitTaken);
+            }, go => _state == State.BaitTaken || _state == State.FishTaken);
 
         Debug.LogFormat("Bait taken by {0}", fish.GetType().Name);
     }
