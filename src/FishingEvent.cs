@@ -88,7 +88,7 @@ public class FishingEvent : Competition
         writer.Write(_fishScores);
         // Saves Type.Name without namespace, which Type.GetType resolves on load only for types in
         // the global namespace.
-        writer.Write(_fishTypes.Select(t => t.Name).ToArray());
+        writer.Write(_fishTypes.Select(t => t != null ? t.Name : string.Empty).ToArray());
     }
 
     public override void ReadState(StateReader reader)
