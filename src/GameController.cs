@@ -1346,8 +1346,8 @@ public class GameController : LazyMonoBehaviour, SerializableObject, BackendObse
     {
         int minVersion = Params.GetGeneralGameParam<int>("GAME_VERSION");
         int thisVersion = GetVersionNumber();
-        // The game counts as up to date only on an exact match with the remote value.
-        return minVersion == thisVersion;
+        // The game counts as up to date when its version is at least the remote minimum.
+        return thisVersion >= minVersion;
     }
 
     public static int farmLevel
