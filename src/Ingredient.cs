@@ -21,7 +21,7 @@ public class Ingredient : ProductCount {
     public static void FormatQuantity(ProductCount ingredient, Text text) {
         text.text = ingredient.FormatCount();
         if (text is CheckableText) {
-            (text as CheckableText).isChecked = !ingredient.CanSpend();
+            (text as CheckableText).isChecked = ingredient.CanSpend();
         } else {
             text.color = !ingredient.CanSpend() ? Colors.NEGATIVE : Colors.TEXT_DEFAULT_LIGHT;
         }
