@@ -192,9 +192,8 @@ public class InputModule : StandaloneInputModule {
 		var pointer = GetPointerData( id );
 
 		if( pointer != null ) {
-			// Compares the screen position with the rect in its own local space, so the result
-			// depends on where that rect is placed.
-			return rect.rect.Contains( GUIUtility.ScreenToGUIPoint( pointer.position ) );
+			// Tests the screen position against the rect as it appears on screen.
+			return RectTransformUtility.RectangleContainsScreenPoint( rect, pointer.position, pointer.enterEventCamera );
 		}
 
 		return false;
