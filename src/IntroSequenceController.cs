@@ -42,6 +42,8 @@ public class IntroSequenceController : Handler {
 
     private SepiaEffect _sepia;
 
+    private bool _stuffCleared;
+
     protected virtual void Awake() {
         _baseShader = Shader.Find("Mobile/Diffuse");
         _blackWhiteShader = Shader.Find("Custom/Black-White Diffuse");
@@ -261,7 +263,7 @@ public class IntroSequenceController : Handler {
 
         _backgroundImage.raycastTarget = false;
 
-        // When skipped, ClearStuff has not run yet; when watched, the step before already ran it.
+        // When skipped, ClearStuff may not have run yet and it runs at most once; when watched, the step before already ran it.
         if (skipped) {
             ClearStuff();
         } else {
@@ -270,6 +272,9 @@ public class IntroSequenceController : Handler {
     }
 
     private void ClearStuff() {
+        if (_stuffCleared) return;
+        _stuffCleared = true;
+
         DeliveryTruck truck = GameController.ordersBoard.deliveryTruck;
         truck.StopEngine();
         truck.movementController.StopMoving();
