@@ -110,7 +110,7 @@ public class JuiceJamPress : QueuedProductionBuilding
         }
         else 
         {
-            if ((_juice2 == null) || (_freshFruit2 == null))
+            if (_juice2 == null)
                 return;
             _juice1.gameObject.SetActive(enabled);
             _juice2.gameObject.SetActive(enabled);
