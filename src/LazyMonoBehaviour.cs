@@ -81,7 +81,7 @@ public abstract class LazyMonoBehaviour : Handler
 		{
 			// Each object reports up to 100, so the sum over the object count is 100 only when
 			// every registered object has finished; integer division truncates.
-			var displayRatio = _overallProgress / _objectCount;
+			var displayRatio = _objectCount > 0 ? _overallProgress / _objectCount : 0;
 			if (displayRatio != 100)
 			{
 				// Until all objects finish, the divisor is at least 200, so with few objects the
