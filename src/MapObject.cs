@@ -23,6 +23,7 @@ public abstract class MapObject : DraggableComponent, SerializableObject, IDispo
     protected CloudMessage _generalCloudMessage;
     protected MaterialModifier _materialModifier;
     private GameObject _highlight;
+    private int _highlightRequest;
     protected Animator _animator;
 
     private Transform _rewardSpawnPoint;
@@ -184,6 +185,7 @@ public abstract class MapObject : DraggableComponent, SerializableObject, IDispo
 
     public virtual void OnFocusLost() {
         isFocused = false;
+        _highlightRequest++;
 
         if (_highlight != null) {
             ObjectPool.Dispose(_highlight);
@@ -205,12 +207,18 @@ public abstract class MapObject : DraggableComponent, SerializableObject, IDispo
 
     public void ShowHighlight(Vector3 size) {
         // Any highlight already showing goes back to the pool first. The replacement loads
-        // asynchronously, so _highlight stays stale until the callback runs.
+        // asynchronously, so _highlight stays empty until the callback runs.
         if (_highlight != null) {
             ObjectPool.Dispose(_highlight);
+            _highlight = null;
         }
 
+        var request = ++_highlightRequest;
         ObjectPool.GetObjectAsync<GameObject>(Prefabs.FOCUS_QUAD, (go) => {
+            if (request != _highlightRequest) {
+                ObjectPool.Dispose(go);
+                return;
+            }
             _highlight = go;
             go.transform.position = transform.position;
             go.transform.localScale = size;
