@@ -44,9 +44,11 @@ public class MapObjectDropHelper : ClickableComponent {
     }
 
     public static void Show(Bounds bounds, Action<MapObjectDropHelper> callback) {
-        // Reuses the active marker and replaces its click action, but keeps its old size and
-        // position.
+        // Reuses the active marker, moves and resizes it to the new bounds, and replaces its
+        // click action.
         if (_current != null) {
+            _current._quad.transform.localScale = new Vector3(bounds.size.x, bounds.size.z, bounds.size.z);
+            _current.transform.position = bounds.center + Vector3.down * bounds.extents.y;
             _current._clickAction = callback;
             callback(_current);
         } else {
