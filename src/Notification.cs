@@ -59,9 +59,9 @@ public class Notification {
 		if (output.Contains("{0}") && _obj != null) {
 			string keySuffix = string.Empty;
 			if (_id == Notifications.NOTIF_TYPE.PETS) { //pets notification
-				// First() throws when no animal matches _obj, so the null check below does not
-				// cover an empty match.
-				Pet pet = (Pet)GameController.animals.Where(a => { return a.GetType().IsAssignableFrom(_obj); }).First();
+				// FirstOrDefault() yields null when no animal matches _obj, which the null check
+				// below covers.
+				Pet pet = (Pet)GameController.animals.Where(a => { return a.GetType().IsAssignableFrom(_obj); }).FirstOrDefault();
 				if (pet != null) {
 					Pair<Pet.State, int> issue = pet.GetUpcomingIssue();
 					// The issue name is lowercased so it reads naturally inside a sentence.
