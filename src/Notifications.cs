@@ -342,14 +342,15 @@ public class Notifications : LazyMonoBehaviour, SerializableObject {
 
     public void SetNotificationsActive(NOTIF_TYPE type, bool active)
     {
-        // Unknown types are ignored. Disabling cancels one pending reminder of the type and saves
+        // Unknown types are ignored. Disabling cancels every pending reminder of the type and saves
         // the choice.
         if (_notificationsPermissions.ContainsKey(type) == false)
             return;
         _notificationsPermissions[type] = active;
         if (active == false)
         {
-            Remove(type);
+            while (_list.ContainsKey(type))
+                Remove(type);
         }
 
         GameSerializer.TriggerSave();
@@ -440,9 +441,9 @@ public class Notifications : LazyMonoBehaviour, SerializableObject {
             }
         }
 
-        // With no stored reminder, the comparison baseline is the current UTC time. The fire date
-        // above is built from Utils.CurrentTime instead.
-        return Utils.CurrentTimeUtc();
+        // With no stored reminder, the comparison baseline is the current time. The fire date
+        // above is built from Utils.CurrentTime too.
+        return Utils.CurrentTime();
     }
 
     void Remove(NOTIF_TYPE id, Type obj = null) {
