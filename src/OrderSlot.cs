@@ -33,7 +33,7 @@ public class OrderSlot : SerializableObject
         int level = GameController.farmLevel;
         // Wait grows with level: below level 5 and at exactly 5 the multiplier is 0; level 15
         // reaches full wait. Example: level 10 gives 0.25.
-        float multiplier = UnityEngine.Mathf.Clamp(UnityEngine.Mathf.Pow((level - 5)/10f, 2f), 0, 1);
+        float multiplier = UnityEngine.Mathf.Clamp(UnityEngine.Mathf.Pow(UnityEngine.Mathf.Max(level - 5, 0)/10f, 2f), 0, 1);
         int w = (int)UnityEngine.Mathf.Max(waitTimeMin, multiplier * waitTimeMax);
         // Short waits round down to 15 seconds, longer ones to whole minutes: 100 becomes 60.
         if(w < 60){//1 min
