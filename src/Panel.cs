@@ -227,7 +227,7 @@ public abstract class Panel : View, GestureDetector.GestureListener {
 				controller.onZoomChanged     += OnCameraZoomChanged;
 			}
 
-			if (parent) {
+			if (parent && hideParent) {
 				parent.SetHidden(true);
 			}
 
