@@ -150,12 +150,22 @@ public class PanelClickStep<T> : ClickStep where T : Panel
 	{
 		if(_buttonResolver != null)
 		{
-			// Button removal assumes the resolver still returns a button.
-			_buttonResolver(_panel).onClick.RemoveListener(OnClick);
+			// Button removal applies only when the resolver still returns a button.
+			Button button = _buttonResolver(_panel);
+
+			if(button != null)
+			{
+				button.onClick.RemoveListener(OnClick);
+			}
 		}
 		else
 		{
-			_clickableResolver(_panel).onClickDelegate = null;
+			ClickableComponent clickable = _clickableResolver(_panel);
+
+			if(clickable != null)
+			{
+				clickable.onClickDelegate = null;
+			}
 		}
 	}
 
