@@ -29,7 +29,7 @@ public abstract class Pet : FarmAnimal, AnimatorParameterReset.Callback{
 	private float _healthTick;
 	private float _funTick;
 	private float _energyTick;
-	private static float _energyWarningLevel;
+	private float _energyWarningLevel;
 	private bool _happySoundLoop;
     public static readonly Vector3 ATTENTION_ROT = Vector3.zero;
 	
@@ -863,7 +863,7 @@ public abstract class Pet : FarmAnimal, AnimatorParameterReset.Callback{
         get { return _petState; }
     }
 
-    public static float energyWarningLevel
+    public float energyWarningLevel
     {
         get { return _energyWarningLevel; }
     }

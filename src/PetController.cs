@@ -60,6 +60,6 @@ public abstract class PetController : Handler
     {
         // This uses the raw energy level, not Pet.needsSleep, so a pet that is already asleep
         // still counts as wanting a bed.
-        return _pet.state.energy < Pet.energyWarningLevel ;
+        return _pet.state.energy < _pet.energyWarningLevel ;
     }
 }
