@@ -47,7 +47,7 @@ public class PieSliceLayout : UIBehaviour
                 else
                 {
                     col = (childList.Count - 1 - i) / 3;
-                    row = 2 - i % 3;
+                    row = (childList.Count - 1 - i) % 3;
                 }
 
                 child.anchoredPosition = new Vector2(child.sizeDelta.x * col, child.sizeDelta.y * row);
