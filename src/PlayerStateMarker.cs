@@ -37,6 +37,7 @@ public class PlayerStateMarker : MonoBehaviour {
 
     public void SetState(State state) {
         _state = state;
+        if(_stateImage == null || _background == null) return;
         // With State.None both images are hidden and the sprite is left unchanged.
         _stateImage.enabled = !(state == State.None);
         _background.enabled = !(state == State.None);
