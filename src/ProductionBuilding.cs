@@ -26,7 +26,7 @@ public abstract partial class ProductionBuilding : Building
         return orderedList.TakeWhile (w => 
         {
             return w.product.product.IsUnlocked () || counter++ == 0; 
-        });
+        }).ToList ();
     }
     
     //Вызывается каждый раз, перед тем как здание выходит на сцену (в том числе и при загрузке)
