@@ -361,7 +361,7 @@ public abstract class ProductionController : Handler, SerializableObject {
 
 		// seconds to complete production
 		double secondsToCompleteProduction = (1 - _productionProgress) * productionTime;
-		if (_autoFinalize) {
+		if (_autoFinalize && productionTime > 0) {
 			// Offline auto-finalize hands out a whole cycle for each full production time that fit
 			// in the gap.
 			while (secondsPassed - secondsToCompleteProduction > 0 && CanProduce()) {
