@@ -35,7 +35,7 @@ public class PromoGuyVisitor : FarmVisitor, StateMachineCallback {
     public void ShoutPromo() {
         // A bubble already on screen is never replaced, and nothing is shown while the visitor
         // model is hidden.
-        if ( visitorModel.activeSelf && _bubble == null ) {
+        if ( visitorModel.activeSelf && _bubble == null && !_bubblePending ) {
             // Any pending timed dismissal is cancelled first so that an earlier timer cannot close
             // the bubble that is about to be created.
             CancelInvoke( DismissBubble );
@@ -43,7 +43,9 @@ public class PromoGuyVisitor : FarmVisitor, StateMachineCallback {
             AnimatePromo();
 
             // The panel is created asynchronously, so _bubble stays null until this callback runs.
+            _bubblePending = true;
             UIController.instance.CreatePanel<PromoGuyBubble>( Prefabs.UI_PROMO_GUY_BUBBLE, bubble => {
+                _bubblePending = false;
                 _bubble = bubble;
                 _bubble.SetIgnoreGlobalBehaviour( true )
                     .SetDismissOutside( false )
@@ -116,4 +118,5 @@ public class PromoGuyVisitor : FarmVisitor, StateMachineCallback {
     }
 
     PromoGuyBubble _bubble;
+    bool _bubblePending;
 }
