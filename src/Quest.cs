@@ -47,13 +47,13 @@ public class Quest : FarmEvent, IComparable
     public void AddTask(Task task)
     {
         _tasks.Add(task);
-        _reward += task.reward;
 
-        // For trading quests the running total is multiplied after every added task, so rewards
-        // from earlier tasks are scaled again each time. With two tasks and a modifier m, the
-        // first reward ends up scaled by m².
+        // For trading quests each added task's reward is scaled by the modifier once before it
+        // is added to the running total.
         if (isTradingQuest)
-            _reward *= Params.GetGeneralGameParam<float>("ORDER_VISITOR_VALUE_MODIFIER");
+            _reward += task.reward * Params.GetGeneralGameParam<float>("ORDER_VISITOR_VALUE_MODIFIER");
+        else
+            _reward += task.reward;
     }
     //===================================================================
     public bool HandleEvent(GameEvent ev)
