@@ -55,7 +55,11 @@ public class QuestController
         GameController.dailyQuests.onQuestRemoved -= OnQuestRemoved;
 
         if (!isGameReload)
+        {
             TutorialPointer.DismissAll();
+            if (_quest.tasks.Any((t) => t.action == GameEvent.Type.SPIN_FORTUNE_WHEEL))
+                Town.casino.adsEnabled = true;
+        }
     }
 
     public void AddStep(ClickStep step)
@@ -573,9 +577,9 @@ public class QuestController
 
                     if (typeof(AnimalProduct).IsAssignableFrom(taskObjectType))
                     {
-                        // All the rush prices are set to zero at build time, when the step list is
-                        // built, not when the steps run.
-                        Utils.ForEach(((AnimalBuilding)bGetter5()).animals, (a) => (a as ProducingAnimal).productionController.OverrideRushPriceProvider((price) => 0));
+                        // All the rush prices are set to zero when the steps run, so animals added
+                        // after the step list is built are included.
+                        System.Action zeroRushPrices5 = () => Utils.ForEach(((AnimalBuilding)bGetter5()).animals, (a) => (a as ProducingAnimal).productionController.OverrideRushPriceProvider((price) => 0));
                         System.Func<IEnumerable<Animal>> animalsGetter5 = () => QuestController.RefPointSort<Animal, FloatingPanel>((bGetter5() as AnimalBuilding).animals);
                         System.Func<IEnumerable<Animal>> readyAnimalsGetter = () => QuestController.RefPointSort<Animal, FloatingPanel>((bGetter5() as AnimalBuilding).animals.Where(a => (a as ProducingAnimal).productionController.IsProductReady()).ToList());
 
@@ -591,6 +595,7 @@ public class QuestController
                         {
                             onActivated = () =>
                             {
+                                zeroRushPrices5();
                                 bGetter5().interactable = false;
                                 animalsGetter5().ForEach((a) => a.interactable = true);
                                 CameraController.instance.FocusOnTarget(firstProducing().gameObject);
@@ -601,6 +606,7 @@ public class QuestController
                         // lead to a second animal.
                         controller.AddStep(new RushStep<ProducingAnimalPanel>(t.action, (p) => p.rushButton.button, 1, GetProductForType(taskObjectType))
                         {
+                            onActivated = () => zeroRushPrices5(),
                             checkCompletionBeforeRun = true,
                             isCompleted = () =>
                             {
@@ -633,6 +639,7 @@ public class QuestController
                         {
                             onActivated = () =>
                             {
+                                zeroRushPrices5();
                                 var animal = firstReadyInteractable();
                                 if (animal != null)
                                     animal.interactable = false;
