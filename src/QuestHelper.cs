@@ -232,8 +232,10 @@ public class QuestHelper {
 				// more picks stones. The Min clamps the index, so a counter of 5 still picks
 				// stones.
 				var obstacleType = sequence[Mathf.Min(task.counter, sequence.Length - 1)];
-				var obstacle = obstacles.Find(os => !os.isDestroyed && obstacleType.IsAssignableFrom(os.instance.GetType())).instance;
-				FocusAndPerformClick(obstacle);
+				var obstacle = obstacles.Where(os => !os.isDestroyed && obstacleType.IsAssignableFrom(os.instance.GetType())).Select(os => os.instance).FirstOrDefault();
+				if (obstacle != null) {
+					FocusAndPerformClick(obstacle);
+				}
 			} else {
 				var tools = Storage.GetProducts<FarmTool>();
 				// The comparison is negated, so tools are sorted by stored count in descending
@@ -243,13 +245,13 @@ public class QuestHelper {
 				foreach (var tool in tools) {
 					Obstacle obstacle = null;
 					if (tool is Saw) {
-						obstacle = obstacles.Find(os => !os.isDestroyed && os.instance is TreeObstacle).instance;
+						obstacle = obstacles.Where(os => !os.isDestroyed && os.instance is TreeObstacle).Select(os => os.instance).FirstOrDefault();
 					} else if (tool is Hatchet) {
-						obstacle = obstacles.Find(os => !os.isDestroyed && os.instance is TrunkObstacle).instance;
+						obstacle = obstacles.Where(os => !os.isDestroyed && os.instance is TrunkObstacle).Select(os => os.instance).FirstOrDefault();
 					} else if (tool is Dynamite) {
-						obstacle = obstacles.Find(os => !os.isDestroyed && os.instance is StonesSmallObstacle).instance;
+						obstacle = obstacles.Where(os => !os.isDestroyed && os.instance is StonesSmallObstacle).Select(os => os.instance).FirstOrDefault();
 					} else if (tool is TNTBarrel) {
-						obstacle = obstacles.Find(os => !os.isDestroyed && os.instance is StonesBigObstacle).instance;
+						obstacle = obstacles.Where(os => !os.isDestroyed && os.instance is StonesBigObstacle).Select(os => os.instance).FirstOrDefault();
 					}
 					if (obstacle != null) {
 						FocusAndPerformClick(obstacle);
