@@ -21,7 +21,7 @@ public class Quests : LazyMonoBehaviour, SerializableObject, QuestsGenerator.Gen
     private Quest _lastRemoved;
     private DoubleClickConfirm _skipConfirm;
     private QuestController _currentController;
-    private Action _delayedQuestActivator;
+    private Dictionary<Quest, Action> _delayedQuestActivators = new Dictionary<Quest, Action>();
 
     private ProductCount _cancelPrice;
     private float _delayDefault;
@@ -159,6 +159,7 @@ public class Quests : LazyMonoBehaviour, SerializableObject, QuestsGenerator.Gen
 
     private void RemoveQuest(Quest quest) {
         _quests.Remove(quest);
+        _delayedQuestActivators.Remove(quest);
         UnregisterFromEvents(quest);
         _lastRemoved = quest;
     }
@@ -301,7 +302,7 @@ public class Quests : LazyMonoBehaviour, SerializableObject, QuestsGenerator.Gen
         RegisterForEvents(quest);
 
         if (!quest.started)
-            _delayedQuestActivator = Invoke(() => BeginQuestActivation(quest), quest.secondsToStart + 1);
+            _delayedQuestActivators[quest] = Invoke(() => BeginQuestActivation(quest), quest.secondsToStart + 1);
         else if (onStartedQuestLoaded != null) {
             onStartedQuestLoaded.Invoke(quest);
         }
@@ -328,8 +329,11 @@ public class Quests : LazyMonoBehaviour, SerializableObject, QuestsGenerator.Gen
 
     public void RushQuestActivation(Quest quest) {
         quest.OnActivationRushed();
-        if (_delayedQuestActivator != null)
-            CancelInvoke(_delayedQuestActivator);
+        Action activator;
+        if (_delayedQuestActivators.TryGetValue(quest, out activator)) {
+            CancelInvoke(activator);
+            _delayedQuestActivators.Remove(quest);
+        }
         BeginQuestActivation(quest);
     }
 
@@ -413,6 +417,7 @@ public class Quests : LazyMonoBehaviour, SerializableObject, QuestsGenerator.Gen
         if (_skipConfirm.OnClick(quest)) {
             GameController.instance.persons[quest.categoryName].OnLove(-1);
             RemoveAndPopulate(_delayAfterCancel, quest);
+            AttachControllerToExisingQuest();
             return true;
         }
         return false;
@@ -485,8 +490,9 @@ public class Quests : LazyMonoBehaviour, SerializableObject, QuestsGenerator.Gen
 
     protected override void OnResetState() {
         base.OnResetState();
-        if (_delayedQuestActivator != null)
-            CancelInvoke(_delayedQuestActivator);
+        foreach (var activator in _delayedQuestActivators.Values)
+            CancelInvoke(activator);
+        _delayedQuestActivators.Clear();
         if (_currentController != null && !_currentController.isFinished && !_currentController.isLocked)
             _currentController.Finish();
     }
