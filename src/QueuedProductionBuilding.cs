@@ -185,7 +185,7 @@ public abstract class QueuedProductionBuilding : ProductionBuilding
     }
     else if (_spawner.count > 0)
     {
-      if (_spawnPoint.childCount > 0)
+      if (_spawnPoint != null && _spawnPoint.childCount > 0)
       {
         // The last child is the product on display; collecting it lets the spawner show the next
         // one.
@@ -195,7 +195,7 @@ public abstract class QueuedProductionBuilding : ProductionBuilding
           ReorderCollectionQueue();
         }
       }
-      else
+      else if (_spawnPoint != null)
       {
         Debug.LogError("Product component in spawner, but not in spawn point");
       }
