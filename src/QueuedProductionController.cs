@@ -166,11 +166,11 @@ public class QueuedProductionController : BuildingProductionController
   {
     get
     {
-      // Part of the current recipe already produced, subtracted from the queued total.
-      var current = _currentRecipe.productionTime - GetSecondsLeft();
+      // Time left on the current recipe, added to the queued total.
+      var current = GetSecondsLeft();
       if (enqueuedSlots.Count > 0)
       {
-        return enqueuedSlots.Sum(ps => ps.recipe.productionTime) - current;
+        return enqueuedSlots.Sum(ps => ps.recipe.productionTime) + current;
       }
       return GetSecondsLeft();
     }
