@@ -65,9 +65,9 @@ public abstract class RandomParameterSwitch : StateMachineBehaviour
     {
         base.OnStateExit(animator, stateInfo, layerIndex);
 
-        // Unlike the other hooks, this ignores _isMachineSwitch, so an exit switch fires on plain
-        // state exits too.
-        if (_switchOnExit)
+        // Like the other hooks, this respects _isMachineSwitch, so an exit switch fires on plain
+        // state exits only in state mode.
+        if (!_isMachineSwitch && _switchOnExit)
         {
             OnEnter(animator);
         }
