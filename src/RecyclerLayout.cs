@@ -312,7 +312,11 @@ public class RecyclerLayout : UIBehaviour
 			int lastVisiblePosition = GetLastVisiblePosition();
 			// A negative position means there is no data or no rows, so nothing is laid out.
 			if (firstVisiblePosition < 0 || lastVisiblePosition < 0)
+			{
+				foreach (Transform t in transform)
+					t.gameObject.SetActive(false);
 				return;
+			}
 			
 			// If the visible positions have changed, rearrange rows.
 			if (_dataSetChanged
@@ -352,6 +356,9 @@ public class RecyclerLayout : UIBehaviour
 					// Position.
 					LayoutChild(view.rectTransform, row, column);
 				}
+
+				for (int c = dataCount - firstVisiblePosition; c < transform.childCount; c++)
+					transform.GetChild(c).gameObject.SetActive(false);
 			}
 
 			transform.hasChanged = false;
