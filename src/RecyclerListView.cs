@@ -61,6 +61,8 @@ public abstract class RecyclerListView : ListView
 
 	private void DisposeSprites()
 	{
+		if (_layout == null)
+			return;
 		foreach (Transform child in _layout.transform)
 		{
 			ListItem li = child.GetComponent<ListItem>();
