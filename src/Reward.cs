@@ -43,11 +43,11 @@ public class Reward : SerializableObject {
 	}
 
 	public static Reward operator *(Reward reward, float value) {
-		for (int i = 0; i < reward.items.Count; i++) {
-			ProductCount pc = reward.items[i];
-			reward.items[i] = new ProductCount(pc.product, Mathf.RoundToInt(pc.count * value));
+		Reward retVal = new Reward().SetActive(reward.active);
+		foreach (ProductCount pc in reward.items) {
+			retVal.Add(new ProductCount(pc.product, Mathf.RoundToInt(pc.count * value)));
 		}
-		return reward;
+		return retVal;
 	}
 
 	public static Reward operator +(Reward reward, Reward other) {
@@ -57,7 +57,7 @@ public class Reward : SerializableObject {
 			if (find == null) {
 				list.Add(pc);
 			} else {
-				find += pc;
+				list[list.IndexOf(find)] = find + pc;
 			}
 		}
 		return new Reward(list).SetActive(reward.active);
@@ -161,7 +161,10 @@ public class Reward : SerializableObject {
 		SoundManager.instance.Play(soundKey);
 		foreach (ProductCount pc in _items) {
 			if (pc.product.GetAnimationTarget() == null) {
-				return pc.product.Collect();
+				if (!pc.product.Collect()) {
+					return false;
+				}
+				continue;
 			}
 			if (!pc.CollectAndAnimate(objectPosition, isWorldPoint)) {
 				return false;
