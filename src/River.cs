@@ -166,7 +166,7 @@ public class River : ClickableComponent {
         /// <summary>
         /// False once the body or any parent is deactivated; River.Update then removes the entry.
         /// </summary>
-        public bool isAlive { get { return rigidBody.gameObject.activeInHierarchy; } }
+        public bool isAlive { get { return rigidBody != null && rigidBody.gameObject.activeInHierarchy; } }
 
         private AudioSource _audioSource;
         private float _maxVolume;
@@ -176,6 +176,7 @@ public class River : ClickableComponent {
         private float _initialDrag;
 
         private float _splashStrength;
+        private bool _destroyed;
 
         public RigidbodyInfo(Rigidbody rb, River river)
         {
@@ -189,6 +190,11 @@ public class River : ClickableComponent {
             // Update skips particle work until then.
             ObjectPool.GetObjectAsync<GameObject>(Prefabs.WATER_SPLASH, (GameObject o) =>
             {
+                if (_destroyed)
+                {
+                    ObjectPool.Dispose(o, 0f);
+                    return;
+                }
                 splash = o.GetComponentsInChildren<ParticleSystem>();
                 Bounds bounds = Utils.GetBounds(rigidBody.gameObject);
                 // Half the horizontal diagonal of the body's bounds, so the emitter covers its
@@ -295,8 +301,12 @@ public class River : ClickableComponent {
             {
                 _river.StopCoroutine(_audioLoop);
             }
-            rigidBody.drag = _initialDrag;
+            if (rigidBody != null)
+            {
+                rigidBody.drag = _initialDrag;
+            }
             triggerCounter = 0;
+            _destroyed = true;
         }
     }
 }
