@@ -46,7 +46,7 @@ public class ScreenNotchFix : MonoBehaviour {
             if (orientation == DeviceOrientation.LandscapeLeft) {
                 trans.offsetMin = new Vector2(19 + _offset, trans.offsetMin.y);
             } else if (orientation == DeviceOrientation.LandscapeRight) {
-                trans.offsetMax = new Vector2(-19 + _offset, trans.offsetMax.y);
+                trans.offsetMax = new Vector2(-(19 + _offset), trans.offsetMax.y);
             }
         } else {
             Reset();
