@@ -104,13 +104,13 @@ public class Shop : SerializableObject {
     }
 
     /// <summary>
-    /// An unknown type gets a null entry, so callers dereferencing that entry fail with a
-    /// NullReferenceException instead of a KeyNotFoundException.
+    /// An unknown type is not added to the dictionary; callers get a KeyNotFoundException
+    /// naming the type.
     /// </summary>
     private static void EnsureType(Type type) {
         int code = Utils.StableHash(type.Name);
         if (!_instance._shopItems.ContainsKey(code)) {
-            _instance._shopItems[code] = null;
+            throw new KeyNotFoundException("No shop item for type " + type.Name);
         }
     }
 
