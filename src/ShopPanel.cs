@@ -151,25 +151,29 @@ public class ShopPanel : ListViewPanel {
 			layout.onLayout -= scroller;
 		};
 		layout.onLayout += scroller;
-		Show(null);
 		DisplayCategory(shopItemType);
+		Show(null);
 		scroller();
 		return this;
 	}
 
 	public Panel Select(Type shopItemType) {
 		DisplayCategory(shopItemType);
+		ApplyObject(_currentCategory);
 		SelectItem(shopItemType);
 		return this;
 	}
 
 	private void DisplayCategory(Type itemType) {
+		int subTab = GetDecorationTabForType(itemType);
+		_decorationTabs.SetCurrent(subTab, false);
+		if (Shop.DECORATION_CATEGORIES[subTab].IsAssignableFrom(itemType)) {
+			_mainCategoryTypes[2] = Shop.DECORATION_CATEGORIES[subTab]; // decorations are in 3rd place always
+		}
+
 		int newTabIndex = GetMainTabForType(itemType);
 		_currentCategory = _mainCategoryTypes[newTabIndex];
 		_mainTabs.SetCurrent(newTabIndex, false);
-		
-		int subTab = GetDecorationTabForType(itemType);
-		_decorationTabs.SetCurrent(subTab, false);
 	}
 
 	public void SelectItem(Type shopItemType) {
