@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using UnityEngine;
 
 /// <summary>
@@ -37,14 +38,14 @@ public class SoundData
         this._id = id;
         this._filePath = filePath;
 
-        // Parsing uses the current culture, so a decimal comma locale would misread "0.5"; bad
+        // Parsing uses the invariant culture, so "0.5" reads the same in every locale; bad
         // text throws and that row is skipped by the reader.
-        this._pitchMin = (float)Convert.ToDouble(pitchMin);
-        this._pitchMax = (float)Convert.ToDouble(pitchMax);
-        this._volumeMin = (float)Convert.ToDouble(volumeMin);
-        this._volumeMax = (float)Convert.ToDouble(volumeMax);
-        this._distanceMin = (float)Convert.ToDouble(distanceMin);
-        this._distanceMax = (float)Convert.ToDouble(distanceMax);
+        this._pitchMin = (float)Convert.ToDouble(pitchMin, CultureInfo.InvariantCulture);
+        this._pitchMax = (float)Convert.ToDouble(pitchMax, CultureInfo.InvariantCulture);
+        this._volumeMin = (float)Convert.ToDouble(volumeMin, CultureInfo.InvariantCulture);
+        this._volumeMax = (float)Convert.ToDouble(volumeMax, CultureInfo.InvariantCulture);
+        this._distanceMin = (float)Convert.ToDouble(distanceMin, CultureInfo.InvariantCulture);
+        this._distanceMax = (float)Convert.ToDouble(distanceMax, CultureInfo.InvariantCulture);
         this._variants = Convert.ToInt32(variants);
     }
 
