@@ -45,7 +45,7 @@ public abstract class Spinnable : MonoBehaviour, IPointerDownHandler, IPointerUp
         if (_state == State.IDLE)
         {
             _state = State.GRABBED;
-            _lastAngle = transform.eulerAngles.z;
+            _lastAngle = Mathf.DeltaAngle(0f, transform.eulerAngles.z);
             _startAngle = _lastAngle;
             // RotateWithTouch builds the pointer vector the same way, so any constant offset in it
             // cancels against _baseAngle.
