@@ -15,6 +15,8 @@ public class ThrowSimulation : MonoBehaviour {
 
     private Rigidbody _rigidBody;
 
+    private Coroutine _throwRoutine;
+
     void Awake()
     {
         myTransform = transform;
@@ -24,7 +26,11 @@ public class ThrowSimulation : MonoBehaviour {
     {
         if (Input.GetMouseButtonDown(0))
         {
-            StartCoroutine(SimulateProjectile());
+            if (_throwRoutine != null)
+            {
+                StopCoroutine(_throwRoutine);
+            }
+            _throwRoutine = StartCoroutine(SimulateProjectile());
         }
     }
 
