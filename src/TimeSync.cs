@@ -429,7 +429,7 @@ public class TimeSync : MonoBehaviour, SerializableObject
             /* In order to correct local time offset, we compare our previous
              * boot timestamp with the current one.
              */
-            if (systemUptime - lastBootTimestamp > BOOT_TIME_OFFSET_THRESHOLD)
+            if (Math.Abs(bootTimestamp - lastBootTimestamp) > BOOT_TIME_OFFSET_THRESHOLD)
             {
                 // The boot timestamp is derived from the device clock minus uptime, so a change in
                 // it between sessions means the device clock was moved. That delta is added to the
