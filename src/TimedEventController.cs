@@ -90,17 +90,19 @@ public abstract class TimedEventController : LazyMonoBehaviour, SerializableObje
 	}
 
 	private void DispatchCallbacks(TimedEvent scheduledEvent) {
-		if(_currentEvent != null) {
+		if(_currentEvent != null || scheduledEvent != null) {
 			RunWhenGameLoaded(() =>
 			{
 				// Checks run in this order: expired or not yet started, then never activated, then
 				// ongoing.
-				if(_currentEvent.expired || _currentEvent.timeToActivate.TotalSeconds > 0)
-					DispatchEventExpired(_currentEvent);
-				else if(!_currentEvent.started)
-					DispatchBeginActivation(_currentEvent);
-				else if(_currentEvent.isOngoing)
-					DispatchEventActive(_currentEvent);
+				if(_currentEvent != null) {
+					if(_currentEvent.expired || _currentEvent.timeToActivate.TotalSeconds > 0)
+						DispatchEventExpired(_currentEvent);
+					else if(!_currentEvent.started)
+						DispatchBeginActivation(_currentEvent);
+					else if(_currentEvent.isOngoing)
+						DispatchEventActive(_currentEvent);
+				}
 
 				if (scheduledEvent != null)
 				{
