@@ -34,7 +34,7 @@ public class ToggleBar : MonoBehaviour {
             _toggles[i].interactable = level < i + 1;
             // Only a value ending in .5 shows a half heart, drawn at index floor(level); for level
             // 2.5 that is index 2.
-            if(level >= i && level % .5f == 0 && level % 1 != 0) {
+            if(Mathf.FloorToInt(level) == i && level % .5f == 0 && level % 1 != 0) {
                 UIController.DisplaySprite("Heart_Icon_half", _toggles[i].image);
             }
         }
