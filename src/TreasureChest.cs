@@ -212,7 +212,7 @@ public abstract class TreasureChest : ClickableComponent, SerializableObject
         // Writes one type name per finished step, so it assumes each reward had exactly one item.
         for (int i = 0; i < _stepCounter; i++)
         {
-            writer.Write(_collectedTypes[i].Name);
+            writer.Write(i < _collectedTypes.Count ? _collectedTypes[i].Name : string.Empty);
         }
     }
 
