@@ -64,7 +64,7 @@ public class TutorialPointer : ClickableComponent
     void OnEnable()
     {
         GetComponent<Animator>().Play("TapAnimation");
-        _icon.raycastTarget = true;
+        _icon.raycastTarget = interactable && _interpolator == null;
     }
 
     protected override void OnDestroy()
