@@ -109,9 +109,9 @@ public class UpcomingFeaturePanel : Panel {
     }
     
     void Repair() {
-        // Repair reads _object, which is the original object passed in, not the boat that replaced
-        // a Fisherman.
-        var building = _object as Building;
+        // Repair reads _object, which is the original object passed in; a Fisherman is repaired
+        // as the boat, matching ApplyObject.
+        var building = (_object is Fisherman ? GameController.boat : _object) as Building;
         if (building.GetRepairPrice().Spend()) {
             building.Repair(false);
             _valueButton.gameObject.SetActive(false);
