@@ -14,15 +14,14 @@ public class Virus : SerializableObject
 	}
 
 	public Virus() {
-		// Only this constructor sets the maximum; the other one relies on it through base().
+		// Only this constructor sets the maximum; the other one relies on it through this().
 		_maxLifeCycles = Params.GetGeneralGameParam<int>("VIRUS_MAX_LIFE_CYCLES");
 	}
 
 	/// <summary>
-	/// base() here calls the object constructor, not Virus(), so _maxLifeCycles stays 0 and IsAlive
-	/// is false from the start.
+	/// this() here runs Virus() first, so _maxLifeCycles is set from the game params.
 	/// </summary>
-	public Virus(GameObject infectionSign) : base() {
+	public Virus(GameObject infectionSign) : this() {
 		_infectionObject = infectionSign;
 	}
 
@@ -58,7 +57,7 @@ public class Virus : SerializableObject
 		// Boost the proper time the pet would have been alive if it had been
 		// running during this time.
 		double secondsFromLastPlay = Utils.CurrentTimeSeconds() - previousTimeSeconds;
-		// Offline time lowers the count by one per full period missed, never below zero.
-		_lifeCycles = Math.Max(0, _lifeCycles - (int)(secondsFromLastPlay / Values.ANIMAL_LIFE_CYCLE_PERIOD));
+		// Offline time raises the count by one per full period missed, never below zero.
+		_lifeCycles = Math.Max(0, _lifeCycles + (int)(secondsFromLastPlay / Values.ANIMAL_LIFE_CYCLE_PERIOD));
 	}
 }
