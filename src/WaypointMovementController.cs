@@ -129,8 +129,13 @@ public class WaypointMovementController : MovementController
             // re-evaluate, which re-subscribes if it is still blocked.
             if (waypoint != _currentWaypoint) {
                 waypoint.triggerCallback -= OnWaypointTrigger;
-                _currentWaypoint.OnTrigger(false);
                 _tickets[_currentWaypoint] = 0;
+                // Releasing the last ticket fires this waypoint's own off trigger, which already
+                // re-evaluates through the branch below.
+                _currentWaypoint.OnTrigger(false);
+                if (_waitingForTrigger) {
+                    OnDestinationReached();
+                }
             }
             else {
                 OnDestinationReached();
@@ -301,16 +306,24 @@ public class WaypointMovementController : MovementController
     }
 
     /// <summary>
-    /// Depth-first search for a path of collided vehicles back to start; it has no visited set, so
-    /// it relies on the graph being small.
+    /// Depth-first search for a path of collided vehicles back to start; a visited set keeps it
+    /// from looping on cycles that do not pass through start.
     /// </summary>
     private bool FindCycle(WaypointMovementController start) {
+        return FindCycle(start, new HashSet<WaypointMovementController>());
+    }
+
+    private bool FindCycle(WaypointMovementController start, HashSet<WaypointMovementController> visited) {
+        if (!visited.Add(this)) {
+            return false;
+        }
+
         if (_collidedObjects.Contains(start)) {
             return true;
         }
 
         foreach (var other in _collidedObjects) {
-            if (other.FindCycle(start)) {
+            if (other.FindCycle(start, visited)) {
                 return true;
             }
         }
@@ -375,6 +388,9 @@ public class WaypointMovementController : MovementController
                 if (turnBack != null) {
                     destination = start;
                     nextWaypoint = turnBack.outgoing;
+                }
+                if (nextWaypoint == null) {
+                    return null;
                 }
             }
             // With canPassCamera false, stops at the last hidden waypoint before one that would
