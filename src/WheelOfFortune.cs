@@ -67,7 +67,7 @@ public class WheelOfFortune : Spinnable
         float remaining = current % _angleBetweenRewards;
 
         if (Mathf.Abs(remaining) > (_angleBetweenRewards / 2))
-            return (int)(_currentAngle + remaining);
+            return (int)(_currentAngle - remaining + Mathf.Sign(remaining) * _angleBetweenRewards);
         else
             return (int)(_currentAngle - remaining);
     }
