@@ -22,7 +22,6 @@ public class WheelOfFortuneStick : MonoBehaviour
 
     public void SetRotation(float rotation)
     {
-        _currentRotation = Quaternion.Euler(0, 0, rotation);
-        transform.localRotation = _currentRotation;
+        transform.localRotation = Quaternion.Euler(0, 0, rotation);
     }
 }
