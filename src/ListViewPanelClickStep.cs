@@ -54,8 +54,9 @@ public class ListViewPanelClickStep<T> : ClickStep where T : ListViewPanel
 	{
         base.Detach();
 
-        // Assumes a panel was captured before detaching.
-        _panel.onItemClick = null;
+        // Only a captured panel has a click handler to clear.
+        if (_panel != null)
+            _panel.onItemClick = null;
 		Panel.onPanelShow -= OnPanelShow;
 		Panel.onPanelDismiss -= OnPanelDismiss;
 	}
