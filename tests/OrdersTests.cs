@@ -243,7 +243,7 @@ public class OrdersTests : IClassFixture<OrdersTests.Farm>
         ProductCount cargo = order.products[0];
         int stored = Storage.GetCount(cargo.type);
         coins = GameController.store.coins;
-        int experience = GameController.farmLevelController.totalExperience;
+        int experience = GameController.farmLevelController.totalExperience, reward = order.reward.Count<Coins>();
         OpenOrder(slot);
         Tap("OrderInfoPanel/Buttons/DeliverTractor");
         HostScene.Wait(2);
@@ -260,6 +260,8 @@ public class OrdersTests : IClassFixture<OrdersTests.Farm>
         }
         Assert.Equal(new[] { CargoController.Step.LOAD, CargoController.Step.DELIVER, CargoController.Step.COLLECT_REWARD, CargoController.Step.NONE }, steps);
         HostScene.Wait(8);
+        // A bonus pays a fifth of the reward and leaves the order's own as it was.
+        Assert.Equal(reward, order.reward.Count<Coins>());
         Assert.True(GameController.store.coins >= coins + order.reward.Count<Coins>());
         Assert.True(GameController.farmLevelController.totalExperience >= experience + order.reward.Count<Experience>());
     }

@@ -112,6 +112,9 @@ public class OrdersTrainTests : GameWorld
         coins = GameController.store.coins;
         level = GameController.farmLevel;
         Reward main = train.mainReward;
+        // It is every order's reward once more, times the train's modifiers of the data.
+        Assert.Equal(Mathf.RoundToInt(train.orders.Sum(o => o.reward.Count<Coins>()) * Params.GetGeneralGameParam<float>("ORDER_TRAIN_COINS_MODIFIER")), main.Count<Coins>());
+        Assert.Equal(Mathf.RoundToInt(train.orders.Sum(o => o.reward.Count<Experience>()) * Params.GetGeneralGameParam<float>("ORDER_TRAIN_EXP_MODIFIER")), main.Count<Experience>());
         Tap("CargoInfoPanel/CompleteCargoButton");
         HostScene.Wait(5);
         Assert.Equal(coins + main.Count<Coins>() + OrdersPlay.LevelUpCoins(level), GameController.store.coins);

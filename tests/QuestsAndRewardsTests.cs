@@ -456,6 +456,13 @@ public class QuestsAndRewardsTests : GameWorld
         Assert.False(Panel.IsShowing<BonusItemPanel>());
         Assert.True(card.IsWaitingForReveal());
 
+        // The next silver chest's card step, drawn, still holds all its rarities, the first one
+        // too. (The rarity is drawn at random by weight, so no tap shows this for sure.)
+        CardRewardGenerator cards = TreasureChestsManager.GetRewardsForChest(typeof(TreasureChestSilver)).OfType<CardRewardGenerator>().Single();
+        List<System.Type> rarities = cards.possibleRewards.Select(p => p.value1).ToList();
+        Assert.NotNull(cards.Generate(t => true));
+        Assert.Equal(rarities, cards.possibleRewards.Select(p => p.value1));
+
         // In the home's collection the player opens the card's category and taps the new card
         // once, which marks it seen.
         int category = System.Array.FindIndex(CollectiblesStorage.COLLECTIBLES_CATEGORIES, c => c.IsAssignableFrom(card.GetType()));
@@ -613,9 +620,11 @@ public class QuestsAndRewardsTests : GameWorld
         Assert.Equal(2, eggs.tasks[0].counter);
 
         // The guide leaves the pen untappable and the chickens tappable: a tap on a chicken that
-        // shows a love cloud dismisses it, the next opens its own panel, whose rush lays the egg.
+        // shows a love cloud dismisses it, the next opens its own panel, whose rush lays the egg
+        // for free.
         ClosePopups();
         Assert.False(henhouse.interactable);
+        int gems = GameController.store.gems;
         for (int i = 0; i < 2; i++)
         {
             Chicken laying = chickens.First(c => c.interactable && c.productionController.IsInProduction());
@@ -627,6 +636,7 @@ public class QuestsAndRewardsTests : GameWorld
             Assert.True(laying.productionController.IsProductReady());
             ClosePopups();
         }
+        Assert.Equal(gems, GameController.store.gems);
         // Then the pen's collect action takes both eggs, and the tutorial's bakery comes next.
         foreach (Chicken c in chickens)
         {
@@ -638,6 +648,50 @@ public class QuestsAndRewardsTests : GameWorld
         ClosePopups();
         ClaimFromTheHud();
         Assert.Equal(typeof(Bakery), GameController.dailyQuests.quests.Single().tasks[0].type);
+    }
+
+    // A visitor of the data that comes hours later counts down on the HUD's gift button; when the
+    // countdown is over it comes at once, and a visitor queued after it still comes in its time.
+    [Fact]
+    public void WhenAVisitorsCountdownIsOverTheVisitorQueuedAfterItStillComes()
+    {
+        StartFarm();
+        QuestsGenerator generator = GameController.dailyQuests.generator;
+        QuestsGenerator.PriorityQuest later = generator.priorityQuests.First(p => p.quest.delay > 0 && !p.quest.isTutorial);
+        generator.usedPriorityQuests.AddRange(generator.priorityQuests.Select(p => p.groupId).Where(id => id != 1 && id != later.groupId));
+        PlayFirstTutorialQuest();
+        ReachLevel(later.quest.farmLevel);
+        // The player is done with the visitor of level 1 (its work, when done, is claimed, else it
+        // is sent away); the later one takes its place.
+        Quest quest = GameController.dailyQuests.quests.Single();
+        WaitUntil(() => quest.started, quest.secondsToStart + 5);
+        Open<QuestPanel>("City/Visitors/Visitor" + quest.categoryName);
+        if (quest.IsCompleted()) Play(":tap " + QuestPanelPath + "/Wrapper/Buttons/ClaimRewardButton");
+        else
+        {
+            Play(":tap " + QuestPanelPath + "/Wrapper/Buttons/DismissQuestButton");
+            HostScene.Wait(0.5f);
+            Play(":tap " + QuestPanelPath + "/Wrapper/Buttons/DismissQuestButton");
+        }
+        HostScene.Wait(1);
+        ClosePopups();
+        Quest gift = GameController.dailyQuests.quests.Single();
+        Assert.True(gift.waitingPriority);
+        // The next level queues another visitor, due before the countdown is over.
+        ReachLevel(GameController.farmLevel + 1);
+        Quest queued = GameController.dailyQuests.quests.Single(q => q != gift);
+        Assert.False(queued.started);
+        int due = queued.secondsToStart;
+        Assert.True(due < gift.secondsToStart);
+
+        // The player comes back when the countdown is over, and waits for the queued visitor.
+        HostScene.Submit("time " + (TimeSync.DEBUG_OFFSET - gift.secondsToStart - 1));
+        WaitUntil(() => gift.started, 30);
+        Assert.True(gift.started, Log);
+        // The half hour passes in frames of a second (the next start sets the step back).
+        Engine.FixedStep = 1f;
+        WaitUntil(() => queued.started, due + 5);
+        Assert.True(queued.started, Log);
     }
 
     // Visitors buy only goods unlocked two levels before (QuestsGenerator.GetSaleProductForLevel),
@@ -666,5 +720,13 @@ public class QuestsAndRewardsTests : GameWorld
         Assert.False(next.isTradingQuest);
         Assert.DoesNotContain(next.categoryName, new[] { "Farmer", "Hipster" });
         Assert.All(next.tasks, t => Assert.True(t.minFarmLevel <= 3));
+
+        // From difficulty 10 on a visitor brings up to three tasks of its category, and the quest
+        // pays the rewards of them all. (The difficulty is drawn at random, so this is built here.)
+        Quest more = new Quest(next.categoryName, next.description, 0);
+        more.AddTask(next.tasks[0]);
+        TaskTemplate other = GameController.dailyQuests.GetCategory(next.categoryName).templates.First(t => t.action != next.tasks[0].action && !t.isTradeTask);
+        more.AddTask(new Task(other, null, 1));
+        Assert.Equal(more.tasks.Sum(t => t.reward.Count<Coins>()), more.reward.Count<Coins>());
     }
 }

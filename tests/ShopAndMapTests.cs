@@ -388,12 +388,18 @@ public class FishingSectorLockTests : IClassFixture<FishingSectorLockTests.Lake>
 {
     public class Lake : SharedFarm
     {
+        // The price the repair panel showed and the coins the tap on it took.
+        public readonly int shown, paid;
+
         public Lake()
         {
             OrdersPlay.Start(dataPath, printed, 20000);
             // The fisherman's repair is bought on its panel, rushed with gems and its gift taken.
             OrdersPlay.Tap("Buildings/Fisherman");
+            shown = int.Parse(Device.Find("UpcomingFeaturePanel/Wrapper/ValueButton/Text").GetComponent<Text>().text);
+            int coins = GameController.store.coins;
             OrdersPlay.Tap("UpcomingFeaturePanel/Wrapper/ValueButton");
+            paid = coins - GameController.store.coins;
             OrdersPlay.ClosePopups();
             OrdersPlay.Tap("Buildings/Fisherman");
             OrdersPlay.Tap("StatusBar/RushButton/Button");
@@ -403,8 +409,11 @@ public class FishingSectorLockTests : IClassFixture<FishingSectorLockTests.Lake>
         }
     }
 
-    public FishingSectorLockTests()
+    readonly Lake lake;
+
+    public FishingSectorLockTests(Lake lake)
     {
+        this.lake = lake;
         OrdersPlay.ClosePopups();
     }
 
@@ -414,6 +423,9 @@ public class FishingSectorLockTests : IClassFixture<FishingSectorLockTests.Lake>
     public void LandDeedsFromTheMayorOpenTheNextSectorOfTheLake()
     {
         Assert.True(GameController.fisherman.IsRepaired());
+        // The fisherman's panel shows the boat, whose repair price it charged.
+        Assert.Equal(GameController.boat.GetRepairPrice().count, lake.shown);
+        Assert.Equal(lake.shown, lake.paid);
         FishingSector sector = GameController.fishingSectors.Single(s => s.index == 2);
         FishingSectorLock sectorLock = Device.Find("FishingSectorLocks/Lock2").GetComponent<FishingSectorLock>();
         Assert.Equal(0, sector.currentLevel);
