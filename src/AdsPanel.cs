@@ -29,8 +29,8 @@ public class AdsPanel : WorldSpacePanel {
 	}
 
 	/// <summary>
-	/// Promo and social entries are inserted into the AdsPoint's own list, so each apply adds to
-	/// that list again.
+	/// Promo and social entries are inserted into the copy that AdsPoint.ads returns, so each
+	/// apply starts from the fetched ads only.
 	/// </summary>
 	protected override void ApplyObject(object obj) {
 		_adsPoint = obj as AdsPoint;

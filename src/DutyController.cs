@@ -357,8 +357,8 @@ public class DutyController : LazyMonoBehaviour, SerializableObject {
 	public bool ExtendDaytime() {
 		if (CanExtendDaytime()) {
 			_daylightEndTime = _daylightEndTime.AddHours(1);
-			// Calls already scheduled through Invoke keep their old delays; this schedules new
-			// ones against the new end time.
+			// Scheduling the same calls again through Invoke replaces the earlier ones, so they
+			// follow the new end time.
 			RefreshDaylightStatus();
 			return true;
 		}

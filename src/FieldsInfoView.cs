@@ -68,7 +68,7 @@ public class FieldsInfoView : HintsView
 	}
 
 	/// <summary>
-	/// Crop models and wheat products are returned to the pool, not destroyed.
+	/// Crop models and wheat products are destroyed through the pool, not returned to it.
 	/// </summary>
 	private void OnDestroy()
 	{
