@@ -263,7 +263,8 @@ public class IntroSequenceController : Handler {
 
         _backgroundImage.raycastTarget = false;
 
-        // When skipped, ClearStuff may not have run yet and it runs at most once; when watched, the step before already ran it.
+        // When skipped, ClearStuff may not have run yet and it runs at most once; when watched,
+        // the step before already ran it.
         if (skipped) {
             ClearStuff();
         } else {
