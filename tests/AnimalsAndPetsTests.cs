@@ -5,7 +5,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// How a player plays issue 14 on a farm the host started: taps and drags through the host and
+/// How a player plays on a farm the host started: taps and drags through the host and
 /// lines typed into the game's console.
 /// </summary>
 public static class AnimalPlay
@@ -96,7 +96,7 @@ public static class AnimalPlay
 }
 
 /// <summary>
-/// Issue 14, farm animals: a henhouse and a chicken bought in the shop, fed with feed from the
+/// Farm animals: a henhouse and a chicken bought in the shop, fed with feed from the
 /// silo, eggs collected into the barn, production rushed, and the love of the animals claimed.
 /// </summary>
 public class FarmAnimalTests : IClassFixture<FarmAnimalTests.Farm>
@@ -331,7 +331,7 @@ public class FarmAnimalTests : IClassFixture<FarmAnimalTests.Farm>
 }
 
 /// <summary>
-/// Issue 14, pets: a dog chosen from the pet patron's quest, cared for with what the pet shops
+/// Pets: a dog chosen from the pet patron's quest, cared for with what the pet shops
 /// sell, played with, and called to its house.
 /// </summary>
 public class PetTests : IClassFixture<PetTests.Farm>

@@ -6,7 +6,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// Issue 12: the developer console. Each command is typed into the started farm's console
+/// The developer console. Each command is typed into the started farm's console
 /// (Canvas/Console) and its answer and effect are read back; grouped by the path they share.
 /// </summary>
 public class ConsoleTests : GameWorld

@@ -6,7 +6,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// Issue 13: fields, fruit trees, the well and the beehive on a farm the host started, played with
+/// Fields, fruit trees, the well and the beehive on a farm the host started, played with
 /// taps and drags on the game's own objects and panels and lines typed into its console. Each test
 /// works on its own buildings and places; game time passes through the console's time command.
 /// </summary>

@@ -1,7 +1,7 @@
 using Xunit;
 
 /// <summary>
-/// Issue 7: daily duties counted from the game events their templates listen to.
+/// Daily duties counted from the game events their templates listen to.
 /// </summary>
 public class DutyTests : GameWorld
 {

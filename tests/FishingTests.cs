@@ -6,7 +6,7 @@ using UnityEngine.UI;
 using Xunit;
 
 /// <summary>
-/// Issue 19: fishing on a farm the host started and the player brought to the boat's level with
+/// Fishing on a farm the host started and the player brought to the boat's level with
 /// the console; the boat is repaired and the fisherman's gift taken by taps as the player does.
 /// </summary>
 public class FishingTests : IClassFixture<FishingTests.Farm>

@@ -70,7 +70,7 @@ public static class OrdersPlay
 }
 
 /// <summary>
-/// Issue 16: truck and tractor orders of the orders board, played on a farm the host started and
+/// Truck and tractor orders of the orders board, played on a farm the host started and
 /// the player brought to level 5 with the console.
 /// </summary>
 public class OrdersTests : IClassFixture<OrdersTests.Farm>

@@ -4,7 +4,7 @@ using UnityEngine.UI;
 using Xunit;
 
 /// <summary>
-/// Issue 16: the train of the train station, on a farm the player brought to level 10 with the
+/// The train of the train station, on a farm the player brought to level 10 with the
 /// console; each test repairs the broken station as the player does.
 /// </summary>
 public class OrdersTrainTests : GameWorld
@@ -48,7 +48,7 @@ public class OrdersTrainTests : GameWorld
         return view;
     }
 
-    // Issue 33: the await view goes back to the pool with its dialog and stops counting down, so the
+    // The await view goes back to the pool with its dialog and stops counting down, so the
     // arrival time it counted to passes with no exception.
     [Fact]
     public void TheAwaitViewOfATrainCalledEarlyStopsWithItsDialog()

@@ -6,7 +6,7 @@ using Wenzil.Console;
 using Xunit;
 
 /// <summary>
-/// Issue 4: the plug-in stand-ins as the game's own code uses them.
+/// The plug-in stand-ins as the game's own code uses them.
 /// </summary>
 public class PluginTests : GameWorld
 {

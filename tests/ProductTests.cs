@@ -1,7 +1,7 @@
 using Xunit;
 
 /// <summary>
-/// Issue 6: products read their prices and production times from the shipped Params data.
+/// Products read their prices and production times from the shipped Params data.
 /// </summary>
 public class ProductTests : GameWorld
 {

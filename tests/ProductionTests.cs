@@ -6,7 +6,7 @@ using UnityEngine.UI;
 using Xunit;
 
 /// <summary>
-/// Issue 15: production buildings, storage and building upgrades, played on a farm the host started:
+/// Production buildings, storage and building upgrades, played on a farm the host started:
 /// the tutorial's ruins repaired by hand, then level 12, coins and gems from the console.
 /// </summary>
 public class ProductionTests : IClassFixture<ProductionTests.Farm>

@@ -4,7 +4,7 @@ using UnityEngine.UI;
 using Xunit;
 
 /// <summary>
-/// Issue 5: the purchase stand-in answers unpaid; the game's purchase ends in its failure path.
+/// The purchase stand-in answers unpaid; the game's purchase ends in its failure path.
 /// </summary>
 public class PurchaseTests : GameWorld
 {

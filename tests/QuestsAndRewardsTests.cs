@@ -4,7 +4,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// Issue 17: visitor quests, achievements, level-ups, daily duties, the daily chest, treasure
+/// Visitor quests, achievements, level-ups, daily duties, the daily chest, treasure
 /// chests and cards, played on a farm the host starts, with taps on the game's own objects and
 /// panels and lines typed into its console.
 /// </summary>

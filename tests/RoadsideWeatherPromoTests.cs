@@ -7,7 +7,7 @@ using UnityEngine.UI;
 using Xunit;
 
 /// <summary>
-/// Issue 20: disco, weather, the casino's wheel, the promo guy and the time-limited offers, an
+/// Disco, weather, the casino's wheel, the promo guy and the time-limited offers, an
 /// animal's poo, and the jobs that need the game's server (roadside shop, global events), played on a
 /// farm the host started and the player brought to level 16 with the console.
 /// </summary>

@@ -1,7 +1,7 @@
 using Xunit;
 
 /// <summary>
-/// Issue 8: the save types GameSerializer registers in ES2TypeManager.
+/// The save types GameSerializer registers in ES2TypeManager.
 /// </summary>
 public class SaveTypeTests : GameWorld
 {

@@ -7,7 +7,7 @@ using VoxelBusters.NativePlugins;
 using Xunit;
 
 /// <summary>
-/// Issue 21: settings, language, farm profile, ads, notifications, the service screens offline and
+/// Settings, language, farm profile, ads, notifications, the service screens offline and
 /// the demo farm on a started farm. The signed state is refused on the next start here
 /// (app-signature check), so only what the game keeps in PlayerPrefs outlives a restart; the rest
 /// is read past the check.

@@ -7,7 +7,7 @@ using UnityEngine.UI;
 using Xunit;
 
 /// <summary>
-/// Issue 18: the shop, decorations, obstacles and land for sale, played on a farm the host started
+/// The shop, decorations, obstacles and land for sale, played on a farm the host started
 /// and the player brought to level 9 with the console, by taps and drags on the game's objects.
 /// </summary>
 public class ShopAndMapTests : IClassFixture<ShopAndMapTests.Farm>
@@ -381,7 +381,7 @@ public class ShopAndMapTests : IClassFixture<ShopAndMapTests.Farm>
 }
 
 /// <summary>
-/// Issue 18: a fishing sector of the lake bought with land deeds, on a farm past the fisherman's
+/// A fishing sector of the lake bought with land deeds, on a farm past the fisherman's
 /// level whose fisherman the player repaired by taps.
 /// </summary>
 public class FishingSectorLockTests : IClassFixture<FishingSectorLockTests.Lake>

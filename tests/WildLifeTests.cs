@@ -3,7 +3,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// Issue 28, the wild life: animals spawned as the game's time passes, the pet patron's rabbits and
+/// The wild life: animals spawned as the game's time passes, the pet patron's rabbits and
 /// the treasure a bird drops, on a farm the host started at level 5.
 /// </summary>
 public class WildLifeTests : IClassFixture<WildLifeTests.Farm>
