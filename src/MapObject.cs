@@ -215,15 +215,11 @@ public abstract class MapObject : DraggableComponent, SerializableObject, IDispo
 
         var request = ++_highlightRequest;
         ObjectPool.GetObjectAsync<GameObject>(Prefabs.FOCUS_QUAD, (go) => {
-            if (request != _highlightRequest) {
-                ObjectPool.Dispose(go);
-                return;
-            }
             _highlight = go;
             go.transform.position = transform.position;
             go.transform.localScale = size;
             go.GetComponentInChildren<ParticleSystem>().Play();
-        });
+        }, go => request == _highlightRequest);
     }
 
     protected void ShowSparkles() {

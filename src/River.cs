@@ -190,11 +190,6 @@ public class River : ClickableComponent {
             // Update skips particle work until then.
             ObjectPool.GetObjectAsync<GameObject>(Prefabs.WATER_SPLASH, (GameObject o) =>
             {
-                if (_destroyed)
-                {
-                    ObjectPool.Dispose(o, 0f);
-                    return;
-                }
                 splash = o.GetComponentsInChildren<ParticleSystem>();
                 Bounds bounds = Utils.GetBounds(rigidBody.gameObject);
                 // Half the horizontal diagonal of the body's bounds, so the emitter covers its
@@ -213,7 +208,7 @@ public class River : ClickableComponent {
                 {
                     _audioSource = SoundManager.instance.Play("waterSplash", splash[0].gameObject, false, false);
                 }
-            });
+            }, o => !_destroyed);
         }
 
         public void Update()
