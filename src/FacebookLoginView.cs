@@ -50,8 +50,7 @@ public class FacebookLoginView : View {
 
                 PlayerPreferences prefs = GameController.playerPreferences;
                 // The flag is set before collecting, so the reward is one-time per preferences.
-                // The amount granted is _gemsForLogin, the amount
-                // shown on the button.
+                // The amount granted is _gemsForLogin, the amount shown on the button.
                 if ( !prefs.wasEverLoggedToFacebook ) { // If now first login, give reward of gems
                     prefs.wasEverLoggedToFacebook = true;
                     Reward reward = new Reward();

@@ -94,7 +94,8 @@ public class FarmEvent : SerializableObject {
 	public DateTime arrivalTime {
 		get { return _arrivalTime; }
 		set {
-			// Set once; later assignments are ignored until it is the default or far-future placeholder value.
+			// Set once; later assignments are ignored until it is the default or far-future
+			// placeholder value.
 			if (_arrivalTime == DateTime.MinValue || _arrivalTime == Utils.FUTURE) { 
 				// Establece la hora de llegada para no recalcularla
 				_arrivalTime = value;

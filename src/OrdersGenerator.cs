@@ -208,8 +208,8 @@ public static class OrdersGenerator
         int coins = 0;
         int exp = 0;
 
-        // Only the first order of each pair is summed and doubled, which relies on orders coming in equal pairs
-        // as built by GenerateTrainOrders.
+        // Only the first order of each pair is summed and doubled, which relies on orders coming
+        // in equal pairs as built by GenerateTrainOrders.
         for (int i = 0; i < _orders.Count; i += 2)
         {
             coins += _orders[i].reward.Count<Coins>() * 2;
