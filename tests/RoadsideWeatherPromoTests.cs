@@ -119,11 +119,16 @@ public class RoadsideWeatherPromoTests : IClassFixture<RoadsideWeatherPromoTests
     {
         PromoGuyEventController promo = GameController.promoGuyStand.eventController;
         GameObject boxes = GameController.promoGuyStand.transform.Find("PromoTent/default/Boxes").gameObject;
-        Assert.Null(promo.activePromo);
         DateTime monday = Utils.CurrentTime().Date.AddDays(1);
         while (monday.DayOfWeek != DayOfWeek.Monday) monday = monday.AddDays(1);
         try
         {
+            // On Monday at noon no promo is on, whatever day the test runs.
+            SetClock(monday.AddHours(12));
+            Assert.Null(promo.activePromo);
+            // The promo guy of a promo on at the real time drives away before he is called again.
+            MovementController van = GameController.instance.persons["PromoGuy"].vehicle.GetComponent<FarmVisitorTruckController>();
+            for (int i = 0; i < 240 && van.isMoving; i++) HostScene.Wait(0.5f);
             // The decorations promo begins Monday at 18:00 and lasts its hours of the data.
             SetClock(monday.AddHours(19));
             Assert.NotNull(promo.activePromo);
