@@ -107,9 +107,9 @@ public class Handler : MonoBehaviour {
 		// that is already true runs later.
 		do yield return wait; while( !conditionMet() );
 
-		action.Invoke();
-		// Removed after running, so IsInvoked turns false once the action has fired.
+		// Removed before running, so an action that schedules itself again keeps its new entry.
 		_routines.Remove( action );
+		action.Invoke();
 	}
 
 	private IEnumerator Execute( Action action, float delay, bool unscaled ) {
@@ -119,8 +119,8 @@ public class Handler : MonoBehaviour {
 			yield return new WaitForSeconds( delay );
 		}
 
-		action();
 		_routines.Remove( action );
+		action();
 	}
 
 	private IEnumerator ExecuteRepeating( Action action, float firstDelay, float rate, float range = 0 ) {

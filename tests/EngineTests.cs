@@ -33,4 +33,22 @@ public class EngineTests : TestWorld
         Engine.Advance(1f);
         Assert.True(go == null);
     }
+
+    [Fact]
+    public void AnActionThatSchedulesItselfAgainCanStillBeCancelled()
+    {
+        var handler = new GameObject("Handler").AddComponent<Handler>();
+        int runs = 0;
+        System.Action tick = null;
+        tick = () => { runs++; handler.InvokeScaled(tick, 1f); };
+        handler.InvokeScaled(tick, 1f);
+
+        Engine.Advance(1.5f);
+        Assert.Equal(1, runs);
+        Assert.True(handler.IsInvoked(tick));
+
+        handler.CancelInvoke(tick);
+        Engine.Advance(2f);
+        Assert.Equal(1, runs);
+    }
 }
