@@ -34,6 +34,10 @@ public class DiseaseController : MonoBehaviour, SerializableObject
 				possibleIndices.Remove(index);
 
 			} while (pet.IsInfected() && possibleIndices.Count > 0);
+
+			if (!pet.IsInfected()) {
+				pet.Infect(new Virus());
+			}
 		}
 
 		Invoke("Cycle", CalculateDelay());

@@ -441,9 +441,10 @@ public class PetTests : IClassFixture<PetTests.Farm>
         BuyInPetShop("PetPatronHouse", typeof(PetCrisps));
         BuyInPetShop("PetPatronHouse", typeof(HealthSirup));
         BuyInPetShop("PetPatronHouse", typeof(EnergyDrink));
-        // No code of the game infects a pet (DiseaseController.Cycle picks one and hands it nothing),
-        // so the virus is put in the dog as Pet.Infect takes it.
-        dog.Infect(new Virus());
+        // The disease's first cycle, 10 s after it starts, infects a healthy pet: the farm's dog.
+        var disease = new GameObject("DiseaseController").AddComponent<DiseaseController>();
+        AnimalPlay.WaitUntil(() => dog.IsInfected(), 12);
+        UnityEngine.Object.Destroy(disease.gameObject);
         Assert.True(dog.IsInfected());
         AnimalState state = dog.state;
         Assert.True(state.fed < 1 && state.health < 1);
@@ -494,8 +495,14 @@ public class PetTests : IClassFixture<PetTests.Farm>
         OpenDog();
         AnimalPlay.Tap("PetPanelContent/FunStatus");
         ListItem stick = Panel.current.GetComponentsInChildren<ListItem>().First(li => li.tagObject is Stick);
-        Device.Drag(stick.gameObject, dog.gameObject);
-        AnimalPlay.WaitUntil(() => dog.toyController != null && dog.toyController.state == ToyController.State.PLAYING, 10);
+        Device.Drag(stick.gameObject, dog.gameObject, new Vector3(8, 0, 0));
+        // The stick lands beside the dog while the dog walks off and jumps: once the jump is over,
+        // the dog runs to where the stick lies.
+        AnimalPlay.WaitUntil(() => dog.toyController != null && dog.toyController.state == ToyController.State.THROWN, 10);
+        dog.movement.MoveToTarget(dog.transform.position + new Vector3(-10, 0, 0));
+        dog.movement.Jump(dog.transform.position + new Vector3(-11, 0, 0), null);
+        AnimalPlay.WaitUntil(() => !dog.movement.isJumping, 15);
+        AnimalPlay.WaitUntil(() => dog.toyController.state == ToyController.State.PLAYING, 10);
         Assert.True(dog.playing);
         // When play is over the dog asks for attention; the player taps it and gets the fun.
         AnimalPlay.WaitUntil(() => dog.toyController.state == ToyController.State.ATTENTION, new Stick().GetPlayTime() + 2);
