@@ -28,15 +28,15 @@ public class ChestRewardGenerator
         Type type = Utils.Random(_categories);
         int level = GameController.farmLevel;
         Type final;
+        int min = _min, max = _max;
         if (typeof(SpecialProduct).IsAssignableFrom(type))
         {
             final = type;
             if (typeof(Coins).IsAssignableFrom(type))
             {
-                // Writes the scaled values back into the fields, so each later coin Generate
-                // scales the already scaled numbers again.
-                _min = GetCoinsValueForLevel(_min);
-                _max = GetCoinsValueForLevel(_max);
+                // Scaled for this reward only; the fields keep the chest's unscaled range.
+                min = GetCoinsValueForLevel(_min);
+                max = GetCoinsValueForLevel(_max);
             }
         }
         else if (typeof(FarmTool).IsAssignableFrom(type))
@@ -57,7 +57,7 @@ public class ChestRewardGenerator
             final = Product.RandomizeProduct(level / 3, level, type, filter);
         }
 
-        ProductCount productCount = new ProductCount(final, UnityEngine.Random.Range(_min, _max));
+        ProductCount productCount = new ProductCount(final, UnityEngine.Random.Range(min, max));
         if (typeof(FarmTool).IsAssignableFrom(final))
         {
             productCount.WithSpecialAnimation();

@@ -458,10 +458,15 @@ public class QuestsAndRewardsTests : GameWorld
 
         // The next silver chest's card step, drawn, still holds all its rarities, the first one
         // too. (The rarity is drawn at random by weight, so no tap shows this for sure.)
-        CardRewardGenerator cards = TreasureChestsManager.GetRewardsForChest(typeof(TreasureChestSilver)).OfType<CardRewardGenerator>().Single();
+        List<ChestRewardGenerator> steps = TreasureChestsManager.GetRewardsForChest(typeof(TreasureChestSilver));
+        CardRewardGenerator cards = steps.OfType<CardRewardGenerator>().Single();
         List<System.Type> rarities = cards.possibleRewards.Select(p => p.value1).ToList();
         Assert.NotNull(cards.Generate(t => true));
         Assert.Equal(rarities, cards.possibleRewards.Select(p => p.value1));
+        // Its coin step, drawn again and again, stays in the range the level scales it to.
+        ChestRewardGenerator coins = steps.First(g => g.categories.Contains(typeof(Coins)));
+        int most = ChestRewardGenerator.GetCoinsValueForLevel(coins.max);
+        for (int i = 0; i < 10; i++) Assert.InRange(coins.Generate(t => true).items[0].count, 0, most);
 
         // In the home's collection the player opens the card's category and taps the new card
         // once, which marks it seen.
