@@ -20,12 +20,9 @@ public class Clover : SpecialProduct
 		return true;
 	}
 
-	/// <summary>
-	/// Raises the coins event even though clovers were collected.
-	/// </summary>
 	public override bool Collect(int amount) {
 		GameController.store.clovers += amount;
-		Events.Trigger(GameEvent.Type.COINS_COLLECTED, amount);
+		Events.Trigger(GameEvent.Type.CLOVERS_COLLECTED, amount);
 		return true;
 	}
 

@@ -144,7 +144,8 @@ public class GameEvent {
         ROD_UPGRADED,
         FISH_REWARDED,
         CONTROLLED_VEHICLE_STARTED,
-        DAILY_REWARD_SPAWNED
+        DAILY_REWARD_SPAWNED,
+        CLOVERS_COLLECTED
 	}
 	
 	/// <summary>

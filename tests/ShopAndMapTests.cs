@@ -378,6 +378,17 @@ public class ShopAndMapTests : IClassFixture<ShopAndMapTests.Farm>
         Assert.False(Panel.IsShowing<FishingSectorLockPanel>());
         Assert.Equal(0, GameController.fishingSectors.Single(s => s.index == 2).currentLevel);
     }
+
+    [Fact]
+    public void CollectedCloversAreStoredAndNotCountedAsCoins()
+    {
+        int clovers = GameController.store.clovers;
+        long coinsCollected = GameController.stats.playerStats.totalCoins;
+        Do("collect Clover 1");
+
+        Assert.Equal(clovers + 1, GameController.store.clovers);
+        Assert.Equal(coinsCollected, GameController.stats.playerStats.totalCoins);
+    }
 }
 
 /// <summary>
