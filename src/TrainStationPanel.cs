@@ -65,7 +65,7 @@ public class TrainStationPanel : Panel
 
         _orderItemImage = _orderInfoPanel.transform.Find("ItemInfoPanel/Image").GetComponent<Image>();
         _orderItemCount = _orderInfoPanel.transform.Find("ItemInfoPanel/Text").GetComponent<Text>();
-        _orderItemName = transform.Find("Wrapper/Panel/Label").GetComponent<Text>();
+        _orderItemName = _orderInfoPanel.transform.Find("ItemInfoPanel/Name").GetComponent<Text>();
 
         _orderItemButton = _orderInfoPanel.transform.Find("RewardInfoPanel/Button").GetComponent<CheckableButton>();
         _orderItemRewardCoins = _orderInfoPanel.transform.Find("RewardInfoPanel/Panel/CoinsCount").GetComponent<Text>();

@@ -99,6 +99,9 @@ public class OrdersTrainTests : GameWorld
         {
             int stored = Storage.GetCount(train.orders[i].products[0].type);
             Tap("OrdersPanel/Wagon" + i);
+            // The wagon's product is named beside its picture; the caption above stays the panel's.
+            Assert.Equal(train.orders[i].products[0].product.GetName(), Device.Find("ItemInfoPanel/Name").GetComponent<Text>().text);
+            Assert.Equal(Utils.GetLocalized("Panel.Train.LoadWagon"), Device.Find("TrainStationPanel/Wrapper/Panel/Label").GetComponent<Text>().text);
             Tap("RewardInfoPanel/Button");
             Assert.True(train.orders[i].reward.active);
             Assert.Equal(stored - train.orders[i].products[0].count, Storage.GetCount(train.orders[i].products[0].type));
