@@ -73,13 +73,14 @@ public abstract class ToyController : Handler {
 		WaitForSeconds wait = new WaitForSeconds(UPDATE_PERIOD);
         while(isPlaying) {
             Vector3 destination = GetDestinationPoint();
-            // No orders during a jump; the position is still stored, so a later XZ move is seen.
+            // No orders during a jump; the position is stored only when not jumping, so a move made
+            // during the jump is sent once it ends.
             if(!_animal.movement.isJumping) {
                 if(position.x != destination.x || position.z != destination.z) {
                     _animal.movement.RunTo(destination);
                 }
+                position = destination;
             }
-            position = destination;
             yield return wait;
         }
         _trackingRoutine = null;
