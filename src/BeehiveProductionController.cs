@@ -90,9 +90,9 @@ public class BeehiveProductionController : BuildingProductionController {
 					_building.Collect(bee.productivity);
 				}
 				float dist = Vector3.Distance(_building.transform.position, source.transform.position);
-				// Time per trip, e.g. distance 5, speed 2 and gathering time 3 give 13 s, so 60 s
-				// allows 5 trips.
-				double time = dist * bee.GetMovementSpeed() + bee.NECTAR_GATHERING_TIME;
+				// Time per trip, e.g. distance 5, speed 2 and gathering time 3 give 5.5 s, so 60 s
+				// allows 11 trips.
+				double time = dist / bee.GetMovementSpeed() + bee.NECTAR_GATHERING_TIME;
 				while (timeLeft > 0 && IsInProduction()) {
 					timeLeft -= time;
 					source.Take(bee.productivity);
@@ -101,7 +101,7 @@ public class BeehiveProductionController : BuildingProductionController {
 						source = bee.GetNearestNectarSource();
 						if (source != null) {
 							dist = Vector3.Distance(_building.transform.position, source.transform.position);
-							time = dist * bee.GetMovementSpeed() + bee.NECTAR_GATHERING_TIME;
+							time = dist / bee.GetMovementSpeed() + bee.NECTAR_GATHERING_TIME;
 						} else {
 							Debug.Log("No free nectar sources");
 							break;
