@@ -68,11 +68,9 @@ public class RopeController : MonoBehaviour {
         springJoint = whatTheRopeIsConnectedTo.GetComponent<SpringJoint>();
         lineRenderer = GetComponent<LineRenderer>();
 
-        // This runs before loadMass is read, so the first spring values use the default load of 1;
-        // the rigidbody mass only counts from the next length change.
-        UpdateSpring();
-
         loadMass = whatIsHangingFromTheRope.GetComponent<Rigidbody>().mass;
+
+        UpdateSpring();
     }
 
 
